@@ -9,7 +9,7 @@ public class BundlesReferences : MonoBehaviour
 {
     public static int bundleAvailableCount;
     public static string URL_ASSETBUNDLE = "https://patch.example/patch/android/";
-    public static Dictionary<string, AssetBundle> Bundles;
+    public static Dictionary<string, AssetBundle> Bundles = new Dictionary<string, AssetBundle>();
 
     private static Bundle[] tempBundles;
     private static Bundle[] tempContainer;
