@@ -31,14 +31,14 @@ public class DailyCheckinControl : MonoBehaviour {
 		for(int i=0;i<28;i++) {
 			// Cocoa takes priority over marbles, and either over the item string; only when both
 			// are null is item read as "TYPE;value".
-			if(MenuControl._current.dailyCheckinList.dailies.items[i].koko != null){
+			if(MenuControl._current.dailyCheckinList.dailies.dailis[i].koko != null){
 				pnlHadiah.transform.GetChild(i/7).GetChild(i%7).GetChild(0).GetComponent<Image>().sprite = imgKoko;
-				pnlHadiah.transform.GetChild(i/7).GetChild(i%7).GetChild(1).GetComponent<Text>().text = MenuControl._current.dailyCheckinList.dailies.items[i].koko+" Cocoa";
-			} else if(MenuControl._current.dailyCheckinList.dailies.items[i].gundu != null){
+				pnlHadiah.transform.GetChild(i/7).GetChild(i%7).GetChild(1).GetComponent<Text>().text = MenuControl._current.dailyCheckinList.dailies.dailis[i].koko+" Cocoa";
+			} else if(MenuControl._current.dailyCheckinList.dailies.dailis[i].gundu != null){
 				pnlHadiah.transform.GetChild(i/7).GetChild(i%7).GetChild(0).GetComponent<Image>().sprite = imgMarbles;
-				pnlHadiah.transform.GetChild(i/7).GetChild(i%7).GetChild(1).GetComponent<Text>().text = MenuControl._current.dailyCheckinList.dailies.items[i].gundu+" Marbles";
+				pnlHadiah.transform.GetChild(i/7).GetChild(i%7).GetChild(1).GetComponent<Text>().text = MenuControl._current.dailyCheckinList.dailies.dailis[i].gundu+" Marbles";
 			} else {
-				string[] itemtemp = MenuControl._current.dailyCheckinList.dailies.items[i].item.Split(';');
+				string[] itemtemp = MenuControl._current.dailyCheckinList.dailies.dailis[i].item.Split(';');
 				if(itemtemp[0] == "FRIENDPT"){
 					pnlHadiah.transform.GetChild(i/7).GetChild(i%7).GetChild(0).GetComponent<Image>().sprite = imgFriendPt;
 					pnlHadiah.transform.GetChild(i/7).GetChild(i%7).GetChild(1).GetComponent<Text>().text = itemtemp[1]+" Friend Points";

@@ -611,7 +611,7 @@ public partial class GameControl : MonoBehaviour
 
         Image currDialog, lastDialog;
 
-        if (data.location == DialogData.DialLoc.LEFT)
+        if (data.location == DialogData.DPPos.L)
         {
             currDialog = imgDialogLeft;
             lastDialog = imgDialogRight;
@@ -731,7 +731,7 @@ public partial class GameControl : MonoBehaviour
             
             Image currDialog, lastDialog;
 
-            if (data.location == DialogData.DialLoc.LEFT)
+            if (data.location == DialogData.DPPos.L)
             {
                 currDialog = imgDialogLeft;
                 lastDialog = imgDialogRight;

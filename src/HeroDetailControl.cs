@@ -224,7 +224,7 @@ public class HeroDetailControl : MonoBehaviour {
 		}
 
 		imgType.GetComponent<Image>().sprite = MenuControl._current.typeIcons[(int)characterData.tipe];
-		if(characterData.tipe == CharacterData.Tipe.Striker) {
+		if(characterData.tipe == CharacterData.Tipe.Attacker) {
 			txtType.text = WordingControl.GetLocalizedString("DESC_CLASS_01");
 		}
 		if(characterData.tipe == CharacterData.Tipe.Generalist) {
@@ -273,7 +273,7 @@ public class HeroDetailControl : MonoBehaviour {
 					pnlEquipments[i].GetComponent<Image>().sprite = MenuControl._current.itemRarityBGs[(int)MenuControl._current.itemTemplate.GetItemByCode(itemCode).rarity];
 				} else {
 					pnlEquipments[i].transform.GetChild(1).GetComponent<Image>().sprite = MenuControl._current.itemIcons["00"];
-					pnlEquipments[i].GetComponent<Image>().sprite = MenuControl._current.itemRarityBGs[(int)Item.Rarity.Impossible];
+					pnlEquipments[i].GetComponent<Image>().sprite = MenuControl._current.itemRarityBGs[(int)Item.ItemRarity.Impossible];
 				}
 
 				// This bonus lookup does not repeat the null check above, so an equip id with no
@@ -284,7 +284,7 @@ public class HeroDetailControl : MonoBehaviour {
 				addDef += (int)equippingItem.DEF;
 				addSpd += (int)equippingItem.SPD;
 			} else {
-				pnlEquipments[i].GetComponent<Image>().sprite = MenuControl._current.itemRarityBGs[(int)Item.Rarity.Impossible];
+				pnlEquipments[i].GetComponent<Image>().sprite = MenuControl._current.itemRarityBGs[(int)Item.ItemRarity.Impossible];
 				pnlEquipments[i].transform.GetChild(0).gameObject.SetActive(true);
 				pnlEquipments[i].transform.GetChild(1).gameObject.SetActive(false);
 			}

@@ -40,7 +40,8 @@ public class Item{
     public enum ItemRarity{
         COMMON,
         UNCOMMON,
-        RARE
+        RARE,
+        Impossible
     }
 
 }

@@ -2500,8 +2500,8 @@ public class PlayerData
 	{
 		string[] appver = Application.version.Split('.');
 		string[] check = version.Split('.');
-		if(appver.Length == check.Length && int.Parse(appver[0]) == int.Parse(check[0]) && int.Parse(appver[1]) >= int.Parse(check[1]) 
-			&& int.Parse(appver[2]) >= int.Parse(check[2]))
+		if(appver.Length == check.Length && int.Parse(appver[0]) == int.Parse(check[0]) && (int.Parse(appver[1]) > int.Parse(check[1]) 
+			|| int.Parse(appver[1]) == int.Parse(check[1]) && int.Parse(appver[2]) >= int.Parse(check[2])))
 		{
 			return true;
 		}

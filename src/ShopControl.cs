@@ -626,7 +626,7 @@ public class ShopControl : MonoBehaviour, IStoreListener
     {
         int level = 1;
         float percentLevel = 1;
-        ExpTable.GetPlayerLevel((int)PlayerData.GetCurrent().playerExp, out level, out percentLevel);
+        ExpTable.GetPlayerLevel((int)PlayerData.GetCurrent().playerExp, ref level, ref percentLevel);
         // The tab at index 8 is shown only from player level 15.
         if (level >= 15)
         {
@@ -1624,7 +1624,7 @@ public class ShopControl : MonoBehaviour, IStoreListener
             MenuControl._current.RefreshPlayerData();
             Debug.Log(code);
 
-            MenuControl._current.pnlGotItem.GetComponent<ItemGetPopupController>().ItemGetPopUp(code, 1);
+            MenuControl._current.pnlGotItem.GetComponent<ItemGetPopupController>().ItemGetPopUp(code, 1, false);
             MenuControl._current.OpenGetItem();
 
             GetShopList();
@@ -1820,12 +1820,12 @@ public class ShopControl : MonoBehaviour, IStoreListener
                 if (currTab == 3)
                 {
                     AnalyticsHelper.buyMarble(code);
-                    MenuControl._current.pnlGotItem.GetComponent<ItemGetPopupController>().ItemGetPopUp("MARBLE", gunduShopList[gunduItemId].qty);
+                    MenuControl._current.pnlGotItem.GetComponent<ItemGetPopupController>().ItemGetPopUp("MARBLE", gunduShopList[gunduItemId].qty, false);
                 }
                 if (currTab == 4)
                 {
                     AnalyticsHelper.buyEnergy(code);
-                    MenuControl._current.pnlGotItem.GetComponent<ItemGetPopupController>().ItemGetPopUp("STAMINA", energyShopList[energyItemId].qty);
+                    MenuControl._current.pnlGotItem.GetComponent<ItemGetPopupController>().ItemGetPopUp("STAMINA", energyShopList[energyItemId].qty, false);
                 }
                 MenuControl._current.OpenGetItem();
                 GetShopList();
@@ -2036,17 +2036,17 @@ public class ShopControl : MonoBehaviour, IStoreListener
                 // The reward amount is the text before the first ':' once every ';' is removed.
                 // For example, "30:1;" gives 30. Data that is not numeric there makes int.Parse
                 // throw.
-                MenuControl._current.pnlGotItem.GetComponent<ItemGetPopupController>().ItemGetPopUp("MARBLE", int.Parse(_node["data"].Value.Replace(";", "").Split(':')[0]));
+                MenuControl._current.pnlGotItem.GetComponent<ItemGetPopupController>().ItemGetPopUp("MARBLE", int.Parse(_node["data"].Value.Replace(";", "").Split(':')[0]), false);
             }
             if (adType == 2)
             {
                 AnalyticsHelper.AdsCocoa();
-                MenuControl._current.pnlGotItem.GetComponent<ItemGetPopupController>().ItemGetPopUp("KOKO", int.Parse(_node["data"].Value.Replace(";", "").Split(':')[0]));
+                MenuControl._current.pnlGotItem.GetComponent<ItemGetPopupController>().ItemGetPopUp("KOKO", int.Parse(_node["data"].Value.Replace(";", "").Split(':')[0]), false);
             }
             if (adType == 3)
             {
                 AnalyticsHelper.AdsEnergy();
-                MenuControl._current.pnlGotItem.GetComponent<ItemGetPopupController>().ItemGetPopUp("STAMINA", int.Parse(_node["data"].Value.Replace(";", "").Split(':')[0]));
+                MenuControl._current.pnlGotItem.GetComponent<ItemGetPopupController>().ItemGetPopUp("STAMINA", int.Parse(_node["data"].Value.Replace(";", "").Split(':')[0]), false);
             }
 
             // Shows the cooldown panel at once. The remaining time comes from the shop reload
@@ -2199,7 +2199,7 @@ public class ShopControl : MonoBehaviour, IStoreListener
                 PlayerData._current.charSlot += 5;
                 AnalyticsHelper.buyHeroSlot();
                 ItemGetPopupController getShow = MenuControl._current.pnlGotItem.GetComponent<ItemGetPopupController>();
-                getShow.ItemGetPopUp("HEROSLOT", 5);
+                getShow.ItemGetPopUp("HEROSLOT", 5, false);
                 getShow.Open();
             }
             else
@@ -2207,7 +2207,7 @@ public class ShopControl : MonoBehaviour, IStoreListener
                 PlayerData._current.InventorySlot += 5;
                 AnalyticsHelper.buyItemSlot();
                 ItemGetPopupController getShow = MenuControl._current.pnlGotItem.GetComponent<ItemGetPopupController>();
-                getShow.ItemGetPopUp("ITEMSLOT",5);
+                getShow.ItemGetPopUp("ITEMSLOT",5, false);
                 getShow.Open();
             }
         }

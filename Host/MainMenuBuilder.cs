@@ -1,0 +1,261 @@
+// Builds "MainMenu": MenuControl, its data lists and every screen of the menu, wired as the scene file would.
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+	public static class MainMenuBuilder
+	{
+		public static void Build()
+		{
+			GameObject root = new GameObject("MainMenu");
+			root.SetActive(false);
+			MenuControl menu = root.AddComponent<MenuControl>();
+
+			// ImageCloseAnimation looks for the Canvas under the scene root.
+			GameObject canvas = new GameObject("Canvas", typeof(RectTransform));
+			canvas.transform.SetParent(root.transform);
+			canvas.AddComponent<Canvas>();
+
+			// Data lists: each StageList loads its own file.
+			menu.charTemplate = Add<CharacterList>(root, "charTemplate", true);
+			menu.itemTemplate = Add<ItemList>(root, "itemTemplate", true);
+			menu.skillList = Add<SkillList>(root, "skillList", true);
+			menu.buffList = Add<BuffList>(root, "buffList", true);
+			menu.costumeList = Add<CostumeList>(root, "costumeList", true);
+			menu.transcendList = Add<TranscendList>(root, "transcendList", true);
+			menu.gachaList = Add<GachaDetailList>(root, "gachaList", true);
+			menu.dailyQuestList = Add<DailyQuestList>(root, "dailyQuestList", true);
+			menu.achievementList = Add<AchievementList>(root, "achievementList", true);
+			menu.dailyCheckinList = Add<DailyCheckinList>(root, "dailyCheckinList", true);
+			menu.stageList = Add<StageList>(root, "stageList", true);
+			menu.tutorialList = Add<StageList>(root, "tutorialList", true);
+			menu.tutorialList.isTutorial = true;
+			menu.dungeonList = Add<StageList>(root, "dungeonList", true);
+			menu.dungeonList.isDungeon = true;
+
+			// Sound.
+			GameObject sound = Obj(root, "Sound", true);
+			menu.audioClick = sound.AddComponent<AudioSource>();
+			menu.bgmSources = new AudioSource[] { Add<AudioSource>(sound, "BGM", true) };
+			menu.sfxSources = new AudioSource[] { menu.audioClick };
+			menu.clickClips = new AudioClip[2];
+
+			// Icon tables indexed by enums.
+			menu.typeIcons = new Sprite[4];
+			menu.rarityBGs = new Sprite[4];
+			menu.heroRarities = new Sprite[4];
+			menu.rarityColors = new Color[] { Color.white, Color.green, Color.blue, Color.magenta };
+			menu.heroStarTranscend = new Sprite[4];
+			menu.itemRarityBGs = new Sprite[4];
+			menu.itemRarityLabels = new Sprite[4];
+			menu.itemRarityBGLarges = new Sprite[4];
+			menu.itemTypes = new Sprite[8];
+			menu.attributeIcons = new Sprite[4];
+			menu.skillTypes = new Sprite[8];
+
+			// The menu's 3D camera, the cockpit and the currency bar are on at start.
+			menu.mainCamera = Obj(root, "mainCamera", true);
+			Camera camera = menu.mainCamera.AddComponent<Camera>();
+			camera.fieldOfView = 60;
+			menu.pnlCockpit = Add<CockpitControl>(canvas, "pnlCockpit", true).gameObject;
+			menu.notifQuest = Obj(menu.pnlCockpit, "notifQuest", false);
+			menu.notifMail = Obj(menu.pnlCockpit, "notifMail", false);
+			menu.notifCheckin = Obj(menu.pnlCockpit, "notifCheckin", false);
+			menu.notifHero = Obj(menu.pnlCockpit, "notifHero", false);
+			menu.notifInventory = Obj(menu.pnlCockpit, "notifInventory", false);
+			menu.pnlCurrency = Add<CurrencyBarControl>(canvas, "pnlCurrency", true).gameObject;
+
+			// Dialogs: child 0 is the window whose close animation hides the panel.
+			menu.pnlLoading = Obj(canvas, "pnlLoading", false);
+			menu.pnlError = Dialog(canvas, "pnlError");
+			menu.pnlLoadGame = Dialog(canvas, "pnlLoadGame");
+			Add<Text>(menu.pnlLoadGame.transform.GetChild(0).gameObject, "Title", true);
+			menu.txtLoadGame = Add<Text>(menu.pnlLoadGame.transform.GetChild(0).gameObject, "txtLoadGame", true);
+			menu.pnlGotItem = Add<ItemGetPopupController>(canvas, "pnlGotItem", false).gameObject;
+			menu.pnlItemDetail = Add<ItemDetailControl>(canvas, "pnlItemDetail", false).gameObject;
+			menu.pnlHelp = Obj(canvas, "pnlHelp", false);
+			menu.pnlPeek = Dialog(canvas, "pnlPeek");
+			menu.pnlPeek.AddComponent<GachaPeekControl>();
+			menu.pnlPack = new GameObject[] { Obj(canvas, "pnlPack", false) };
+			menu.pnlRate = Obj(canvas, "pnlRate", false);
+			menu.pnlCodex = Obj(canvas, "pnlCodex", false);
+			menu.pnlCodexStar = Obj(menu.pnlCodex, "pnlCodexStar", true);
+			for (int i = 0; i < 5; i++) Obj(menu.pnlCodexStar, "star" + i, true);
+
+			// Shops.
+			ShopControl shop = Add<ShopControl>(canvas, "pnlShop", false);
+			shop.tabs = Buttons(shop.gameObject, "tab", 9);
+			shop.bgItemRarity = new Color[4];
+			shop.spriteRarity = new Sprite[4];
+			menu.pnlShop = shop.gameObject;
+			HeroShopControl heroShop = Add<HeroShopControl>(canvas, "pnlHeroShop", false);
+			heroShop.bgItemRarity = new Color[4];
+			menu.pnlHeroShop = heroShop.gameObject;
+
+			// Heroes: the three hero lists share one hero detail, which holds the power-up, rank-up,
+			// transcend, equipment and skill panels.
+			HeroDetailControl heroDetail = Add<HeroDetailControl>(canvas, "pnlHeroDetail", false);
+			menu.pnlHeroDetail = heroDetail.gameObject;
+			HeroPowerUpControl powerUp = Add<HeroPowerUpControl>(heroDetail.gameObject, "pnlPowerUp", false);
+			powerUp.pnlCharacterList = Obj(powerUp.gameObject, "pnlCharacterList", true);
+			powerUp.tumbalObjs = Objs(powerUp.gameObject, "tumbal", 5);
+			heroDetail.pnlPowerUp = powerUp.gameObject;
+			heroDetail.pnlRankUp = Add<HeroRankUpControl>(heroDetail.gameObject, "pnlRankUp", false).gameObject;
+			HeroTranscendControl transcend = Add<HeroTranscendControl>(heroDetail.gameObject, "pnlTranscend", false);
+			transcend.pnlCharacterList = Obj(transcend.gameObject, "pnlCharacterList", true);
+			heroDetail.pnlTranscend = transcend.gameObject;
+			HeroEquipmentControl equipment = Add<HeroEquipmentControl>(heroDetail.gameObject, "pnlEquipment", false);
+			equipment.pnlHeroDetail = heroDetail.gameObject;
+			equipment.pnlItemDetail = Add<ItemDetailControl>(equipment.gameObject, "pnlItemDetail", false).gameObject;
+			equipment.eqObjects = Objs(equipment.gameObject, "eq", 5);
+			heroDetail.pnlEquipment = equipment.gameObject;
+			heroDetail.pnlSkillDetail = Add<SkillDetailControl>(heroDetail.gameObject, "pnlSkillDetail", false).gameObject;
+			heroDetail.pnlEquipments = Objs(heroDetail.gameObject, "equip", 5);
+
+			HeroListControl heroList = Add<HeroListControl>(canvas, "pnlCharacters", false);
+			heroList.heroDetail = heroDetail;
+			heroList.mainCamera = camera;
+			heroList.pnlCharacterList = Obj(heroList.gameObject, "pnlCharacterList", true);
+			menu.pnlCharacters = heroList.gameObject;
+
+			InventoryControl inventory = Add<InventoryControl>(canvas, "pnlInventory", false);
+			inventory.mainCamera = camera;
+			inventory.pnlDetailEq = Add<ItemDetailControl>(inventory.gameObject, "pnlDetailEq", false).gameObject;
+			menu.pnlInventory = inventory.gameObject;
+
+			CostumeListControl costumes = Add<CostumeListControl>(canvas, "pnlCostum", false);
+			costumes.pnlCharacterList = Obj(costumes.gameObject, "pnlCharacterList", true);
+			CostumeDetailControl costumeDetail = Add<CostumeDetailControl>(canvas, "pnlCostumeDetail", false);
+			costumeDetail.pnlCostumeList = Obj(costumeDetail.gameObject, "pnlCostumeList", true);
+			costumeDetail.pnlAvailableHeroList = Obj(costumeDetail.gameObject, "pnlAvailableHeroList", true);
+			costumeDetail.cardBackSmall = new Sprite[4];
+			costumes.pnlCostumeDetail = costumeDetail.gameObject;
+			menu.pnlCostum = costumes.gameObject;
+
+			// Stage select with its own camera, planets and team preview.
+			PlanetChooseControl planet = Add<PlanetChooseControl>(canvas, "pnlStageSelect", false);
+			planet.mainCamera = Add<Camera>(planet.gameObject, "mainCamera", true);
+			planet.galaxyList = Add<GalaxyList>(planet.gameObject, "galaxyList", true);
+			Galaxy galaxy = new Galaxy();
+			galaxy.namaGalaxy = "GALAXY_01";
+			galaxy.planets = new GameObject[4];
+			for (int i = 0; i < galaxy.planets.Length; i++) {
+				PlanetInfo info = Add<PlanetInfo>(planet.galaxyList.gameObject, "Planet" + (i + 1), false);
+				info.namaPlanet = "Planet " + (i + 1);
+				info.deskripsi = "PLANET_DESC_0" + (i + 1);
+				galaxy.planets[i] = info.gameObject;
+			}
+			planet.galaxyList.galaxys = new Galaxy[] { galaxy };
+			planet.pnlError = menu.pnlError;
+			planet.pnlLoadGame = menu.pnlLoadGame;
+			planet.txtLoadGame = menu.txtLoadGame;
+			planet.tutorialStagePoints = Objs(planet.gameObject, "tutorialStagePoint", 8);
+			planet.pnlStar = Objs(planet.gameObject, "star", 3);
+			planet.starSprites = new Sprite[16];
+			planet.starDescs = new string[16];
+			for (int i = 0; i < planet.starDescs.Length; i++) planet.starDescs[i] = "STAR_COND_" + (i + 1);
+			planet.imgStageIlusts = new Sprite[galaxy.planets.Length + 1];
+			planet.iconPlanets = new Sprite[galaxy.planets.Length + 1];
+			planet.stageColors = new Color[] { Color.yellow, Color.white, Color.gray };
+			planet.pnlTeamSelect = Add<TeamPreviewControl>(planet.gameObject, "pnlTeamSelect", false).gameObject;
+			Add<FriendUiControl>(planet.pnlTeamSelect, "pnlFriend", true);
+			menu.pnlStageSelect = planet.gameObject;
+
+			DungeonUIControl dungeon = Add<DungeonUIControl>(canvas, "pnlDungeon", false);
+			HeroListDungeonControl dungeonList = Add<HeroListDungeonControl>(dungeon.gameObject, "pnlHeroList", false);
+			dungeonList.heroDetail = heroDetail;
+			dungeonList.pnlCharacterList = Obj(dungeonList.gameObject, "pnlCharacterList", true);
+			dungeon.pnlHeroList = dungeonList.gameObject;
+			dungeon.banners = new Sprite[7];
+			dungeon.prizes = new string[7];
+			for (int i = 0; i < dungeon.prizes.Length; i++) dungeon.prizes[i] = string.Empty;
+			menu.pnlDungeon = dungeon.gameObject;
+
+			PvPUIControl pvp = Add<PvPUIControl>(canvas, "pnlPvp", false);
+			pvp.pnlLeaderBoard = Obj(pvp.gameObject, "pnlLeaderBoard", true);
+			HeroListPvpControl pvpList = Add<HeroListPvpControl>(pvp.gameObject, "pnlHeroList", false);
+			pvpList.heroDetail = heroDetail;
+			pvpList.pnlCharacterList = Obj(pvpList.gameObject, "pnlCharacterList", true);
+			pvp.pnlHeroList = pvpList.gameObject;
+			PvpShopControl pvpShop = Add<PvpShopControl>(pvp.gameObject, "pnlPvpShop", false);
+			pvpShop.bgItemRarity = new Color[4];
+			pvpShop.spriteRarity = new Sprite[4];
+			pvp.pnlPvpShop = pvpShop.gameObject;
+			pvp.pvpTable = Add<PvpTable>(pvp.gameObject, "pvpTable", true);
+			PvpTable.Tier tier = new PvpTable.Tier();
+			tier.min = 0;
+			tier.max = int.MaxValue;
+			tier.nama = "PVP_TIER_01";
+			tier.level = 1;
+			pvp.pvpTable.tiers = new PvpTable.Tier[] { tier };
+			menu.pnlPvp = pvp.gameObject;
+
+			// Quests, check-in, mail, news, settings, gacha.
+			menu.pnlDailyQuest = Add<DailyQuestControl>(canvas, "pnlDailyQuest", false).gameObject;
+			DailyCheckinControl checkin = Add<DailyCheckinControl>(canvas, "pnlDailyCheckin", false);
+			checkin.tabControl = Add<DailyCheckinTabControl>(checkin.gameObject, "tabControl", true);
+			checkin.frameColors = new Color[] { Color.white, Color.yellow, Color.gray };
+			menu.pnlDailyCheckin = checkin.gameObject;
+			MailControl mail = Add<MailControl>(canvas, "pnlMail", false);
+			mail.pnlSelector = Add<SelectorControl>(canvas, "pnlSelector", false).gameObject;
+			menu.pnlMail = mail.gameObject;
+			menu.pnlNews = Dialog(canvas, "pnlNews");
+			menu.pnlNews.AddComponent<NewsUIControl>();
+			menu.pnlWebViewNews = Add<WebViewControl>(canvas, "pnlWebViewNews", false).gameObject;
+			SettingControlUI setting = Add<SettingControlUI>(canvas, "pnlSetting", false);
+			setting.pnlLoadGame = menu.pnlLoadGame;
+			setting.txtLoadGame = menu.txtLoadGame;
+			menu.pnlSetting = setting.gameObject;
+			CharacterGachaAnimationControl gacha = Add<CharacterGachaAnimationControl>(root, "pnlGacha", false);
+			gacha.backRarity = new Sprite[4];
+			menu.pnlGacha = gacha.gameObject;
+
+			// Tutorial overlays: one flat list; each chapter (PlayerData.currTutorialIdx) starts at
+			// its entry in tutorialChapterStarts.
+			menu.pnlTutorial = Obj(canvas, "pnlTutorial", false);
+			menu.tutorials = Objs(menu.pnlTutorial, "tutorial", 40);
+			foreach (GameObject t in menu.tutorials) t.SetActive(false);
+			menu.tutorialChapterStarts = new int[] { 0, 5, 13, 18, 24 };
+
+			root.SetActive(true);
+		}
+
+		static GameObject Obj(GameObject parent, string name, bool active)
+		{
+			GameObject go = new GameObject(name);
+			go.transform.SetParent(parent.transform);
+			go.SetActive(active);
+			return go;
+		}
+
+		static T Add<T>(GameObject parent, string name, bool active) where T : Component
+		{
+			return Obj(parent, name, active).AddComponent<T>();
+		}
+
+		static GameObject[] Objs(GameObject parent, string name, int count)
+		{
+			GameObject[] objs = new GameObject[count];
+			for (int i = 0; i < count; i++) objs[i] = Obj(parent, name + i, true);
+			return objs;
+		}
+
+		static Button[] Buttons(GameObject parent, string name, int count)
+		{
+			Button[] buttons = new Button[count];
+			for (int i = 0; i < count; i++) buttons[i] = Add<Button>(parent, name + i, true);
+			return buttons;
+		}
+
+		/// <summary>A hidden dialog whose child 0 (the window) closes the whole panel.</summary>
+		static GameObject Dialog(GameObject parent, string name)
+		{
+			GameObject panel = Obj(parent, name, false);
+			ImageCloseAnimation close = Add<ImageCloseAnimation>(panel, "Window", true);
+			close.animationType = ImageAnimationType.none;
+			close.disableParentInstead = true;
+			return panel;
+		}
+	}
+}

@@ -1,0 +1,16 @@
+// Builds "Splash": SplashScreenControl signs in or registers, loads the player's data and goes on to the prologue or the main menu.
+using UnityEngine;
+
+namespace Host
+{
+	public static class SplashBuilder
+	{
+		public static void Build()
+		{
+			GameObject root = new GameObject("Splash");
+			root.SetActive(false);
+			root.AddComponent<SplashScreenControl>();
+			root.SetActive(true);
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public enum MovementDest
+{
+	left,
+	right,
+	up,
+	down
+}

@@ -1,0 +1,49 @@
+using System.IO;
+using System.Text;
+using System.Xml;
+using System.Xml.Serialization;
+using UnityEngine;
+
+public class StageBGList : MonoBehaviour {
+
+    public StageBGContainer stageBGs;
+
+	// Use this for initialization
+	void Start () {
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	}
+
+    /// <summary>
+    /// Returns the background with the matching code; an unknown code logs and gives the first one,
+    /// since the battle uses the result unchecked.
+    /// </summary>
+    public StageBG GetStageByCode(string code){
+        if(stageBGs == null){
+            RefreshList();
+        }
+        foreach(StageBG bg in stageBGs.stages){
+            if(bg.code == code){
+                return bg;
+            }
+        }
+        Debug.LogWarning("No stage background " + code);
+        return stageBGs.stages.Count > 0 ? stageBGs.stages[0] : null;
+    }
+
+    /// <summary>
+    /// Loads definitions from the bundle asset named stagebg.
+    /// </summary>
+    public void RefreshList(){
+        
+        XmlSerializer serial = new XmlSerializer(typeof(StageBGContainer));
+        string _xmlFile = BundlesReferences.LoadAssetOnBundle("xml", "stagebg").ToString();
+        byte[] byteArray = Encoding.UTF8.GetBytes(_xmlFile);
+        MemoryStream stream = new MemoryStream(byteArray);
+        XmlReader reader = XmlReader.Create(stream, new XmlReaderSettings { XmlResolver = null });
+        stageBGs = serial.Deserialize(reader) as StageBGContainer;
+        stream.Close();
+    }
+}

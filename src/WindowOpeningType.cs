@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public enum WindowOpeningType
+{
+	onlyX,
+	onlyY,
+	XthenY,
+	YthenX,
+	XYtogether
+}

@@ -1,0 +1,349 @@
+// Stand-in for the Unity engine's runtime services: Time, coroutine yields, scenes, Application, Debug, PlayerPrefs, Input, Screen, settings, attributes.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+	public static class Time
+	{
+		public const float Step = 1f / 30f;
+		static float _timeScale = 1f;
+		public static float time { get; private set; }
+		public static float deltaTime { get; private set; }
+		public static float unscaledTime { get; private set; }
+		public static float unscaledDeltaTime { get; private set; }
+		public static float realtimeSinceStartup { get { return unscaledTime; } }
+		public static float timeSinceLevelLoad { get { return time - levelStart; } }
+		public static int frameCount { get; private set; }
+		public static float fixedDeltaTime = 0.02f;
+		public static float timeScale { get { return _timeScale; } set { _timeScale = Math.Max(0f, value); } }
+		static float levelStart;
+
+		internal static void Advance()
+		{
+			frameCount++;
+			deltaTime = Step * _timeScale;
+			unscaledDeltaTime = Step;
+			time += deltaTime;
+			unscaledTime += Step;
+		}
+		internal static void LevelLoaded() { levelStart = time; }
+		internal static void ResetClock()
+		{
+			time = 0; deltaTime = 0; unscaledTime = 0; unscaledDeltaTime = 0; frameCount = 0; levelStart = 0; _timeScale = 1f;
+		}
+	}
+
+	public class YieldInstruction { }
+
+	public sealed class Coroutine : YieldInstruction
+	{
+		internal MonoBehaviour owner;
+		internal System.Collections.IEnumerator routine;
+		internal string methodName;
+		internal bool done, eof;
+		internal int resumeFrame;
+		internal float until = float.MinValue, untilReal = float.MinValue;
+		internal Func<bool> wait;
+		internal Coroutine waiter;
+		internal Coroutine() { }
+		internal void Stop() { done = true; Engine.coroutines.Remove(this); }
+	}
+
+	public sealed class WaitForSeconds : YieldInstruction
+	{
+		internal float seconds;
+		public WaitForSeconds(float seconds) { this.seconds = seconds; }
+	}
+	public sealed class WaitForEndOfFrame : YieldInstruction { }
+	public sealed class WaitForFixedUpdate : YieldInstruction { }
+
+	public abstract class CustomYieldInstruction : System.Collections.IEnumerator
+	{
+		public abstract bool keepWaiting { get; }
+		public object Current { get { return null; } }
+		public bool MoveNext() { return keepWaiting; }
+		public void Reset() { }
+	}
+	public class WaitForSecondsRealtime : CustomYieldInstruction
+	{
+		float end;
+		public WaitForSecondsRealtime(float time) { end = Time.unscaledTime + time; }
+		public override bool keepWaiting { get { return Time.unscaledTime < end; } }
+	}
+	public sealed class WaitUntil : CustomYieldInstruction
+	{
+		Func<bool> p;
+		public WaitUntil(Func<bool> predicate) { p = predicate; }
+		public override bool keepWaiting { get { return !p(); } }
+	}
+	public sealed class WaitWhile : CustomYieldInstruction
+	{
+		Func<bool> p;
+		public WaitWhile(Func<bool> predicate) { p = predicate; }
+		public override bool keepWaiting { get { return p(); } }
+	}
+
+	public class AsyncOperation : YieldInstruction
+	{
+		bool done;
+		public bool isDone { get { return done; } }
+		public float progress { get { return done ? 1f : 0.9f; } }
+		public bool allowSceneActivation = true;
+		public int priority;
+		public event Action<AsyncOperation> completed;
+		internal void Complete() { done = true; completed?.Invoke(this); }
+	}
+
+	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+
+	public static class Application
+	{
+		public static string persistentDataPath { get { return EngineHost.PersistentDataPath; } }
+		public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
+		public static string dataPath { get { return AppContext.BaseDirectory; } }
+		public static string temporaryCachePath { get { return Path.Combine(EngineHost.PersistentDataPath, "Temp"); } }
+		public static string version { get { return "1.0.0"; } }
+		public static string unityVersion { get { return "5.6.0f3"; } }
+		public static string identifier { get { return "com.game.client"; } }
+		public static string productName { get { return "Game"; } }
+		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
+		public static bool isEditor { get { return false; } }
+		public static bool isMobilePlatform { get { return true; } }
+		public static bool isPlaying { get { return true; } }
+		public static int targetFrameRate = 30;
+		public static bool runInBackground;
+		public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
+		public static void Quit() { Debug.Log("Application.Quit"); }
+		public static void LoadLevel(string name) { SceneManager.LoadScene(name); }
+		public static AsyncOperation LoadLevelAsync(string name) { return SceneManager.LoadSceneAsync(name); }
+		public static string loadedLevelName { get { return Engine.activeScene; } }
+	}
+
+	public static class Debug
+	{
+		public static bool isDebugBuild = false;
+		static void Write(string kind, object message)
+		{
+			string s = message == null ? "Null" : message.ToString();
+			Console.Out.WriteLine(kind + s.Replace("\r", "").Replace("\n", " | "));
+		}
+		public static void Log(object message) { Write("", message); }
+		public static void Log(object message, Object context) { Write("", message); }
+		public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
+		public static void LogWarning(object message) { Write("Warning: ", message); }
+		public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
+		public static void LogError(object message) { Write("Error: ", message); }
+		public static void LogError(object message, Object context) { Write("Error: ", message); }
+		public static void LogErrorFormat(string format, params object[] args) { Write("Error: ", string.Format(format, args)); }
+		public static void LogException(Exception exception) { Write("Exception: ", exception.GetType().Name + ": " + exception.Message + " at " + FirstFrame(exception)); }
+		static string FirstFrame(Exception e)
+		{
+			string st = e.StackTrace ?? "";
+			int n = st.IndexOf('\n');
+			return (n < 0 ? st : st.Substring(0, n)).Trim();
+		}
+		public static void DrawLine(Vector3 start, Vector3 end) { }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
+		public static void DrawRay(Vector3 start, Vector3 dir) { }
+		public static void Break() { }
+	}
+
+	public static class PlayerPrefs
+	{
+		static Dictionary<string, string> values;
+		static string FilePath { get { return Path.Combine(EngineHost.PersistentDataPath, "playerprefs.txt"); } }
+		internal static void Unload() { values = null; }
+		static Dictionary<string, string> V
+		{
+			get
+			{
+				if (values != null) return values;
+				values = new Dictionary<string, string>();
+				if (File.Exists(FilePath))
+					foreach (string line in File.ReadAllLines(FilePath))
+					{
+						int i = line.IndexOf('\t');
+						if (i > 0) values[Uri.UnescapeDataString(line.Substring(0, i))] = Uri.UnescapeDataString(line.Substring(i + 1));
+					}
+				return values;
+			}
+		}
+		public static void Save()
+		{
+			File.WriteAllLines(FilePath, V.Select(kv => Uri.EscapeDataString(kv.Key) + "\t" + Uri.EscapeDataString(kv.Value)));
+		}
+		static void Set(string key, string v) { V[key] = v; Save(); }
+		public static void SetInt(string key, int value) { Set(key, "i" + value.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
+		public static void SetFloat(string key, float value) { Set(key, "f" + value.ToString("R", System.Globalization.CultureInfo.InvariantCulture)); }
+		public static void SetString(string key, string value) { Set(key, "s" + value); }
+		public static int GetInt(string key) { return GetInt(key, 0); }
+		public static int GetInt(string key, int defaultValue)
+		{
+			return V.TryGetValue(key, out string v) && v[0] == 'i' && int.TryParse(v.Substring(1), System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out int r) ? r : defaultValue;
+		}
+		public static float GetFloat(string key) { return GetFloat(key, 0f); }
+		public static float GetFloat(string key, float defaultValue)
+		{
+			return V.TryGetValue(key, out string v) && v[0] == 'f' && float.TryParse(v.Substring(1), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float r) ? r : defaultValue;
+		}
+		public static string GetString(string key) { return GetString(key, ""); }
+		public static string GetString(string key, string defaultValue)
+		{
+			return V.TryGetValue(key, out string v) && v[0] == 's' ? v.Substring(1) : defaultValue;
+		}
+		public static bool HasKey(string key) { return V.ContainsKey(key); }
+		public static void DeleteKey(string key) { if (V.Remove(key)) Save(); }
+		public static void DeleteAll() { V.Clear(); Save(); }
+	}
+
+	public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32 }
+	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public struct Touch
+	{
+		public int fingerId { get; set; }
+		public Vector2 position { get; set; }
+		public Vector2 deltaPosition { get; set; }
+		public float deltaTime { get; set; }
+		public int tapCount { get; set; }
+		public TouchPhase phase { get; set; }
+	}
+
+	public static class Input
+	{
+		public static int touchCount { get { return 0; } }
+		public static Touch[] touches { get { return new Touch[0]; } }
+		public static Touch GetTouch(int index) { throw new ArgumentOutOfRangeException("index", "Index out of bounds."); }
+		public static Vector3 mousePosition { get { return Vector3.zero; } }
+		public static bool anyKey { get { return false; } }
+		public static bool anyKeyDown { get { return false; } }
+		public static bool multiTouchEnabled = true;
+		public static bool GetKey(KeyCode key) { return false; }
+		public static bool GetKeyDown(KeyCode key) { return false; }
+		public static bool GetKeyUp(KeyCode key) { return false; }
+		public static bool GetKey(string name) { return false; }
+		public static bool GetKeyDown(string name) { return false; }
+		public static bool GetKeyUp(string name) { return false; }
+		public static bool GetMouseButton(int button) { return false; }
+		public static bool GetMouseButtonDown(int button) { return false; }
+		public static bool GetMouseButtonUp(int button) { return false; }
+		public static bool GetButton(string name) { return false; }
+		public static bool GetButtonDown(string name) { return false; }
+		public static bool GetButtonUp(string name) { return false; }
+		public static float GetAxis(string name) { return 0f; }
+		public static float GetAxisRaw(string name) { return 0f; }
+	}
+
+	public struct Resolution
+	{
+		public int width { get; set; }
+		public int height { get; set; }
+		public int refreshRate { get; set; }
+	}
+	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
+	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
+
+	public static class Screen
+	{
+		public static int width { get; private set; } = 1280;
+		public static int height { get; private set; } = 720;
+		public static float dpi { get { return 320f; } }
+		public static bool fullScreen = true;
+		public static int sleepTimeout = SleepTimeout.SystemSetting;
+		public static ScreenOrientation orientation = ScreenOrientation.LandscapeLeft;
+		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
+		public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; fullScreen = fullscreen; }
+	}
+
+	public enum ShadowResolution { Low, Medium, High, VeryHigh }
+	public static class QualitySettings
+	{
+		static int level = 2;
+		public static int shadowCascades = 4;
+		public static int maximumLODLevel;
+		public static bool realtimeReflectionProbes = true;
+		public static ShadowResolution shadowResolution = ShadowResolution.High;
+		public static int masterTextureLimit;
+		public static int vSyncCount;
+		public static int antiAliasing;
+		public static string[] names { get { return new[] { "Low", "Medium", "High" }; } }
+		public static int GetQualityLevel() { return level; }
+		public static void SetQualityLevel(int index) { level = index; }
+		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { level = index; }
+	}
+
+	public static class SystemInfo
+	{
+		public static int systemMemorySize { get { return 4096; } }
+		public static int graphicsMemorySize { get { return 1024; } }
+		public static bool supportsImageEffects { get { return true; } }
+		public static string deviceUniqueIdentifier { get { return "headless-device"; } }
+		public static string deviceModel { get { return "Headless"; } }
+		public static string operatingSystem { get { return "Android OS 8.0"; } }
+		public static int processorCount { get { return Environment.ProcessorCount; } }
+	}
+
+	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
+	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
+	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class PropertyAttribute : Attribute { public int order { get; set; } }
+	public class HeaderAttribute : PropertyAttribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
+	public sealed class RangeAttribute : PropertyAttribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
+	public class TooltipAttribute : PropertyAttribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
+	public sealed class TextAreaAttribute : PropertyAttribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
+	public sealed class MultilineAttribute : PropertyAttribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
+	public class SpaceAttribute : PropertyAttribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+	public sealed class RequireComponent : Attribute
+	{
+		public Type m_Type0, m_Type1, m_Type2;
+		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+		public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
+		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
+	}
+	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
+	[AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
+	[AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } public AddComponentMenu(string menuName, int order) { } }
+	[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)] public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
+}
+
+namespace UnityEngine.Serialization
+{
+	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+	public class FormerlySerializedAsAttribute : Attribute { public FormerlySerializedAsAttribute(string oldName) { } }
+}
+
+namespace UnityEngine.SceneManagement
+{
+	public enum LoadSceneMode { Single, Additive }
+
+	public struct Scene
+	{
+		internal string sceneName;
+		public string name { get { return sceneName ?? ""; } }
+		public string path { get { return "Assets/Scenes/" + name + ".unity"; } }
+		public int buildIndex { get { return -1; } }
+		public bool isLoaded { get { return sceneName != null; } }
+		public bool IsValid() { return sceneName != null; }
+		public GameObject[] GetRootGameObjects() { return Engine.objects.Where(g => !g.destroyed && g.tr.parentT == null).ToArray(); }
+	}
+
+	public static class SceneManager
+	{
+		public static Scene GetActiveScene() { return new Scene { sceneName = Engine.activeScene }; }
+		public static int sceneCount { get { return 1; } }
+		public static void LoadScene(string sceneName) { Engine.RequestScene(sceneName, null); }
+		public static void LoadScene(string sceneName, LoadSceneMode mode) { Engine.RequestScene(sceneName, null); }
+		public static AsyncOperation LoadSceneAsync(string sceneName)
+		{
+			AsyncOperation op = new AsyncOperation();
+			Engine.RequestScene(sceneName, op);
+			return op;
+		}
+		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { return LoadSceneAsync(sceneName); }
+	}
+}
