@@ -45,7 +45,7 @@ namespace Host
 			menu.typeIcons = new Sprite[4];
 			menu.rarityBGs = new Sprite[4];
 			menu.heroRarities = new Sprite[4];
-			menu.rarityColors = new Color[] { Color.white, Color.green, Color.blue, Color.magenta };
+			menu.rarityColors = new Color[] { Color.white, Color.green, new Color(0f, 0f, 1f), new Color(1f, 0f, 1f) };
 			menu.heroStarTranscend = new Sprite[4];
 			menu.itemRarityBGs = new Sprite[4];
 			menu.itemRarityLabels = new Sprite[4];
@@ -157,7 +157,7 @@ namespace Host
 			for (int i = 0; i < planet.starDescs.Length; i++) planet.starDescs[i] = "STAR_COND_" + (i + 1);
 			planet.imgStageIlusts = new Sprite[galaxy.planets.Length + 1];
 			planet.iconPlanets = new Sprite[galaxy.planets.Length + 1];
-			planet.stageColors = new Color[] { Color.yellow, Color.white, Color.gray };
+			planet.stageColors = new Color[] { new Color(1f, 0.92f, 0.016f), Color.white, Color.gray };
 			planet.pnlTeamSelect = Add<TeamPreviewControl>(planet.gameObject, "pnlTeamSelect", false).gameObject;
 			Add<FriendUiControl>(planet.pnlTeamSelect, "pnlFriend", true);
 			menu.pnlStageSelect = planet.gameObject;
@@ -195,7 +195,7 @@ namespace Host
 			menu.pnlDailyQuest = Add<DailyQuestControl>(canvas, "pnlDailyQuest", false).gameObject;
 			DailyCheckinControl checkin = Add<DailyCheckinControl>(canvas, "pnlDailyCheckin", false);
 			checkin.tabControl = Add<DailyCheckinTabControl>(checkin.gameObject, "tabControl", true);
-			checkin.frameColors = new Color[] { Color.white, Color.yellow, Color.gray };
+			checkin.frameColors = new Color[] { Color.white, new Color(1f, 0.92f, 0.016f), Color.gray };
 			menu.pnlDailyCheckin = checkin.gameObject;
 			MailControl mail = Add<MailControl>(canvas, "pnlMail", false);
 			mail.pnlSelector = Add<SelectorControl>(canvas, "pnlSelector", false).gameObject;

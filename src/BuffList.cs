@@ -21,7 +21,7 @@ public class BuffList : MonoBehaviour {
     /// have no entry). Loads the list on first use.
     /// </summary>
     public Buff GetBUffByCode(string code){
-        if(buffs == null){
+        if(buffs == null || buffs.buffs.Count == 0){
             RefreshList();
         }
         foreach(Buff buff in buffs.buffs){

@@ -21,7 +21,7 @@ public class StageBGList : MonoBehaviour {
     /// since the battle uses the result unchecked.
     /// </summary>
     public StageBG GetStageByCode(string code){
-        if(stageBGs == null){
+        if(stageBGs == null || stageBGs.stages.Count == 0){
             RefreshList();
         }
         foreach(StageBG bg in stageBGs.stages){

@@ -21,7 +21,7 @@ public class TranscendList : MonoBehaviour {
     /// gives zero stats, since callers add the result unchecked. Loads the list on first use.
     /// </summary>
     public TransStat GetTranscendByCode(string code, int level){
-        if(transcends == null){
+        if(transcends == null || transcends.transcends.Count == 0){
             RefreshList();
         }
         foreach(TransStat ts in transcends.transcends){

@@ -92,29 +92,43 @@ public class IronSourceEvents : MonoBehaviour
 
 	internal static void PostAvailability(bool available)
 	{
-		Post(() => onRewardedVideoAvailabilityChangedEvent?.Invoke(available));
+		Post(() => Raise(onRewardedVideoAvailabilityChangedEvent, available));
 	}
 	internal static void PostRewardedVideoShown(IronSourcePlacement placement)
 	{
-		Post(() => onRewardedVideoAdOpenedEvent?.Invoke());
-		Post(() => onRewardedVideoAdStartedEvent?.Invoke());
-		Post(() => onRewardedVideoAdEndedEvent?.Invoke());
-		Post(() => onRewardedVideoAdRewardedEvent?.Invoke(placement));
-		Post(() => onRewardedVideoAdClosedEvent?.Invoke());
+		Post(() => Raise(onRewardedVideoAdOpenedEvent));
+		Post(() => Raise(onRewardedVideoAdStartedEvent));
+		Post(() => Raise(onRewardedVideoAdEndedEvent));
+		Post(() => Raise(onRewardedVideoAdRewardedEvent, placement));
+		Post(() => Raise(onRewardedVideoAdClosedEvent));
 	}
 	internal static void PostInterstitialLoaded(Action setReady)
 	{
-		Post(() => { setReady(); onInterstitialAdReadyEvent?.Invoke(); });
+		Post(() => { setReady(); Raise(onInterstitialAdReadyEvent); });
 	}
 	internal static void PostInterstitialShowFailed(IronSourceError error)
 	{
-		Post(() => onInterstitialAdShowFailedEvent?.Invoke(error));
+		Post(() => Raise(onInterstitialAdShowFailedEvent, error));
 	}
 	internal static void PostInterstitialShown()
 	{
-		Post(() => onInterstitialAdOpenedEvent?.Invoke());
-		Post(() => onInterstitialAdShowSucceededEvent?.Invoke());
-		Post(() => onInterstitialAdClosedEvent?.Invoke());
+		Post(() => Raise(onInterstitialAdOpenedEvent));
+		Post(() => Raise(onInterstitialAdShowSucceededEvent));
+		Post(() => Raise(onInterstitialAdClosedEvent));
+	}
+
+	// Handlers of objects the engine destroyed (e.g. by EngineHost.Reset) are left out.
+	static void Raise(Action e)
+	{
+		if (e == null) return;
+		foreach (Action h in e.GetInvocationList())
+			if (!(h.Target is UnityEngine.Object o) || o != null) h();
+	}
+	static void Raise<T>(Action<T> e, T arg)
+	{
+		if (e == null) return;
+		foreach (Action<T> h in e.GetInvocationList())
+			if (!(h.Target is UnityEngine.Object o) || o != null) h(arg);
 	}
 
 	static void Post(Action raise)

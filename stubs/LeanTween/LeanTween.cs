@@ -19,7 +19,7 @@ public class LTDescr
 {
 	// What a tween reads at its start and writes each tick.
 	internal Func<LTVec> read;
-	internal Action<LTVec, float> write;
+	internal Action<LTVec> write;
 	internal Func<float, LTVec> path;
 	internal LTVec from, to;
 
@@ -36,7 +36,6 @@ public class LTDescr
 	internal object onCompleteParam;
 	internal Action<float> onUpdateFloat;
 	public uint id;
-	internal uint counter;
 
 	[OverloadResolutionPriority(1)]
 	public LTDescr setOnComplete(Action onComplete) { this.onComplete = onComplete; onCompleteObject = null; return this; }
@@ -47,13 +46,15 @@ public class LTDescr
 	public LTDescr setEase(LeanTweenType easeType) { ease = easeType; return this; }
 	public LTDescr setUseEstimatedTime(bool useEstimatedTime) { this.useEstimatedTime = useEstimatedTime; return this; }
 	public LTDescr setLoopPingPong(int loops) { pingPongLoops = loops; return this; }
-	public LTDescr setId(uint id, uint global_counter) { this.id = id; counter = global_counter; return this; }
+	public LTDescr setId(uint id, uint global_counter) { this.id = id; return this; }
 }
 
 public class LeanTween : MonoBehaviour
 {
 	static readonly List<LTDescr> tweens = new List<LTDescr>();
 	static LeanTween driver;
+	// Summed frame steps drift; a time this close to a tween's mark counts as reached.
+	const float Epsilon = 1e-4f;
 
 	// The hidden object whose LateUpdate ticks every tween; made again (with no tweens left) after the engine destroyed it.
 	static void EnsureDriver()
@@ -65,7 +66,7 @@ public class LeanTween : MonoBehaviour
 		driver = go.AddComponent<LeanTween>();
 	}
 
-	static LTDescr Push(GameObject owner, UnityEngine.Object target, float time, Func<LTVec> read, Action<LTVec, float> write, LTVec to)
+	static LTDescr Push(GameObject owner, UnityEngine.Object target, float time, Func<LTVec> read, Action<LTVec> write, LTVec to)
 	{
 		EnsureDriver();
 		var d = new LTDescr();
@@ -89,7 +90,7 @@ public class LeanTween : MonoBehaviour
 			if (d.done) continue;
 			if (d.hasTarget && d.target == null) { Remove(d); continue; }
 			d.elapsed += d.useEstimatedTime ? Time.unscaledDeltaTime : Time.deltaTime;
-			if (d.elapsed < d.delay) continue;
+			if (d.elapsed < d.delay - Epsilon) continue;
 			if (!d.started)
 			{
 				d.started = true;
@@ -98,7 +99,7 @@ public class LeanTween : MonoBehaviour
 			float run = d.elapsed - d.delay;
 			int legs = d.pingPongLoops > 0 ? 2 * d.pingPongLoops : 1;
 			bool infinite = d.pingPongLoops < 0;
-			bool finished = !infinite && (d.time <= 0f || run >= d.time * legs);
+			bool finished = !infinite && (d.time <= 0f || run >= d.time * legs - Epsilon);
 			float ratio;
 			if (finished) ratio = legs % 2 == 0 ? 0f : 1f;
 			else
@@ -109,7 +110,7 @@ public class LeanTween : MonoBehaviour
 			}
 			float eased = !finished ? Ease(d.ease, ratio) : (ratio == 1f && d.ease != LeanTweenType.easeShake && d.ease != LeanTweenType.punch ? 1f : 0f);
 			LTVec val = d.path != null ? d.path(eased) : d.from + (d.to - d.from) * eased;
-			if (d.write != null) d.write(val, eased);
+			if (d.write != null) d.write(val);
 			if (d.onUpdateFloat != null) d.onUpdateFloat(val.x);
 			if (finished)
 			{
@@ -215,26 +216,26 @@ public class LeanTween : MonoBehaviour
 	public static LTDescr move(GameObject gameObject, Vector3 to, float time)
 	{
 		var t = gameObject.transform;
-		return Push(gameObject, gameObject, time, () => V(t.position), (v, r) => t.position = V3(v), V(to));
+		return Push(gameObject, gameObject, time, () => V(t.position), v => t.position = V3(v), V(to));
 	}
 	public static LTDescr moveX(GameObject gameObject, float to, float time)
 	{
 		var t = gameObject.transform;
-		return Push(gameObject, gameObject, time, () => new LTVec(t.position.x, 0, 0, 0), (v, r) => { var p = t.position; p.x = v.x; t.position = p; }, new LTVec(to, 0, 0, 0));
+		return Push(gameObject, gameObject, time, () => new LTVec(t.position.x, 0, 0, 0), v => { var p = t.position; p.x = v.x; t.position = p; }, new LTVec(to, 0, 0, 0));
 	}
 	public static LTDescr moveY(GameObject gameObject, float to, float time)
 	{
 		var t = gameObject.transform;
-		return Push(gameObject, gameObject, time, () => new LTVec(t.position.y, 0, 0, 0), (v, r) => { var p = t.position; p.y = v.x; t.position = p; }, new LTVec(to, 0, 0, 0));
+		return Push(gameObject, gameObject, time, () => new LTVec(t.position.y, 0, 0, 0), v => { var p = t.position; p.y = v.x; t.position = p; }, new LTVec(to, 0, 0, 0));
 	}
 	public static LTDescr moveY(RectTransform rectTrans, float to, float time)
 	{
-		return Push(rectTrans.gameObject, rectTrans, time, () => new LTVec(rectTrans.anchoredPosition.y, 0, 0, 0), (v, r) => { var p = rectTrans.anchoredPosition; p.y = v.x; rectTrans.anchoredPosition = p; }, new LTVec(to, 0, 0, 0));
+		return Push(rectTrans.gameObject, rectTrans, time, () => new LTVec(rectTrans.anchoredPosition.y, 0, 0, 0), v => { var p = rectTrans.anchoredPosition; p.y = v.x; rectTrans.anchoredPosition = p; }, new LTVec(to, 0, 0, 0));
 	}
 	public static LTDescr moveLocal(GameObject gameObject, Vector3 to, float time)
 	{
 		var t = gameObject.transform;
-		return Push(gameObject, gameObject, time, () => V(t.localPosition), (v, r) => t.localPosition = V3(v), V(to));
+		return Push(gameObject, gameObject, time, () => V(t.localPosition), v => t.localPosition = V3(v), V(to));
 	}
 	public static LTDescr moveLocalX(GameObject gameObject, float to, float time) { return MoveLocalAxis(gameObject, 0, to, time); }
 	public static LTDescr moveLocalY(GameObject gameObject, float to, float time) { return MoveLocalAxis(gameObject, 1, to, time); }
@@ -242,20 +243,20 @@ public class LeanTween : MonoBehaviour
 	static LTDescr MoveLocalAxis(GameObject gameObject, int axis, float to, float time)
 	{
 		var t = gameObject.transform;
-		return Push(gameObject, gameObject, time, () => new LTVec(t.localPosition[axis], 0, 0, 0), (v, r) => { var p = t.localPosition; p[axis] = v.x; t.localPosition = p; }, new LTVec(to, 0, 0, 0));
+		return Push(gameObject, gameObject, time, () => new LTVec(t.localPosition[axis], 0, 0, 0), v => { var p = t.localPosition; p[axis] = v.x; t.localPosition = p; }, new LTVec(to, 0, 0, 0));
 	}
 
 	public static LTDescr moveSpline(GameObject gameObject, Vector3[] to, float time)
 	{
 		var t = gameObject.transform;
-		var d = Push(gameObject, gameObject, time, null, (v, r) => t.position = V3(v), LTVec.zero);
+		var d = Push(gameObject, gameObject, time, null, v => t.position = V3(v), LTVec.zero);
 		d.path = Spline(to, () => t.position);
 		return d;
 	}
 	public static LTDescr moveSplineLocal(GameObject gameObject, Vector3[] to, float time)
 	{
 		var t = gameObject.transform;
-		var d = Push(gameObject, gameObject, time, null, (v, r) => t.localPosition = V3(v), LTVec.zero);
+		var d = Push(gameObject, gameObject, time, null, v => t.localPosition = V3(v), LTVec.zero);
 		d.path = Spline(to, () => t.localPosition);
 		return d;
 	}
@@ -280,14 +281,14 @@ public class LeanTween : MonoBehaviour
 	public static LTDescr rotate(GameObject gameObject, Vector3 to, float time)
 	{
 		var t = gameObject.transform;
-		var d = Push(gameObject, gameObject, time, () => V(t.eulerAngles), (v, r) => t.eulerAngles = V3(v), V(to));
+		var d = Push(gameObject, gameObject, time, () => V(t.eulerAngles), v => t.eulerAngles = V3(v), V(to));
 		d.read = () => { var f = V(t.eulerAngles); d.to = Closest(f, V(to)); return f; };
 		return d;
 	}
 	public static LTDescr rotateLocal(GameObject gameObject, Vector3 to, float time)
 	{
 		var t = gameObject.transform;
-		var d = Push(gameObject, gameObject, time, null, (v, r) => t.localEulerAngles = V3(v), V(to));
+		var d = Push(gameObject, gameObject, time, null, v => t.localEulerAngles = V3(v), V(to));
 		d.read = () => { var f = V(t.localEulerAngles); d.to = Closest(f, V(to)); return f; };
 		return d;
 	}
@@ -297,7 +298,7 @@ public class LeanTween : MonoBehaviour
 	static LTDescr RotateAxis(GameObject gameObject, int axis, float to, float time)
 	{
 		var t = gameObject.transform;
-		var d = Push(gameObject, gameObject, time, null, (v, r) => { var e = t.eulerAngles; e[axis] = v.x; t.eulerAngles = e; }, LTVec.zero);
+		var d = Push(gameObject, gameObject, time, null, v => { var e = t.eulerAngles; e[axis] = v.x; t.eulerAngles = e; }, LTVec.zero);
 		d.read = () => { float f = t.eulerAngles[axis]; d.to = new LTVec(f + DeltaAngle(f, to), 0, 0, 0); return new LTVec(f, 0, 0, 0); };
 		return d;
 	}
@@ -307,24 +308,24 @@ public class LeanTween : MonoBehaviour
 		var t = gameObject.transform;
 		Quaternion start = Quaternion.identity;
 		return Push(gameObject, gameObject, time, () => { start = t.localRotation; return LTVec.zero; },
-			(v, r) => t.localRotation = start * Quaternion.AngleAxis(v.x, axis), new LTVec(add, 0, 0, 0));
+			v => t.localRotation = start * Quaternion.AngleAxis(v.x, axis), new LTVec(add, 0, 0, 0));
 	}
 
 	public static LTDescr scale(GameObject gameObject, Vector3 to, float time)
 	{
 		var t = gameObject.transform;
-		return Push(gameObject, gameObject, time, () => V(t.localScale), (v, r) => t.localScale = V3(v), V(to));
+		return Push(gameObject, gameObject, time, () => V(t.localScale), v => t.localScale = V3(v), V(to));
 	}
 	public static LTDescr scale(RectTransform rectTrans, Vector3 to, float time)
 	{
-		return Push(rectTrans.gameObject, rectTrans, time, () => V(rectTrans.localScale), (v, r) => rectTrans.localScale = V3(v), V(to));
+		return Push(rectTrans.gameObject, rectTrans, time, () => V(rectTrans.localScale), v => rectTrans.localScale = V3(v), V(to));
 	}
 	public static LTDescr scaleX(GameObject gameObject, float to, float time) { return ScaleAxis(gameObject, 0, to, time); }
 	public static LTDescr scaleY(GameObject gameObject, float to, float time) { return ScaleAxis(gameObject, 1, to, time); }
 	static LTDescr ScaleAxis(GameObject gameObject, int axis, float to, float time)
 	{
 		var t = gameObject.transform;
-		return Push(gameObject, gameObject, time, () => new LTVec(t.localScale[axis], 0, 0, 0), (v, r) => { var s = t.localScale; s[axis] = v.x; t.localScale = s; }, new LTVec(to, 0, 0, 0));
+		return Push(gameObject, gameObject, time, () => new LTVec(t.localScale[axis], 0, 0, 0), v => { var s = t.localScale; s[axis] = v.x; t.localScale = s; }, new LTVec(to, 0, 0, 0));
 	}
 
 	// Colours and alphas
@@ -332,12 +333,12 @@ public class LeanTween : MonoBehaviour
 	static LTDescr Alpha<T>(GameObject go, UnityEngine.Object target, List<T> parts, Func<T, Color> get, Action<T, Color> set, float to, float time)
 	{
 		return Push(go, target, time, () => new LTVec(parts.Count > 0 ? get(parts[0]).a : 1f, 0, 0, 0),
-			(v, r) => { foreach (var p in parts) { var c = get(p); c.a = v.x; set(p, c); } }, new LTVec(to, 0, 0, 0));
+			v => { foreach (var p in parts) { var c = get(p); c.a = v.x; set(p, c); } }, new LTVec(to, 0, 0, 0));
 	}
 	static LTDescr Tint<T>(GameObject go, UnityEngine.Object target, List<T> parts, Func<T, Color> get, Action<T, Color> set, Color to, float time)
 	{
 		return Push(go, target, time, () => parts.Count > 0 ? C(get(parts[0])) : C(to),
-			(v, r) => { foreach (var p in parts) set(p, Col(v)); }, C(to));
+			v => { foreach (var p in parts) set(p, Col(v)); }, C(to));
 	}
 	static List<Graphic> Graphics(RectTransform rectTrans, bool images, bool texts)
 	{
@@ -360,7 +361,7 @@ public class LeanTween : MonoBehaviour
 	}
 	public static LTDescr alphaCanvas(CanvasGroup canvasGroup, float to, float time)
 	{
-		return Push(canvasGroup.gameObject, canvasGroup, time, () => new LTVec(canvasGroup.alpha, 0, 0, 0), (v, r) => canvasGroup.alpha = v.x, new LTVec(to, 0, 0, 0));
+		return Push(canvasGroup.gameObject, canvasGroup, time, () => new LTVec(canvasGroup.alpha, 0, 0, 0), v => canvasGroup.alpha = v.x, new LTVec(to, 0, 0, 0));
 	}
 	public static LTDescr alphaText(RectTransform rectTransform, float to, float time)
 	{

@@ -48,7 +48,17 @@ namespace UnityEngine
 
 	public class Renderer : Component
 	{
-		public Material material;
+		[SerializeField] Material sharedMaterial;
+		[System.NonSerialized] Material instance;
+
+		// As in Unity, this renderer's own copy of its material, made on first use (a blank one if it has none).
+		public Material material {
+			get {
+				if (instance == null) instance = sharedMaterial != null ? new Material(sharedMaterial) : new Material((Shader)null);
+				return instance;
+			}
+			set { sharedMaterial = value; instance = value; }
+		}
 	}
 
 	public class MeshRenderer : Renderer

@@ -65,13 +65,8 @@ namespace UnityEngine
 		internal string name;
 		internal float time, len;
 		public bool IsName(string n) { return name == n || (name != null && n.EndsWith("." + name)); }
-		public bool IsTag(string tag) { return false; }
 		public float normalizedTime { get { return len > 0 ? time / len : (time > 0 ? 1f : 0f); } }
 		public float length { get { return len; } }
-		public int shortNameHash { get { return Animator.StringToHash(name ?? ""); } }
-		public int fullPathHash { get { return Animator.StringToHash("Base Layer." + name); } }
-		public bool loop { get { return false; } }
-		public float speed { get { return 1f; } }
 	}
 
 	public class AnimatorControllerParameter
@@ -168,7 +163,6 @@ namespace UnityEngine
 		{
 			return new AnimatorStateInfo { name = current?.name, time = stateTime, len = current?.Length ?? 0f };
 		}
-		public bool IsInTransition(int layerIndex) { return false; }
 		public void Update(float deltaTime) { Tick(deltaTime); }
 
 		internal void Tick(float dt)
@@ -197,7 +191,7 @@ namespace UnityEngine
 			}
 			bool any = false;
 			foreach (Component c in gameObject.comps.ToArray())
-				if (c is MonoBehaviour mb && !mb.destroyed) any |= Engine.CallByName(mb, method, a, true);
+				if (c is MonoBehaviour mb && !mb.destroyed) any |= Engine.CallByName(mb, method, a);
 			if (!any) Debug.LogError("AnimationEvent '" + method + "' on animation '" + current?.name + "' has no receiver! Are you missing a component?");
 		}
 	}

@@ -130,7 +130,7 @@ namespace UnityEngine
 		// A prefab placeholder lists component type names, one a line ('#' starts a comment).
 		static GameObject Prefab(string name, string text)
 		{
-			GameObject g = new GameObject(name, false, true);
+			GameObject g = new GameObject(name, true);
 			foreach (string raw in text.Split('\n'))
 			{
 				string line = raw.Trim();
@@ -142,7 +142,13 @@ namespace UnityEngine
 			return g;
 		}
 
+		static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
 		internal static Type FindType(string name)
+		{
+			if (!types.TryGetValue(name, out Type t)) types[name] = t = Search(name);
+			return t;
+		}
+		static Type Search(string name)
 		{
 			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
 			{
@@ -254,7 +260,6 @@ namespace UnityEngine
 			if (!File.Exists(path)) { Debug.LogError("Unable to open archive file: " + path); return null; }
 			return FromBytes(Path.GetFileName(path), File.ReadAllBytes(path));
 		}
-		public static AssetBundle LoadFromMemory(byte[] binary) { return FromBytes("", binary); }
 
 		string Entry(string name)
 		{
@@ -277,7 +282,6 @@ namespace UnityEngine
 		}
 
 		public bool Contains(string name) { return Entry(name) != null; }
-		public string[] GetAllAssetNames() { return entries.Keys.Select(k => k.ToLowerInvariant()).ToArray(); }
 		public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }
 		public T LoadAsset<T>(string name) where T : Object { return (T)LoadAsset(name, typeof(T)); }
 		public Object LoadAsset(string name, Type type)
@@ -304,7 +308,6 @@ namespace UnityEngine
 	{
 		public static bool ready { get { return true; } }
 		public static int expirationDelay = 150 * 24 * 3600;
-		public static long maximumAvailableDiskSpace = long.MaxValue;
 		internal static string Folder { get { return Path.Combine(EngineHost.PersistentDataPath, "UnityCache"); } }
 		internal static string FileFor(string url, int version)
 		{
@@ -312,11 +315,5 @@ namespace UnityEngine
 			return Path.Combine(Folder, key, version.ToString());
 		}
 		public static bool IsVersionCached(string url, int version) { return File.Exists(FileFor(url, version)); }
-		public static bool CleanCache()
-		{
-			if (Directory.Exists(Folder)) Directory.Delete(Folder, true);
-			return true;
-		}
-		public static bool ClearCache() { return CleanCache(); }
 	}
 }

@@ -33,7 +33,12 @@ namespace UnityEngine
 
 		internal static void Reset()
 		{
-			foreach (GameObject g in objects) { g.destroyed = true; foreach (Component c in g.comps) c.destroyed = true; }
+			foreach (GameObject g in objects)
+			{
+				if (g.tr.root.go.prefab) continue;
+				g.destroyed = true;
+				foreach (Component c in g.comps) c.destroyed = true;
+			}
 			objects.Clear(); behaviours.Clear(); animators.Clear(); destroyQueue.Clear(); coroutines.Clear(); invokes.Clear(); pending.Clear();
 			activeScene = ""; pendingScene = null; pendingSceneOp = null; fillDepth = 0;
 			Time.ResetClock();
@@ -83,7 +88,7 @@ namespace UnityEngine
 			catch { return t.IsValueType ? Activator.CreateInstance(t) : null; }
 		}
 
-		internal static bool CallByName(MonoBehaviour mb, string name, object arg, bool any)
+		internal static bool CallByName(MonoBehaviour mb, string name, object arg)
 		{
 			MethodInfo m = FindMethod(mb.GetType(), name);
 			if (m == null) return false;
@@ -210,7 +215,7 @@ namespace UnityEngine
 
 		static void FillBlanks(object target, Type type, Component owner, GameObject host, bool noObjects)
 		{
-			if (fillDepth > 3) return;
+			if (fillDepth > 2) return;
 			fillDepth++;
 			try
 			{
@@ -228,7 +233,13 @@ namespace UnityEngine
 						if (ft == typeof(GameObject)) v = BlankChild(host, f.Name);
 						else if (typeof(Transform).IsAssignableFrom(ft)) v = BlankChild(host, f.Name).tr;
 						else if (typeof(Component).IsAssignableFrom(ft)) v = BlankChild(host, f.Name).AddComponent(ft);
-						else { Object a = (Object)Activator.CreateInstance(ft, true); a.name = f.Name; v = a; }
+						else
+						{
+							if (ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null) continue;
+							Object a = (Object)Activator.CreateInstance(ft, true);
+							a.name = f.Name;
+							v = a;
+						}
 					}
 					else if (SerializableClass(ft))
 					{
@@ -305,13 +316,21 @@ namespace UnityEngine
 			return true;
 		}
 
+		static bool UnitySerializable(Type t)
+		{
+			if (t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
+			if (t.IsArray) return t.GetArrayRank() == 1 && UnitySerializable(t.GetElementType());
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return UnitySerializable(t.GetGenericArguments()[0]);
+			return SerializableClass(t);
+		}
+
 		static void CopyFields(object from, object to, Dictionary<object, object> map, int depth = 0)
 		{
 			bool all = from.GetType().Assembly == engineAsm;
 			foreach (FieldInfo f in OwnFields(from.GetType()))
 			{
 				if (f.IsStatic || f.IsLiteral || !CopyableType(f.FieldType) || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
-				if (!all && !Serialized(f)) continue;
+				if (!all && (!Serialized(f) || !UnitySerializable(f.FieldType))) continue;
 				f.SetValue(to, CopyValue(f.GetValue(from), map, depth));
 			}
 			if (from is Behaviour b) ((Behaviour)to).SetEnabledRaw(b.enabled);

@@ -107,15 +107,11 @@ namespace UnityEngine
 
 		public static WWW LoadFromCacheOrDownload(string url, int version) { return LoadFromCacheOrDownload(url, version, 0); }
 		public static WWW LoadFromCacheOrDownload(string url, int version, uint crc) { return new WWW(url, Caching.FileFor(url, version)); }
-		public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
-		public static string UnEscapeURL(string s) { return WebUtility.UrlDecode(s); }
 
 		public override bool keepWaiting { get { return !done; } }
 		public string url { get { return _url; } }
 		public bool isDone { get { return done; } }
 		public float progress { get { return done ? 1f : 0f; } }
-		public float uploadProgress { get { return done ? 1f : 0f; } }
-		public int bytesDownloaded { get { return done && reply.body != null ? reply.body.Length : 0; } }
 		public string error { get { return done ? reply.error : null; } }
 		public byte[] bytes { get { return done && reply.body != null ? reply.body : new byte[0]; } }
 		public string text

@@ -18,7 +18,6 @@ namespace UnityEngine
 		public static float realtimeSinceStartup { get { return unscaledTime; } }
 		public static float timeSinceLevelLoad { get { return time - levelStart; } }
 		public static int frameCount { get; private set; }
-		public static float fixedDeltaTime = 0.02f;
 		public static float timeScale { get { return _timeScale; } set { _timeScale = Math.Max(0f, value); } }
 		static float levelStart;
 
@@ -59,7 +58,6 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	public abstract class CustomYieldInstruction : System.Collections.IEnumerator
 	{
@@ -105,29 +103,19 @@ namespace UnityEngine
 	{
 		public static string persistentDataPath { get { return EngineHost.PersistentDataPath; } }
 		public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
-		public static string dataPath { get { return AppContext.BaseDirectory; } }
-		public static string temporaryCachePath { get { return Path.Combine(EngineHost.PersistentDataPath, "Temp"); } }
 		public static string version { get { return "1.0.0"; } }
-		public static string unityVersion { get { return "5.6.0f3"; } }
-		public static string identifier { get { return "com.game.client"; } }
-		public static string productName { get { return "Game"; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static bool isEditor { get { return false; } }
-		public static bool isMobilePlatform { get { return true; } }
-		public static bool isPlaying { get { return true; } }
 		public static int targetFrameRate = 30;
-		public static bool runInBackground;
 		public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
 		public static void Quit() { Debug.Log("Application.Quit"); }
 		public static void LoadLevel(string name) { SceneManager.LoadScene(name); }
 		public static AsyncOperation LoadLevelAsync(string name) { return SceneManager.LoadSceneAsync(name); }
-		public static string loadedLevelName { get { return Engine.activeScene; } }
 	}
 
 	public static class Debug
 	{
-		public static bool isDebugBuild = false;
 		static void Write(string kind, object message)
 		{
 			string s = message == null ? "Null" : message.ToString();
@@ -135,23 +123,17 @@ namespace UnityEngine
 		}
 		public static void Log(object message) { Write("", message); }
 		public static void Log(object message, Object context) { Write("", message); }
-		public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
 		public static void LogWarning(object message) { Write("Warning: ", message); }
 		public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
 		public static void LogError(object message) { Write("Error: ", message); }
 		public static void LogError(object message, Object context) { Write("Error: ", message); }
-		public static void LogErrorFormat(string format, params object[] args) { Write("Error: ", string.Format(format, args)); }
-		public static void LogException(Exception exception) { Write("Exception: ", exception.GetType().Name + ": " + exception.Message + " at " + FirstFrame(exception)); }
+		public static void LogException(Exception exception) { Write("Exception: ", exception.GetType().Name + ": " + exception.Message + " " + FirstFrame(exception)); }
 		static string FirstFrame(Exception e)
 		{
 			string st = e.StackTrace ?? "";
 			int n = st.IndexOf('\n');
 			return (n < 0 ? st : st.Substring(0, n)).Trim();
 		}
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void Break() { }
 	}
 
 	public static class PlayerPrefs
@@ -220,9 +202,6 @@ namespace UnityEngine
 		public static Touch[] touches { get { return new Touch[0]; } }
 		public static Touch GetTouch(int index) { throw new ArgumentOutOfRangeException("index", "Index out of bounds."); }
 		public static Vector3 mousePosition { get { return Vector3.zero; } }
-		public static bool anyKey { get { return false; } }
-		public static bool anyKeyDown { get { return false; } }
-		public static bool multiTouchEnabled = true;
 		public static bool GetKey(KeyCode key) { return false; }
 		public static bool GetKeyDown(KeyCode key) { return false; }
 		public static bool GetKeyUp(KeyCode key) { return false; }
@@ -236,7 +215,6 @@ namespace UnityEngine
 		public static bool GetButtonDown(string name) { return false; }
 		public static bool GetButtonUp(string name) { return false; }
 		public static float GetAxis(string name) { return 0f; }
-		public static float GetAxisRaw(string name) { return 0f; }
 	}
 
 	public struct Resolution
@@ -246,16 +224,13 @@ namespace UnityEngine
 		public int refreshRate { get; set; }
 	}
 	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
-	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = 3 }
 
 	public static class Screen
 	{
 		public static int width { get; private set; } = 1280;
 		public static int height { get; private set; } = 720;
-		public static float dpi { get { return 320f; } }
 		public static bool fullScreen = true;
 		public static int sleepTimeout = SleepTimeout.SystemSetting;
-		public static ScreenOrientation orientation = ScreenOrientation.LandscapeLeft;
 		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
 		public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; fullScreen = fullscreen; }
 	}
@@ -269,10 +244,6 @@ namespace UnityEngine
 		public static bool realtimeReflectionProbes = true;
 		public static ShadowResolution shadowResolution = ShadowResolution.High;
 		public static int masterTextureLimit;
-		public static int vSyncCount;
-		public static int antiAliasing;
-		public static string[] names { get { return new[] { "Low", "Medium", "High" }; } }
-		public static int GetQualityLevel() { return level; }
 		public static void SetQualityLevel(int index) { level = index; }
 		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { level = index; }
 	}
@@ -282,10 +253,6 @@ namespace UnityEngine
 		public static int systemMemorySize { get { return 4096; } }
 		public static int graphicsMemorySize { get { return 1024; } }
 		public static bool supportsImageEffects { get { return true; } }
-		public static string deviceUniqueIdentifier { get { return "headless-device"; } }
-		public static string deviceModel { get { return "Headless"; } }
-		public static string operatingSystem { get { return "Android OS 8.0"; } }
-		public static int processorCount { get { return Environment.ProcessorCount; } }
 	}
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }

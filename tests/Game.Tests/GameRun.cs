@@ -1,0 +1,56 @@
+// Runs the game as the host joins it: the server stand-in in process, the host's own builders, frames pumped.
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+	public sealed class GameRun : IDisposable
+	{
+		public readonly GameServer.Server Server;
+		public readonly string DataDir = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
+		readonly StringWriter log = new StringWriter();
+		readonly TextWriter console = Console.Out;
+
+		public GameRun()
+		{
+			Console.SetOut(log);
+			Server = Host.Boot.Start(DataDir);
+			Fresh();
+		}
+
+		/// <summary>A new start of the program on the same data folder and server.</summary>
+		public void Fresh()
+		{
+			EngineHost.Reset();
+			PlayerData._current = null;
+			SaveData._current = null;
+			BundlesReferences.Bundles.Clear();
+			BundleList.bundlelist = null;
+			EngineHost.PersistentDataPath = DataDir;
+		}
+
+		public void Launch() { Host.Boot.Launch(); }
+
+		public string Call(string target, params string[] args)
+		{
+			string r = Host.Commands.Call(target, args);
+			Host.Boot.Idle();
+			return r;
+		}
+
+		public string Scene { get { return SceneManager.GetActiveScene().name; } }
+
+		public string Log { get { return log.ToString(); } }
+
+		public void Dispose()
+		{
+			Server.Stop();
+			EngineHost.Reset();
+			Console.SetOut(console);
+		}
+	}
+}
