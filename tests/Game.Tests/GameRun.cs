@@ -31,6 +31,7 @@ namespace Game.Tests
 			BundlesReferences.Bundles.Clear();
 			BundleList.bundlelist = null;
 			EngineHost.PersistentDataPath = DataDir;
+			SaveLoad.path = DataDir + "/savedGames.ec";
 		}
 
 		public void Launch() { Host.Boot.Launch(); }
