@@ -72,7 +72,14 @@ namespace Host
 			menu.pnlLoadGame = Dialog(canvas, "pnlLoadGame");
 			Add<Text>(menu.pnlLoadGame.transform.GetChild(0).gameObject, "Title", true);
 			menu.txtLoadGame = Add<Text>(menu.pnlLoadGame.transform.GetChild(0).gameObject, "txtLoadGame", true);
-			menu.pnlGotItem = Add<ItemGetPopupController>(canvas, "pnlGotItem", false).gameObject;
+			// The reward popup is filled while still hidden (Open shows it).
+			ItemGetPopupController gotItem = Add<ItemGetPopupController>(canvas, "pnlGotItem", false);
+			gotItem.titleText = Add<Text>(gotItem.gameObject, "titleText", true);
+			gotItem.itemName = Add<Text>(gotItem.gameObject, "itemName", true);
+			gotItem.PopUpMessage = Add<Text>(gotItem.gameObject, "PopUpMessage", true);
+			gotItem.quantityText = Add<Text>(gotItem.gameObject, "quantityText", true);
+			gotItem.popUpIcon = Add<Image>(gotItem.gameObject, "popUpIcon", true).gameObject;
+			menu.pnlGotItem = gotItem.gameObject;
 			menu.pnlItemDetail = Add<ItemDetailControl>(canvas, "pnlItemDetail", false).gameObject;
 			menu.pnlHelp = Obj(canvas, "pnlHelp", false);
 			menu.pnlPeek = Dialog(canvas, "pnlPeek");
@@ -144,6 +151,8 @@ namespace Host
 				PlanetInfo info = Add<PlanetInfo>(planet.galaxyList.gameObject, "Planet" + (i + 1), false);
 				info.namaPlanet = "Planet " + (i + 1);
 				info.deskripsi = "PLANET_DESC_0" + (i + 1);
+				// Child 0 is the planet itself, children 1 to 20 its stages.
+				Objs(info.gameObject, "stage", 21);
 				galaxy.planets[i] = info.gameObject;
 			}
 			planet.galaxyList.galaxys = new Galaxy[] { galaxy };
@@ -151,6 +160,8 @@ namespace Host
 			planet.pnlLoadGame = menu.pnlLoadGame;
 			planet.txtLoadGame = menu.txtLoadGame;
 			planet.tutorialStagePoints = Objs(planet.gameObject, "tutorialStagePoint", 8);
+			// Each tutorial point's button is its last child.
+			foreach (GameObject point in planet.tutorialStagePoints) Add<Button>(point, "Button", true);
 			planet.pnlStar = Objs(planet.gameObject, "star", 3);
 			planet.starSprites = new Sprite[16];
 			planet.starDescs = new string[16];
@@ -209,6 +220,11 @@ namespace Host
 			menu.pnlSetting = setting.gameObject;
 			CharacterGachaAnimationControl gacha = Add<CharacterGachaAnimationControl>(root, "pnlGacha", false);
 			gacha.backRarity = new Sprite[4];
+			// The card flight paths: one per card of a three-draw, one per row of five of a ten-draw.
+			gacha.movePointTriple = Obj(gacha.gameObject, "movePointTriple", true);
+			foreach (GameObject path in Objs(gacha.movePointTriple, "path", 3)) Objs(path, "point", 3);
+			gacha.movePointTen = Obj(gacha.gameObject, "movePointTen", true);
+			foreach (GameObject path in Objs(gacha.movePointTen, "path", 2)) Objs(path, "point", 3);
 			menu.pnlGacha = gacha.gameObject;
 
 			// Tutorial overlays: one flat list; each chapter (PlayerData.currTutorialIdx) starts at
@@ -253,7 +269,10 @@ namespace Host
 		{
 			GameObject panel = Obj(parent, name, false);
 			ImageCloseAnimation close = Add<ImageCloseAnimation>(panel, "Window", true);
-			close.animationType = ImageAnimationType.none;
+			close.gameObject.AddComponent<CanvasGroup>();
+			close.animationType = ImageAnimationType.fadein;
+			close.animationTime = 0.2f;
+			close.finalAlpha = 0f;
 			close.disableParentInstead = true;
 			return panel;
 		}

@@ -181,15 +181,15 @@ public class MailControl : MonoBehaviour {
 		int status = PlayerData.GetCurrent().ServerStatus(n["appver"].ToString());
 		if(n["result"].AsInt == 1 && status == 1){
 			RemoveMail(claimedMail.mailid);
-			MenuControl._current.RefreshPlayerData();
 
+			// The reveal refreshes the player data itself when it closes.
 			string code = n["data"]["code"].Value;
 			if(MenuControl._current.charTemplate.GetCharByCode(code) != null){
 				MenuControl._current.ShowOpenedGacha(code, true);
 			}else{
+				MenuControl._current.RefreshPlayerData();
 				MenuControl._current.pnlGotItem.GetComponent<ItemGetPopupController>().ItemGetPopUp(code, n["data"]["amount"].AsInt, true);
 				MenuControl._current.OpenGetItem();
-				MenuControl._current.DismissLoading();
 			}
 		}else{
 			ShowServerError(n, status);

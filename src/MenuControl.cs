@@ -494,20 +494,29 @@ public class MenuControl : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Reloads the pack purchase log after a pack was bought: a pack at its limit goes into
-	/// PlayerData.boughtPackage.
+	/// Reloads the purchase log of every pack the shop offers after a pack was bought: the packs at
+	/// their limit make up PlayerData.boughtPackage.
 	/// </summary>
 	public void GetPackLog () {
-		ShopControl.GetBuyLog("pack", PackLogLoaded, ShowError);
+		PlayerData.GetCurrent().boughtPackage = new List<string>();
+		List<ShopControl.ShopItem> offers = new List<ShopControl.ShopItem>();
+		if (pnlShop.GetComponent<ShopControl>().kokoShopList != null) {
+			offers.AddRange(pnlShop.GetComponent<ShopControl>().kokoShopList);
+		}
+		if (ShopControl.kokoPackageList != null) {
+			offers.AddRange(ShopControl.kokoPackageList);
+		}
+		foreach (ShopControl.ShopItem offer in offers) {
+			if (offer.itemId.Contains("pack")) {
+				ShopControl.GetBuyLog(offer.itemId, PackLogLoaded, ShowError);
+			}
+		}
 	}
 
 	void PackLogLoaded (string result) {
 		DismissLoading();
 		JSONNode n = JSON.Parse(result);
 		if (n["result"].AsInt == 1) {
-			if (PlayerData.GetCurrent().boughtPackage == null) {
-				PlayerData.GetCurrent().boughtPackage = new List<string>();
-			}
 			string code = n["data"]["code"].Value;
 			if (n["data"]["bought"].AsInt >= n["data"]["maxbuy"].AsInt && !PlayerData.GetCurrent().boughtPackage.Contains(code)) {
 				PlayerData.GetCurrent().boughtPackage.Add(code);

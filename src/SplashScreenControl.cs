@@ -24,7 +24,6 @@ public class SplashScreenControl : MonoBehaviour {
 		SaveLoad.Load();
 		SaveData.GetCurrent();
 		PlayerData.GetCurrent().patchver = patchver;
-		GameControl.ApplySetting();
 	}
 
 	/// <summary>
