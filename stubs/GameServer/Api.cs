@@ -72,6 +72,7 @@ namespace GameServer
 				a = r.S.Get(r["userid"]);
 			}
 			r.S.Last = a;
+			a.secret = Guid.NewGuid().ToString("N");
 			return Req.Ok(new JsonObject { ["userid"] = a.userid, ["secret"] = a.secret });
 		}
 

@@ -13,13 +13,13 @@
 // shared/notes/server-api.md. Replies: HTTP 200 JSON, {"result":1|0|-1,"errorcode":N,"data":...},
 // ints 1/0 never true/false, never null, appver omitted. Unknown path: {"result":0} and a log line.
 // userid picks the account (an unknown userid is taken as a new account with that id; no userid:
-// the last account used); secret is not checked (never 911).
+// the last account used); a secret other than the one the account's last sign-in gave answers 911.
 //
 // Endpoints the missing classes use (not in the source; shapes fixed here):
 //   /player/register.php        devicetype [, facebookid, googleid, username]
 //                               -> data{userid, secret}   (a new account in the first-login state)
 //   /player/login.php           userid | googleid | facebookid | 8eid | mmogid
-//                               -> data{userid, secret}; a social id nobody holds: result 0, errorcode 131;
+//                               -> data{userid, secret} (a new secret: the old one expires); a social id nobody holds: result 0, errorcode 131;
 //                               an unknown userid is taken as that account (the server keeps no files)
 //   /player/mail/getmail.php    userid -> data[]{mailid (str), title (str), message (str), code (str),
 //                               amount (int)}. code: KOKO, GUNDU, STAMINA, FRIENDPT, PVPPT, HEROSLOT,
@@ -262,7 +262,8 @@ namespace GameServer
 				lock (State)
 				{
 					var req = new Req(this, path, form);
-					reply = f(req);
+					// A session's secret is the one its account's last sign-in gave; an older one has expired.
+					reply = req["secret"] != "" && State.Accounts.TryGetValue(req["userid"], out var acc) && acc.secret != req["secret"] ? Req.Err(911) : f(req);
 				}
 			}
 			else
