@@ -186,7 +186,7 @@ public class SplashScreenControl : MonoBehaviour {
 				if (error.Split(';').Length > 1) {
 					pnlError.transform.GetChild(0).GetChild(0).GetComponent<Text>().text = error.Split(';')[1];
 				}
-			} else {
+			} else if (errorcode == 101 || errorcode == 121 || errorcode == 911) {
 				pnlError.transform.GetChild(0).GetChild(1).GetComponent<Text>().text = WordingControl.GetLocalizedString("SERVER_" + errorcode);
 			}
 		} else {

@@ -127,17 +127,22 @@ namespace UnityEngine
 			return o;
 		}
 
-		// A prefab placeholder lists component type names, one a line ('#' starts a comment).
+		// A prefab placeholder lists component type names, one a line, "Name disabled" for a disabled
+		// Behaviour ('#' starts a comment).
 		static GameObject Prefab(string name, string text)
 		{
 			GameObject g = new GameObject(name, true);
 			foreach (string raw in text.Split('\n'))
 			{
-				string line = raw.Trim();
-				if (line.Length == 0 || line.StartsWith("#")) continue;
-				Type t = FindType(line);
-				if (t != null && typeof(Component).IsAssignableFrom(t)) g.AddComponent(t);
-				else Debug.LogWarning("prefab " + name + ": unknown component type " + line);
+				string[] line = raw.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+				if (line.Length == 0 || line[0].StartsWith("#")) continue;
+				Type t = FindType(line[0]);
+				if (t != null && typeof(Component).IsAssignableFrom(t))
+				{
+					Component c = g.AddComponent(t);
+					if (line.Length > 1 && line[1] == "disabled") ((Behaviour)c).enabled = false;
+				}
+				else Debug.LogWarning("prefab " + name + ": unknown component type " + line[0]);
 			}
 			return g;
 		}
