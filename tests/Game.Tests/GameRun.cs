@@ -36,6 +36,16 @@ namespace Game.Tests
 
 		public void Launch() { Host.Boot.Launch(); }
 
+		/// <summary>A first run, the first tutorial battle won (as GameControl.EnemiesAllDead records it), then a new start.</summary>
+		public void LaunchReturning()
+		{
+			Launch();
+			SaveData._current.isFirstTutorialDone = true;
+			SaveLoad.Save();
+			Fresh();
+			Launch();
+		}
+
 		public string Call(string target, params string[] args)
 		{
 			string r = Host.Commands.Call(target, args);

@@ -103,7 +103,7 @@ namespace UnityEngine
 	{
 		public static string persistentDataPath { get { return EngineHost.PersistentDataPath; } }
 		public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
-		public static string version { get { return "1.0.0"; } }
+		public static string version { get; set; } = "1.0.0";
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static bool isEditor { get { return false; } }
 		public static int targetFrameRate = 30;
