@@ -18,12 +18,9 @@ public class BuffList : MonoBehaviour {
 
     /// <summary>
     /// Returns the first buff with the matching code, or null (the battle also asks for codes that
-    /// have no entry). Loads the list on first use.
+    /// have no entry).
     /// </summary>
     public Buff GetBUffByCode(string code){
-        if(buffs == null || buffs.buffs.Count == 0){
-            RefreshList();
-        }
         foreach(Buff buff in buffs.buffs){
             if(buff.code == code){
                 return buff;

@@ -19,33 +19,12 @@ public class SkillList : MonoBehaviour {
 	}
 
     /// <summary>
-    /// Returns null for an empty or unknown code. A missing level falls back to the highest level
-    /// below it, then to the lowest level there is. Loads the list on first use.
+    /// Returns the skill with the code at the level, or null.
     /// </summary>
     public Skill GetSkillDetail(string code, int level = 0){
-        if(string.IsNullOrEmpty(code)){
-            return null;
-        }
-        if(skillDict == null){
-            RefreshList();
-        }
-        Skill below = null;
-        Skill lowest = null;
-        foreach(Skill s in skillDict.Values){
-            if(s.code != code){
-                continue;
-            }
-            if(s.level == level){
-                return s;
-            }
-            if(s.level < level && (below == null || s.level > below.level)){
-                below = s;
-            }
-            if(lowest == null || s.level < lowest.level){
-                lowest = s;
-            }
-        }
-        return below != null ? below : lowest;
+        Skill skill;
+        skillDict.TryGetValue(code + "|" + level, out skill);
+        return skill;
     }
 
     /// <summary>

@@ -17,20 +17,15 @@ public class StageBGList : MonoBehaviour {
 	}
 
     /// <summary>
-    /// Returns the background with the matching code; an unknown code logs and gives the first one,
-    /// since the battle uses the result unchecked.
+    /// Returns the background with the matching code, or null.
     /// </summary>
     public StageBG GetStageByCode(string code){
-        if(stageBGs == null || stageBGs.stages.Count == 0){
-            RefreshList();
-        }
         foreach(StageBG bg in stageBGs.stages){
             if(bg.code == code){
                 return bg;
             }
         }
-        Debug.LogWarning("No stage background " + code);
-        return stageBGs.stages.Count > 0 ? stageBGs.stages[0] : null;
+        return null;
     }
 
     /// <summary>

@@ -18,12 +18,9 @@ public class TranscendList : MonoBehaviour {
 
     /// <summary>
     /// Stats of a hero base code at one transcend level. A level with no entry (0, or past the data)
-    /// gives zero stats, since callers add the result unchecked. Loads the list on first use.
+    /// gives zero stats, since callers add the result unchecked.
     /// </summary>
     public TransStat GetTranscendByCode(string code, int level){
-        if(transcends == null || transcends.transcends.Count == 0){
-            RefreshList();
-        }
         foreach(TransStat ts in transcends.transcends){
             if(ts.code == code && ts.level == level){
                 return ts;

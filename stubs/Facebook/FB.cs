@@ -38,7 +38,7 @@ namespace Facebook.Unity
 
 		public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
 		{
-			FacebookAnswers.Post(() => { if (callback != null) callback(new LoginResult()); });
+			StandInAnswers.Post(() => { if (callback != null) callback(new LoginResult()); });
 		}
 
 		class LoginResult : ILoginResult
@@ -47,30 +47,6 @@ namespace Facebook.Unity
 			public bool Cancelled { get { return true; } }
 			public string RawResult { get { return "{\"cancelled\":true}"; } }
 			public AccessToken AccessToken { get { return null; } }
-		}
-	}
-
-	// Runs the SDK's answers one a frame from a hidden object (made again if the engine destroyed it).
-	internal class FacebookAnswers : MonoBehaviour
-	{
-		static readonly Queue<Action> pending = new Queue<Action>();
-		static FacebookAnswers runner;
-
-		internal static void Post(Action answer)
-		{
-			if (runner == null)
-			{
-				pending.Clear();
-				var go = new GameObject("~FacebookAnswers");
-				DontDestroyOnLoad(go);
-				runner = go.AddComponent<FacebookAnswers>();
-			}
-			pending.Enqueue(answer);
-		}
-
-		void Update()
-		{
-			if (runner == this && pending.Count > 0) pending.Dequeue()();
 		}
 	}
 }

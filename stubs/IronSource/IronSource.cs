@@ -87,9 +87,6 @@ public class IronSourceEvents : MonoBehaviour
 		onInterstitialAdOpenedEvent, onInterstitialAdClosedEvent, onInterstitialAdRewardedEvent;
 	public static event Action<IronSourceError> onInterstitialAdLoadFailedEvent, onInterstitialAdShowFailedEvent;
 
-	static readonly Queue<Action> pending = new Queue<Action>();
-	static IronSourceEvents dispatcher;
-
 	internal static void PostAvailability(bool available)
 	{
 		Post(() => Raise(onRewardedVideoAvailabilityChangedEvent, available));
@@ -131,20 +128,5 @@ public class IronSourceEvents : MonoBehaviour
 			if (!(h.Target is UnityEngine.Object o) || o != null) h(arg);
 	}
 
-	static void Post(Action raise)
-	{
-		if (dispatcher == null)
-		{
-			pending.Clear();
-			var go = new GameObject("~IronSourceEvents");
-			DontDestroyOnLoad(go);
-			dispatcher = go.AddComponent<IronSourceEvents>();
-		}
-		pending.Enqueue(raise);
-	}
-
-	void Update()
-	{
-		if (dispatcher == this && pending.Count > 0) pending.Dequeue()();
-	}
+	static void Post(Action raise) { StandInAnswers.Post(raise); }
 }
