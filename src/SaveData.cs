@@ -9,16 +9,6 @@ public class SaveData {
 
 	public static SaveData _current;
 
-	/// <summary>
-	/// The saved game is read on first use, so _current is set before any scene reads it.
-	/// </summary>
-	static SaveData () {
-		SaveLoad.Load ();
-		if (_current == null) {
-			_current = new SaveData ();
-		}
-	}
-
 	// Server account id; empty until registered.
 	public string userid = string.Empty;
 	// 0 English, 1 Bahasa, 2 Thai (shows English), 3 Vietnamese.
