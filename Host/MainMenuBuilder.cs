@@ -95,6 +95,10 @@ namespace Host
 			shop.tabs = Buttons(shop.gameObject, "tab", 9);
 			shop.bgItemRarity = new Color[4];
 			shop.spriteRarity = new Sprite[4];
+			// The hero tab is a hero shop listing of its own, awake once the shop is open.
+			HeroShopControl shopHeroes = Add<HeroShopControl>(shop.gameObject, "pnlListingHeroes", true);
+			shopHeroes.bgItemRarity = new Color[4];
+			shop.pnlListingHeroes = shopHeroes.gameObject;
 			menu.pnlShop = shop.gameObject;
 			HeroShopControl heroShop = Add<HeroShopControl>(canvas, "pnlHeroShop", false);
 			heroShop.bgItemRarity = new Color[4];
@@ -114,10 +118,16 @@ namespace Host
 			heroDetail.pnlTranscend = transcend.gameObject;
 			HeroEquipmentControl equipment = Add<HeroEquipmentControl>(heroDetail.gameObject, "pnlEquipment", false);
 			equipment.pnlHeroDetail = heroDetail.gameObject;
-			equipment.pnlItemDetail = Add<ItemDetailControl>(equipment.gameObject, "pnlItemDetail", false).gameObject;
+			equipment.pnlItemDetail = Dialog(equipment.gameObject, "pnlItemDetail");
+			equipment.pnlItemDetail.AddComponent<ItemDetailControl>();
+			equipment.pnlConfirmSell = Dialog(equipment.gameObject, "pnlConfirmSell");
 			equipment.eqObjects = Objs(equipment.gameObject, "eq", 5);
 			heroDetail.pnlEquipment = equipment.gameObject;
-			heroDetail.pnlSkillDetail = Add<SkillDetailControl>(heroDetail.gameObject, "pnlSkillDetail", false).gameObject;
+			SkillDetailControl skillDetail = Add<SkillDetailControl>(heroDetail.gameObject, "pnlSkillDetail", false);
+			// The detail's OnDisable closes the skill popup even if it never opened.
+			skillDetail.pnlContent = Obj(Obj(skillDetail.gameObject, "Window", true), "pnlContent", false);
+			heroDetail.pnlSkillDetail = skillDetail.gameObject;
+			heroDetail.pnlConfirmSell = Dialog(heroDetail.gameObject, "pnlConfirmSell");
 			heroDetail.pnlEquipments = Objs(heroDetail.gameObject, "equip", 5);
 
 			HeroListControl heroList = Add<HeroListControl>(canvas, "pnlCharacters", false);
@@ -160,8 +170,12 @@ namespace Host
 			planet.pnlLoadGame = menu.pnlLoadGame;
 			planet.txtLoadGame = menu.txtLoadGame;
 			planet.tutorialStagePoints = Objs(planet.gameObject, "tutorialStagePoint", 8);
-			// Each tutorial point's button is its last child.
-			foreach (GameObject point in planet.tutorialStagePoints) Add<Button>(point, "Button", true);
+			// Each tutorial point's button is its last child; point i opens tutorial stage i.
+			for (int i = 0; i < planet.tutorialStagePoints.Length; i++)
+			{
+				int stage = i;
+				Add<Button>(planet.tutorialStagePoints[i], "Button", true).onClick.AddListener(() => planet.RotateStageToCamera(stage));
+			}
 			planet.pnlStar = Objs(planet.gameObject, "star", 3);
 			planet.starSprites = new Sprite[16];
 			planet.starDescs = new string[16];
@@ -203,7 +217,12 @@ namespace Host
 			menu.pnlPvp = pvp.gameObject;
 
 			// Quests, check-in, mail, news, settings, gacha.
-			menu.pnlDailyQuest = Add<DailyQuestControl>(canvas, "pnlDailyQuest", false).gameObject;
+			DailyQuestControl quest = Add<DailyQuestControl>(canvas, "pnlDailyQuest", false);
+			// The footer's child 1 collects the last quest (all the others done), position 5.
+			quest.pnlCOmppletion = Obj(quest.gameObject, "pnlCOmppletion", true);
+			Obj(quest.pnlCOmppletion, "bar", true);
+			Add<Button>(quest.pnlCOmppletion, "btnCollect", true).onClick.AddListener(() => quest.ClaimReward(5));
+			menu.pnlDailyQuest = quest.gameObject;
 			DailyCheckinControl checkin = Add<DailyCheckinControl>(canvas, "pnlDailyCheckin", false);
 			checkin.tabControl = Add<DailyCheckinTabControl>(checkin.gameObject, "tabControl", true);
 			checkin.frameColors = new Color[] { Color.white, new Color(1f, 0.92f, 0.016f), Color.gray };

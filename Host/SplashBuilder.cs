@@ -10,6 +10,8 @@ namespace Host
 			GameObject root = new GameObject("Splash");
 			root.SetActive(false);
 			root.AddComponent<SplashScreenControl>();
+			// The ad manager keeps itself across scenes (DontDestroyOnLoad); a return to the title makes no second one.
+			if (AdManager._current == null) new GameObject("AdManager").AddComponent<AdManager>();
 			root.SetActive(true);
 		}
 	}

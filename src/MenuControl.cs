@@ -452,6 +452,9 @@ public class MenuControl : MonoBehaviour {
 		if (pnlHeroDetail.activeInHierarchy) {
 			pnlHeroDetail.GetComponent<HeroDetailControl>().RefreshDetail();
 		}
+		if (pnlDailyQuest.activeInHierarchy) {
+			pnlDailyQuest.GetComponent<DailyQuestControl>().GetLists();
+		}
 		if (HeroEquipmentControl._current != null && HeroEquipmentControl._current.gameObject.activeInHierarchy) {
 			HeroEquipmentControl._current.RefreshInventory();
 		}

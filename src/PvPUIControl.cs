@@ -229,7 +229,7 @@ public class PvPUIControl : MonoBehaviour
 				for(int j = 0; j < 3; j++){
 					if(j < d.star)
 					{
-						if(PlayerData.GetCurrent().characterInventory[i].transcendstat > j)
+						if(PlayerData.GetCurrent().GetCharByInvenId(PlayerData.GetCurrent().GetTeamMemberId(currTeam,i)).transcendstat > j)
 						{
 							currSlot.transform.GetChild(0).GetChild(1).GetChild(j).GetComponent<Image>().sprite = MenuControl._current.heroStarTranscend[1];
 						}	
@@ -551,7 +551,7 @@ public class PvPUIControl : MonoBehaviour
 				for(int j = 0; j < 3; j++){
 					if(j < d.star)
 					{
-						if(PlayerData.GetCurrent().characterInventory[i].transcendstat > j)
+						if(PlayerData.GetCurrent().GetCharByInvenId(PlayerData.GetCurrent().GetTeamMemberId(currTeam,i)).transcendstat > j)
 						{
 							currSlot.transform.GetChild(0).GetChild(1).GetChild(j).GetComponent<Image>().sprite = MenuControl._current.heroStarTranscend[1];
 						}	

@@ -232,7 +232,8 @@ namespace UnityEngine
 						if (noObjects || ft.IsAbstract || host.destroyed) continue;
 						if (ft == typeof(GameObject)) v = BlankChild(host, f.Name);
 						else if (typeof(Transform).IsAssignableFrom(ft)) v = BlankChild(host, f.Name).tr;
-						else if (typeof(Component).IsAssignableFrom(ft)) v = BlankChild(host, f.Name).AddComponent(ft);
+						// A field that could hold its owner (HeroControl.attacker) gets no second running copy of it.
+						else if (typeof(Component).IsAssignableFrom(ft)) { if (ft.IsInstanceOfType(owner)) continue; v = BlankChild(host, f.Name).AddComponent(ft); }
 						else
 						{
 							if (ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null) continue;
