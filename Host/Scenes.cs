@@ -12,6 +12,7 @@ namespace Host
 			EngineHost.RegisterScene("Prolog", PrologBuilder.Build);
 			EngineHost.RegisterScene("loading", LoadingBuilder.Build);
 			EngineHost.RegisterScene("MainMenu", MainMenuBuilder.Build);
+			EngineHost.RegisterScene("battle", BattleBuilder.Build);
 		}
 	}
 }

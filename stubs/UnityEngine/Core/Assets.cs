@@ -128,23 +128,99 @@ namespace UnityEngine
 		}
 
 		// A prefab placeholder lists component type names, one a line, "Name disabled" for a disabled
-		// Behaviour ('#' starts a comment).
+		// Behaviour ('#' starts a comment). What the prefab's inspector holds follows in plain lines:
+		//   child <Name>            a child object of the root; the component lines after it go on it
+		//   set <path> <value...>   a field of the last component, as the inspector sets it: the path is
+		//                           field names and list indices joined by '.' (specials.0.hitCount); a
+		//                           list or array takes its values space-separated; a GameObject or
+		//                           Component value names a child object of the prefab
 		static GameObject Prefab(string name, string text)
 		{
-			GameObject g = new GameObject(name, true);
+			GameObject g = new GameObject(name, true), on = g;
+			Component last = null;
+			List<(Component c, string[] line)> sets = new List<(Component, string[])>();
 			foreach (string raw in text.Split('\n'))
 			{
 				string[] line = raw.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
 				if (line.Length == 0 || line[0].StartsWith("#")) continue;
+				if (line[0] == "child" && line.Length > 1)
+				{
+					on = new GameObject(line[1], true);
+					on.tr.SetParent(g.tr);
+					continue;
+				}
+				if (line[0] == "set" && line.Length > 2 && last != null) { sets.Add((last, line)); continue; }
 				Type t = FindType(line[0]);
 				if (t != null && typeof(Component).IsAssignableFrom(t))
 				{
-					Component c = g.AddComponent(t);
-					if (line.Length > 1 && line[1] == "disabled") ((Behaviour)c).enabled = false;
+					last = on.AddComponent(t);
+					if (line.Length > 1 && line[1] == "disabled") ((Behaviour)last).enabled = false;
 				}
 				else Debug.LogWarning("prefab " + name + ": unknown component type " + line[0]);
 			}
+			foreach (var (c, line) in sets) SetPath(g, c, line[1].Split('.'), line.Skip(2).ToArray());
 			return g;
+		}
+
+		static void SetPath(GameObject root, object target, string[] path, string[] values)
+		{
+			for (int i = 0; i < path.Length; i++)
+			{
+				System.Reflection.FieldInfo f = target.GetType().GetField(path[i], System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+				if (f == null) { Debug.LogWarning("prefab " + root.name + ": no field " + path[i]); return; }
+				if (i == path.Length - 1) { f.SetValue(target, Value(root, f.FieldType, values)); return; }
+				object v = f.GetValue(target);
+				Type ft = f.FieldType;
+				Type et = ft.IsArray ? ft.GetElementType() : ft.IsGenericType ? ft.GetGenericArguments()[0] : null;
+				if (et != null && i + 1 < path.Length && int.TryParse(path[i + 1], out int idx))
+				{
+					// A list entry past the end is added, as the inspector grows the list.
+					System.Collections.IList list = (System.Collections.IList)(v ?? (ft.IsArray ? Array.CreateInstance(et, 0) : Activator.CreateInstance(ft)));
+					if (list.Count <= idx)
+					{
+						System.Collections.IList grown = ft.IsArray ? Array.CreateInstance(et, idx + 1) : list;
+						if (ft.IsArray) for (int k = 0; k < list.Count; k++) grown[k] = list[k];
+						for (int k = list.Count; k <= idx; k++)
+						{
+							object e = et.IsValueType ? Activator.CreateInstance(et) : et == typeof(string) ? "" : Activator.CreateInstance(et, true);
+							if (!et.IsValueType && e != null && !(e is string)) Engine.FillBlanks(e, et, null, root, true);
+							if (ft.IsArray) grown[k] = e; else grown.Add(e);
+						}
+						list = grown;
+					}
+					f.SetValue(target, list);
+					i++;
+					if (i == path.Length - 1) { list[idx] = Value(root, et, values); return; }
+					target = list[idx];
+				}
+				else
+				{
+					if (v == null) { v = Activator.CreateInstance(ft, true); Engine.FillBlanks(v, ft, null, root, true); f.SetValue(target, v); }
+					target = v;
+				}
+			}
+		}
+
+		static object Value(GameObject root, Type t, string[] values)
+		{
+			Type et = t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
+			if (et == null) return One(root, t, string.Join(" ", values));
+			System.Collections.IList list = t.IsArray ? Array.CreateInstance(et, values.Length) : (System.Collections.IList)Activator.CreateInstance(t);
+			for (int i = 0; i < values.Length; i++)
+			{
+				if (t.IsArray) list[i] = One(root, et, values[i]);
+				else list.Add(One(root, et, values[i]));
+			}
+			return list;
+		}
+
+		static object One(GameObject root, Type t, string v)
+		{
+			if (t == typeof(string)) return v;
+			if (t.IsEnum) return Enum.Parse(t, v);
+			if (t == typeof(GameObject)) return root.tr.Find(v).go;
+			if (typeof(Component).IsAssignableFrom(t)) return root.tr.Find(v).go.GetComponent(t);
+			return Convert.ChangeType(v, t, System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();

@@ -213,7 +213,7 @@ namespace UnityEngine
 				&& !typeof(Object).IsAssignableFrom(t) && t.IsDefined(typeof(SerializableAttribute), false) && !t.IsGenericTypeDefinition;
 		}
 
-		static void FillBlanks(object target, Type type, Component owner, GameObject host, bool noObjects)
+		internal static void FillBlanks(object target, Type type, Component owner, GameObject host, bool noObjects)
 		{
 			if (fillDepth > 2) return;
 			fillDepth++;
