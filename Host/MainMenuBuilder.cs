@@ -207,6 +207,9 @@ namespace Host
 			pvpShop.bgItemRarity = new Color[4];
 			pvpShop.spriteRarity = new Sprite[4];
 			pvp.pnlPvpShop = pvpShop.gameObject;
+			// The scene's buttons that open the PvP team's hero list and the PvP shop.
+			Add<Button>(pvp.gameObject, "btnPvpTeam", true).onClick.AddListener(() => pvpList.gameObject.SetActive(true));
+			Add<Button>(pvp.gameObject, "btnPvpShop", true).onClick.AddListener(() => pvpShop.gameObject.SetActive(true));
 			pvp.pvpTable = Add<PvpTable>(pvp.gameObject, "pvpTable", true);
 			PvpTable.Tier tier = new PvpTable.Tier();
 			tier.min = 0;
@@ -236,6 +239,16 @@ namespace Host
 			SettingControlUI setting = Add<SettingControlUI>(canvas, "pnlSetting", false);
 			setting.pnlLoadGame = menu.pnlLoadGame;
 			setting.txtLoadGame = menu.txtLoadGame;
+			// The account forms: Window / Form / fields 1 to 4, each field's child 1 the Text it shows. The 8e and
+			// portal buttons open their login forms; the login form's Register button opens the registration form.
+			setting.pnlEiteLogin = Form(canvas, "pnlEiteLogin", "inputUsername", "inputPassword");
+			setting.pnlEiteRegis = Form(canvas, "pnlEiteRegis", "inputUsername", "inputEmail", "inputPassword", "inputConfirm");
+			setting.pnlMMOGLogin = Form(canvas, "pnlMMOGLogin", "inputUsername", "inputPassword");
+			Add<Button>(setting.pnlEiteLogin.transform.GetChild(0).gameObject, "btnRegister", true).onClick.AddListener(() => setting.pnlEiteRegis.SetActive(true));
+			setting.btnEE = Obj(setting.gameObject, "btnEE", true);
+			setting.btnEE.AddComponent<Button>().onClick.AddListener(() => setting.pnlEiteLogin.SetActive(true));
+			setting.btnMMOG = Obj(setting.gameObject, "btnMMOG", true);
+			setting.btnMMOG.AddComponent<Button>().onClick.AddListener(() => setting.pnlMMOGLogin.SetActive(true));
 			menu.pnlSetting = setting.gameObject;
 			CharacterGachaAnimationControl gacha = Add<CharacterGachaAnimationControl>(root, "pnlGacha", false);
 			gacha.backRarity = new Sprite[4];
@@ -281,6 +294,21 @@ namespace Host
 			Button[] buttons = new Button[count];
 			for (int i = 0; i < count; i++) buttons[i] = Add<Button>(parent, name + i, true);
 			return buttons;
+		}
+
+		/// <summary>A hidden dialog holding a form: child 0 of the window's child 0 a title, then one InputField a name.</summary>
+		static GameObject Form(GameObject parent, string name, params string[] fields)
+		{
+			GameObject panel = Dialog(parent, name);
+			GameObject form = Obj(panel.transform.GetChild(0).gameObject, "Form", true);
+			Add<Text>(form, "Title", true);
+			foreach (string field in fields)
+			{
+				InputField input = Add<InputField>(form, field, true);
+				Obj(input.gameObject, "Placeholder", true);
+				input.textComponent = Add<Text>(input.gameObject, "Text", true);
+			}
+			return panel;
 		}
 
 		/// <summary>A hidden dialog whose child 0 (the window) closes the whole panel.</summary>

@@ -3,6 +3,9 @@
 //   call Type.Method [args]   a public method of the active scene's component of that type, as a button's OnClick
 //   wait SECONDS              virtual seconds
 //   scene                     prints the active scene
+//   tap NAME [N]              presses the Button of the active object of that name (the Nth, from 1, in hierarchy order)
+//   type NAME TEXT            sets the text of the active InputField of that name
+//   show                      prints every active Text and InputField, one a line with its object's name
 //   quit
 using System;
 using System.IO;
@@ -10,6 +13,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 namespace Host
 {
@@ -18,11 +22,14 @@ namespace Host
 		public static int Main(string[] args)
 		{
 			string data = Path.Combine(Directory.GetCurrentDirectory(), "data");
+			// A fixed port keeps the addresses the game saves (news banners) the same from run to run.
+			int port = 8780;
 			for (int i = 0; i < args.Length - 1; i++)
 			{
 				if (args[i] == "--data") data = Path.GetFullPath(args[i + 1]);
+				if (args[i] == "--port") port = int.Parse(args[i + 1]);
 			}
-			GameServer.Server server = Boot.Start(data);
+			GameServer.Server server = Boot.Start(data, port);
 			try
 			{
 				Boot.Launch();
@@ -42,10 +49,11 @@ namespace Host
 		public static int sceneLoads;
 		static bool registered;
 
-		public static GameServer.Server Start(string dataDir)
+		/// <summary>Port 0: a free port.</summary>
+		public static GameServer.Server Start(string dataDir, int port = 0)
 		{
 			GameServer.Server server = new GameServer.Server(AppContext.BaseDirectory);
-			server.Start();
+			server.Start(port);
 			BundlesReferences.URL_ASSETBUNDLE = server.Url + "/patch/";
 			ServerConnection.hosturl = server.Url;
 			Directory.CreateDirectory(dataDir);
@@ -86,7 +94,8 @@ namespace Host
 			string line;
 			while ((line = input.ReadLine()) != null)
 			{
-				string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+				line = line.Trim();
+				string[] words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 				if (words.Length == 0) continue;
 				switch (words[0])
 				{
@@ -102,6 +111,20 @@ namespace Host
 					case "call":
 						output.WriteLine(Call(words[1], words.Skip(2).ToArray()));
 						Boot.Idle();
+						break;
+					case "tap":
+						// The name may hold spaces ("GameObject (1)"); a last word that is a number is N.
+						int n = words.Length > 2 && int.TryParse(words[words.Length - 1], out n) ? n : 0;
+						output.WriteLine(Tap(string.Join(" ", words.Skip(1).Take(words.Length - (n > 0 ? 2 : 1))), Math.Max(n, 1)));
+						Boot.Idle();
+						break;
+					case "type":
+						string rest = line.Substring(4).TrimStart();
+						output.WriteLine(Type(words[1], rest.Length > words[1].Length ? rest.Substring(words[1].Length + 1) : ""));
+						break;
+					case "show":
+						foreach (Component c in Active<Component>(null).Where(c => c is Text || c is InputField))
+							output.WriteLine(c.name + ": " + (c is Text t ? t.text : ((InputField)c).text));
 						break;
 					default:
 						output.WriteLine("unknown command: " + words[0]);
@@ -120,18 +143,58 @@ namespace Host
 			if (type == null) return "call: no type " + typeName;
 			UnityEngine.Object component = UnityEngine.Object.FindObjectOfType(type);
 			if (component == null) return "call: no active " + typeName;
-			MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
-				.FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == args.Length);
-			if (method == null) return "call: no method " + methodName + " with " + args.Length + " arguments";
-			ParameterInfo[] ps = method.GetParameters();
-			object[] values = new object[args.Length];
-			for (int i = 0; i < args.Length; i++)
+			// The overload whose parameters the words convert to.
+			foreach (MethodInfo method in type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
+				.Where(m => m.Name == methodName && m.GetParameters().Length == args.Length))
 			{
-				Type p = ps[i].ParameterType;
-				values[i] = p.IsEnum ? Enum.Parse(p, args[i]) : Convert.ChangeType(args[i], p, System.Globalization.CultureInfo.InvariantCulture);
+				ParameterInfo[] ps = method.GetParameters();
+				object[] values = new object[args.Length];
+				try
+				{
+					for (int i = 0; i < args.Length; i++)
+					{
+						Type p = ps[i].ParameterType;
+						values[i] = p.IsEnum ? Enum.Parse(p, args[i]) : Convert.ChangeType(args[i], p, System.Globalization.CultureInfo.InvariantCulture);
+					}
+				}
+				catch (Exception e) when (e is FormatException || e is InvalidCastException || e is ArgumentException || e is OverflowException) { continue; }
+				Handle(() => method.Invoke(method.IsStatic ? null : component, values));
+				return "called " + target;
 			}
-			method.Invoke(method.IsStatic ? null : component, values);
-			return "called " + target;
+			return "call: no method " + methodName + " with " + args.Length + " arguments of those types";
+		}
+
+		/// <summary>Presses the Button of the Nth active object of that name, as a player's tap runs its onClick.</summary>
+		public static string Tap(string name, int n = 1)
+		{
+			Button button = Active<Button>(name).Skip(n - 1).FirstOrDefault();
+			if (button == null) return "tap: no active button " + name + (n > 1 ? " " + n : "");
+			Handle(() => button.onClick.Invoke());
+			return "tapped " + name;
+		}
+
+		/// <summary>Sets the text of the active InputField of that name, as a player's typing does.</summary>
+		public static string Type(string name, string text)
+		{
+			InputField field = Active<InputField>(name).FirstOrDefault();
+			if (field == null) return "type: no active field " + name;
+			field.text = text;
+			return "typed " + name;
+		}
+
+		/// <summary>The active components of type T in hierarchy order, those on objects of that name where a name is given.</summary>
+		static T[] Active<T>(string name) where T : Component
+		{
+			return UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null)
+				.SelectMany(t => t.GetComponentsInChildren<T>()).Where(c => name == null || c.name == name).ToArray();
+		}
+
+		/// <summary>An exception in a handler is logged as the Unity player logs it, and the frames go on.</summary>
+		static void Handle(Action handler)
+		{
+			try { handler(); }
+			catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+			catch (Exception e) { Debug.LogException(e); }
 		}
 	}
 }

@@ -1,7 +1,7 @@
 // Stand-in for the game's own game server and patch server: one HttpListener on 127.0.0.1.
 //
 // Contract: new Server(dataRoot) (dataRoot holds Resources/ and AssetBundles/, i.e. the Game output
-// folder), Start(), Url ("http://127.0.0.1:PORT", no trailing slash), Stop().
+// folder), Start(port; 0 for a free one), Url ("http://127.0.0.1:PORT", no trailing slash), Stop().
 // The host sets BundlesReferences.URL_ASSETBUNDLE = Url + "/patch/" and ServerConnection.hosturl = Url.
 //
 // Patch server (GET; HEAD answers the same headers with Content-Length and no body):
@@ -95,17 +95,18 @@ namespace GameServer
 			State = new State(Data);
 		}
 
-		public void Start()
+		/// <summary>Listens on that port, or on a free one for port 0.</summary>
+		public void Start(int fixedPort = 0)
 		{
 			MakeBundles();
 			if (routes == null) routes = FindRoutes();
 			for (int attempt = 0; ; attempt++)
 			{
-				int port = FreePort();
+				int port = fixedPort != 0 ? fixedPort : FreePort();
 				var l = new HttpListener();
 				l.Prefixes.Add("http://127.0.0.1:" + port + "/");
 				try { l.Start(); }
-				catch (HttpListenerException) { if (attempt < 10) continue; throw; }
+				catch (HttpListenerException) { if (fixedPort == 0 && attempt < 10) continue; throw; }
 				listener = l;
 				Url = "http://127.0.0.1:" + port;
 				break;

@@ -127,13 +127,8 @@ namespace UnityEngine
 		public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
 		public static void LogError(object message) { Write("Error: ", message); }
 		public static void LogError(object message, Object context) { Write("Error: ", message); }
-		public static void LogException(Exception exception) { Write("Exception: ", exception.GetType().Name + ": " + exception.Message + " " + FirstFrame(exception)); }
-		static string FirstFrame(Exception e)
-		{
-			string st = e.StackTrace ?? "";
-			int n = st.IndexOf('\n');
-			return (n < 0 ? st : st.Substring(0, n)).Trim();
-		}
+		// The exception on one line, then its stack, as the player's log has it.
+		public static void LogException(Exception exception) { Console.Out.WriteLine(exception.GetType().Name + ": " + exception.Message + "\n" + exception.StackTrace); }
 	}
 
 	public static class PlayerPrefs

@@ -22,8 +22,15 @@ namespace UnityEngine.UI
 		public float value;
 	}
 
+	// The text shows in its textComponent, as typed.
 	public class InputField : Selectable
 	{
-		public string text = "";
+		string value = "";
+		public Text textComponent { get; set; }
+		public string text
+		{
+			get { return value; }
+			set { this.value = value ?? ""; if (textComponent != null) textComponent.text = this.value; }
+		}
 	}
 }
