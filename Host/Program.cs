@@ -169,6 +169,7 @@ namespace Host
 		{
 			Button button = Active<Button>(name).Skip(n - 1).FirstOrDefault();
 			if (button == null) return "tap: no active button " + name + (n > 1 ? " " + n : "");
+			if (!button.interactable) return "tap: " + name + " is not interactable";
 			Handle(() => button.onClick.Invoke());
 			return "tapped " + name;
 		}
