@@ -150,6 +150,14 @@ namespace Host
 			Button(game.pnlPvpDefeat, "btnPvp", "OK", game.GoToPvp);
 			game.pnlPvpExtra = Obj(canvas, "pnlPvpExtra", false);
 			game.pnlPreview = Obj(canvas, "pnlPreview", false);
+			game.txtUsernameP = Add<Text>(game.pnlPreview, "txtUsernameP", true);
+			game.txtPointP = Add<Text>(game.pnlPreview, "txtPointP", true);
+			game.txtRankP = Add<Text>(game.pnlPreview, "txtRankP", true);
+			game.txtPlayerLvlp = Add<Text>(game.pnlPreview, "txtPlayerLvlp", true);
+			game.txtUsernameE = Add<Text>(game.pnlPreview, "txtUsernameE", true);
+			game.txtPointE = Add<Text>(game.pnlPreview, "txtPointE", true);
+			game.txtRankE = Add<Text>(game.pnlPreview, "txtRankE", true);
+			game.txtPlayerLvle = Add<Text>(game.pnlPreview, "txtPlayerLvle", true);
 			game.pnlBGGameOver = Obj(canvas, "pnlBGGameOver", false);
 
 			// Pause: child 0 is the window that closes the panel; the stars sit in its child 1.
@@ -176,6 +184,7 @@ namespace Host
 				int id = i;
 				game.tutorials[i] = Obj(game.pnlTutorial, "tutorial" + i, false);
 				game.tutorials[i].AddComponent<Button>().onClick.AddListener(() => game.NextTutorial(id));
+				Add<Text>(game.tutorials[i], "txtTutorial", true).text = "tutorial" + i;
 			}
 
 			// Icon tables indexed by enums and star conditions.
