@@ -74,16 +74,26 @@ namespace Host
 			Idle();
 		}
 
-		/// <summary>Runs frames while requests, scene loads and their timers go on.</summary>
+		/// <summary>Runs frames while requests, scene loads and their timers go on; stops as soon as a battle's QTE
+		/// opens, and runs a tap's worth (0.1 s) while one is open, so the next line lands inside its window.</summary>
 		public static void Idle()
 		{
+			if (QteOpen()) { EngineHost.RunSeconds(0.1f); return; }
 			int loads, guard = 0;
 			do
 			{
 				loads = sceneLoads;
-				EngineHost.RunSeconds(2);
+				float end = Time.unscaledTime + 2f - 0.0001f;
+				while (Time.unscaledTime < end && !QteOpen()) EngineHost.Frame();
+				if (QteOpen()) return;
 				EngineHost.Settle(60);
 			} while (loads != sceneLoads && ++guard < 20);
+		}
+
+		static bool QteOpen()
+		{
+			QTAControl qta = QTAControl._current;
+			return qta != null && (qta.qtaCircle.activeSelf || qta.qtaSeries.activeSelf || qta.qtaRoullette.activeSelf || qta.qtaBar.activeSelf);
 		}
 	}
 

@@ -7,6 +7,8 @@
 //     <time> <Method> [arg]    an animation event: <time> seconds into the state, Method(arg) is called by name
 //                              on the scripts of the Animator's own GameObject (arg: int, float or string)
 //     next <State>             when the state ends (at its length, by default its last event's time) go to State
+//     curve <child> scale <from> <to>   the clip animates the uniform localScale of the child at that path
+//                              from one value to the other over the state's length
 //   param <Name>             (anywhere) declares a parameter for Animator.parameters; "on" lines declare theirs too
 // Lines starting with '#' are comments. A state without "next" holds until something else enters a state.
 using System;
@@ -24,6 +26,7 @@ namespace UnityEngine
 		public List<KeyValuePair<string, string>> conditions = new List<KeyValuePair<string, string>>();
 		public List<(float time, string method, string arg)> events = new List<(float, string, string)>();
 		public string next;
+		public List<(string child, float from, float to)> curves = new List<(string, float, float)>();
 		public float Length { get { return length ?? (events.Count > 0 ? events.Max(e => e.time) : 0f); } }
 
 		internal static List<AnimatorState> Parse(string text, List<string> parameters)
@@ -52,6 +55,8 @@ namespace UnityEngine
 					else cur.conditions.Add(new KeyValuePair<string, string>(p[1].Substring(0, eq), p[1].Substring(eq + 1).ToLowerInvariant()));
 				}
 				else if (p[0] == "next" && p.Length > 1) cur.next = p[1];
+				else if (p[0] == "curve" && p.Length > 4 && p[2] == "scale")
+					cur.curves.Add((p[1], float.Parse(p[3], CultureInfo.InvariantCulture), float.Parse(p[4], CultureInfo.InvariantCulture)));
 				else if (float.TryParse(p[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float t) && p.Length > 1)
 					cur.events.Add((t, p[1], p.Length > 2 ? string.Join(" ", p.Skip(2)) : null));
 			}
@@ -171,6 +176,8 @@ namespace UnityEngine
 			if (s == null) return;
 			int gen = entered;
 			stateTime += dt * speed;
+			foreach (var c in s.curves)
+				transform.Find(c.child).localScale = Vector3.one * Mathf.Lerp(c.from, c.to, s.Length > 0 ? stateTime / s.Length : 1f);
 			while (entered == gen && nextEvent < s.events.Count && s.events[nextEvent].time <= stateTime)
 			{
 				var e = s.events[nextEvent++];
