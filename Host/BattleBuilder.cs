@@ -118,7 +118,9 @@ namespace Host
 			game.pnlVictory.AddComponent<Button>().onClick.AddListener(() => game.ShowOverview(0));
 
 			game.pnlOverview = Obj(canvas, "pnlOverview", false);
+			// Children 6 to 8 and 10 animate at the end; child 11 offers the extra loot for a rewarded video.
 			for (int i = 0; i < 12; i++) Obj(game.pnlOverview, "part" + i, i != 11);
+			Button(game.pnlOverview.transform.GetChild(11).gameObject, "btnWatchAd", "WATCH AD", game.ShowAd);
 			game.pnlOverviewStageName = Obj(game.pnlOverview, "pnlOverviewStageName", true);
 			Add<Text>(game.pnlOverviewStageName, "label", true);
 			Add<Text>(game.pnlOverviewStageName, "txtStageName", true);

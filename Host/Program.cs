@@ -74,8 +74,9 @@ namespace Host
 			Idle();
 		}
 
-		/// <summary>Runs frames while requests, scene loads and their timers go on; stops as soon as a battle's QTE
-		/// opens, and runs a tap's worth (0.1 s) while one is open, so the next line lands inside its window.</summary>
+		/// <summary>Runs frames while requests, scene loads and their timers go on. In a battle it stops as soon as a
+		/// QTE opens (waiting up to 30 s for the turn of a hero whose special is queued by hand), and runs a tap's
+		/// worth (0.1 s) while one is open, so the next line lands inside the QTE's window.</summary>
 		public static void Idle()
 		{
 			if (QteOpen()) { EngineHost.RunSeconds(0.1f); return; }
@@ -84,10 +85,16 @@ namespace Host
 			{
 				loads = sceneLoads;
 				float end = Time.unscaledTime + 2f - 0.0001f;
-				while (Time.unscaledTime < end && !QteOpen()) EngineHost.Frame();
+				while ((Time.unscaledTime < end || SpecialQueued() && Time.unscaledTime < end + 28f) && !QteOpen()) EngineHost.Frame();
 				if (QteOpen()) return;
 				EngineHost.Settle(60);
 			} while (loads != sceneLoads && ++guard < 20);
+		}
+
+		static bool SpecialQueued()
+		{
+			GameControl game = GameControl._current;
+			return game != null && !game.isAuto && game.isStarted && game.heroes.Any(h => h.isSpecial);
 		}
 
 		static bool QteOpen()
@@ -178,6 +185,9 @@ namespace Host
 		public static string Tap(string name, int n = 1)
 		{
 			Button button = Active<Button>(name).Skip(n - 1).FirstOrDefault();
+			// A 3D object with a collider (a battle unit) is touched: pressed and released over two frames.
+			Collider collider = button == null ? Active<Collider>(name).Skip(n - 1).FirstOrDefault() : null;
+			if (collider != null) { EngineHost.Touch(collider.gameObject); return "touched " + name; }
 			if (button == null) return "tap: no active button " + name + (n > 1 ? " " + n : "");
 			if (!button.interactable) return "tap: " + name + " is not interactable";
 			Handle(() => button.onClick.Invoke());

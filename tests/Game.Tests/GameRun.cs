@@ -53,6 +53,13 @@ namespace Game.Tests
 			return r;
 		}
 
+		public string Tap(string name)
+		{
+			string r = Host.Commands.Tap(name);
+			Host.Boot.Idle();
+			return r;
+		}
+
 		public string Scene { get { return SceneManager.GetActiveScene().name; } }
 
 		public string Log { get { return log.ToString(); } }

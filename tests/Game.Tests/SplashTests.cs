@@ -23,7 +23,7 @@ namespace Game.Tests
 				Host.Boot.Idle();
 				Assert.True(GameControl.isTutorial);
 				Assert.Equal(0, GameControl.lvlIdx);
-				Assert.Contains("no builder for scene battle", game.Log);
+				Assert.Equal("battle", game.Scene);
 			}
 		}
 

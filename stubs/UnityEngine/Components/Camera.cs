@@ -55,10 +55,16 @@ namespace UnityEngine
 		public Transform transform => collider != null ? collider.transform : null;
 	}
 
-	// No physics here: nothing is hit.
+	// No physics here: a ray hits only the object a touch is on (EngineHost.Touch), while its collider is enabled.
 	public static class Physics
 	{
-		public static bool Raycast(Ray ray, out RaycastHit hit) { hit = default; return false; }
+		public static bool Raycast(Ray ray, out RaycastHit hit)
+		{
+			GameObject g = Input.touched;
+			Collider c = g != null && g.activeInHierarchy && (Input.GetMouseButton(0) || Input.GetMouseButtonUp(0)) ? g.GetComponent<Collider>() : null;
+			hit = new RaycastHit { collider = c != null && c.enabled ? c : null };
+			return hit.collider != null;
+		}
 		public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance) => new RaycastHit[0];
 	}
 

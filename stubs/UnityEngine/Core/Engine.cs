@@ -540,7 +540,9 @@ namespace UnityEngine
 			float end = Time.unscaledTime + maxVirtualSeconds;
 			while (Busy && Time.unscaledTime < end) Engine.Frame();
 		}
-		public static void Reset() { Engine.Reset(); }
+		public static void Reset() { Engine.Reset(); Input.touched = null; }
+		/// <summary>A finger pressed on the object in the next frame and lifted in the one after (a ray from the camera hits it).</summary>
+		public static void Touch(GameObject target) { Input.touched = target; Input.downFrame = Time.frameCount + 1; Input.upFrame = Time.frameCount + 2; }
 		internal static void RaiseSceneLoaded(string name) { SceneLoaded?.Invoke(name); }
 	}
 }

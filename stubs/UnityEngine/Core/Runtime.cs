@@ -203,9 +203,12 @@ namespace UnityEngine
 		public static bool GetKey(string name) { return false; }
 		public static bool GetKeyDown(string name) { return false; }
 		public static bool GetKeyUp(string name) { return false; }
-		public static bool GetMouseButton(int button) { return false; }
-		public static bool GetMouseButtonDown(int button) { return false; }
-		public static bool GetMouseButtonUp(int button) { return false; }
+		// A touch the host makes on an object: pressed in the next frame, released in the one after.
+		internal static GameObject touched;
+		internal static int downFrame = -1, upFrame = -1;
+		public static bool GetMouseButton(int button) { return button == 0 && Time.frameCount >= downFrame && Time.frameCount < upFrame; }
+		public static bool GetMouseButtonDown(int button) { return button == 0 && Time.frameCount == downFrame; }
+		public static bool GetMouseButtonUp(int button) { return button == 0 && Time.frameCount == upFrame; }
 		public static bool GetButton(string name) { return false; }
 		public static bool GetButtonDown(string name) { return false; }
 		public static bool GetButtonUp(string name) { return false; }
