@@ -167,7 +167,8 @@ namespace Host
 			Add<Text>(game.pnlPause.transform.GetChild(0).gameObject, "txtTitle", true).text = "PAUSE";
 			StarGoals(Obj(game.pnlPause.transform.GetChild(0).gameObject, "pnlStars", true));
 			Button(game.pnlPause.transform.GetChild(0).gameObject, "btnResume", "RESUME", () => game.Pause(false));
-			Button(game.pnlPause.transform.GetChild(0).gameObject, "btnExit", "EXIT", game.QuitToStage);
+			// Leaving from the pause runs time again first, then quits to the stage select.
+			Button(game.pnlPause.transform.GetChild(0).gameObject, "btnExit", "EXIT", game.NormalizeTime).GetComponent<Button>().onClick.AddListener(game.QuitToStage);
 			game.pnlPause2 = Dialog(canvas, "pnlPause2");
 			Button(game.pnlPause2.transform.GetChild(0).gameObject, "btnResume", "RESUME", () => game.Pause(false));
 			game.pnlSetting = Obj(canvas, "pnlSetting", false);

@@ -94,7 +94,8 @@ namespace Host
 		static bool SpecialQueued()
 		{
 			GameControl game = GameControl._current;
-			return game != null && !game.isAuto && game.isStarted && game.heroes.Any(h => h.isSpecial);
+			return game != null && !game.isAuto && game.isStarted
+				&& game.heroes.Any(h => h.isSpecial || h.isAttacking && h.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Special"));
 		}
 
 		static bool QteOpen()

@@ -1,0 +1,168 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class BattleTests
+	{
+		/// <summary>Runs frames until the condition holds (at most the given virtual seconds).</summary>
+		internal static void RunUntil(Func<bool> done, float max = 300f)
+		{
+			float end = Time.unscaledTime + max;
+			while (!done() && Time.unscaledTime < end) EngineHost.Frame();
+			Assert.True(done());
+		}
+
+		/// <summary>A returning player past the tutorial picks story stage N in the stage select and starts it.</summary>
+		internal static GameServer.Account StartStory(GameRun game, int stage, Action<GameServer.Account> setup = null)
+		{
+			game.LaunchReturning();
+			GameServer.Account account = game.Server.State.Accounts[PlayerData._current.userid];
+			account.tutorialidx = 5;
+			setup?.Invoke(account);
+			game.Call("MenuControl.RefreshPlayerData");
+			game.Call("MenuControl.OpenStageSelect");
+			game.Call("PlanetChooseControl.RotateStageToCamera", stage.ToString());
+			game.Call("PlanetChooseControl.ShowTeamPreview");
+			game.Call("PlanetChooseControl.StartGame");
+			return account;
+		}
+
+		static bool Shown(GameObject panel) { return panel.activeInHierarchy; }
+
+		[Fact]
+		public void TheFirstTutorialBattleFollowsItsPromptsToTheMenuWhereTheNextRunStarts()
+		{
+			using (GameRun game = new GameRun())
+			{
+				game.Launch();
+				EngineHost.RunSeconds(30);
+				Host.Boot.Idle();
+				Assert.Equal("battle", game.Scene);
+				GameControl battle = GameControl._current;
+				for (int i = 0; i < 3; i++) game.Tap("pnlDialog");
+				foreach (int prompt in new[] { 0, 1, 2, 8, 9, 3, 4 })
+				{
+					RunUntil(() => Shown(battle.tutorials[prompt]));
+					if (prompt == 8) Assert.Equal(0f, Time.timeScale);
+					game.Tap("tutorial" + prompt);
+					if (prompt == 1) Assert.Same(battle.enemies[1].gameObject, battle.enemyTarget);
+				}
+				Assert.Equal(1, battle.perfectQTACount);
+				RunUntil(() => Shown(battle.pnlDialog));
+				Assert.Equal(0, battle.enemies.Count);
+				game.Tap("pnlDialog");
+				RunUntil(() => Shown(battle.pnlVictory));
+				Assert.Equal(1, game.Server.State.Accounts[PlayerData._current.userid].tutorialStars[0].s1);
+				game.Tap("pnlVictory");
+				Assert.True(battle.pnlOverview.activeSelf);
+				game.Tap("btnOverviewMenu");
+				Assert.Equal("MainMenu", game.Scene);
+
+				game.Fresh();
+				game.Launch();
+				Assert.Equal("MainMenu", game.Scene);
+				Assert.True(SaveData._current.isFirstTutorialDone);
+			}
+		}
+
+		[Fact]
+		public void AStoryStageStartsFromTheStageSelectAndItsAutoWinBringsStarsLootAndExp()
+		{
+			using (GameRun game = new GameRun())
+			{
+				GameServer.Account account = StartStory(game, 1);
+				Assert.Equal("battle", game.Scene);
+				GameControl battle = GameControl._current;
+				Assert.False(GameControl.isTutorial);
+				Assert.Equal(1, GameControl.lvlIdx);
+				Assert.Equal(5, account.stamina);
+				int gundu = account.gundu;
+
+				game.Tap("btnSkip");
+				game.Call("GameControl.SetAuto", "True");
+				RunUntil(() => Shown(battle.pnlDialog));
+				game.Tap("pnlDialog");
+				RunUntil(() => Shown(battle.pnlVictory));
+				// Stage 1's goals: clear it, within 60 s, with no special skill (auto casts them).
+				Assert.True(battle.timeElapsed <= 60 && battle.skillCount > 0);
+				Assert.Equal(new[] { 1, 1, 0 }, new[] { account.stars[0].s1, account.stars[0].s2, account.stars[0].s3 });
+				Assert.Equal(gundu + 100, account.gundu);
+				Assert.Equal(20, account.heroes.Find(h => h.code == "H00_01").exp);
+				Assert.Equal(1f, battle.pnlVictory.transform.GetChild(2).GetChild(1).GetComponent<CanvasGroup>().alpha);
+
+				game.Tap("pnlVictory");
+				game.Tap("btnOverviewMenu");
+				Assert.Equal("MainMenu", game.Scene);
+				Assert.Equal(2, PlayerData._current.stageClearance[0].GetStar());
+				Assert.Equal(gundu + 100, PlayerData._current.gold);
+			}
+		}
+
+		[Fact]
+		public void AStageIsWonByHandWithAChosenTargetAQueuedSpecialAndAPerfectQte()
+		{
+			using (GameRun game = new GameRun())
+			{
+				GameServer.Account account = StartStory(game, 1);
+				GameControl battle = GameControl._current;
+				game.Tap("btnSkip");
+				RunUntil(() => battle.currStage == 1 && battle.isStarted);
+				HeroControl chosen = battle.enemies[1];
+				Assert.Equal("touched H01_01(Clone)", Host.Commands.Tap("H01_01(Clone)"));
+				EngineHost.RunSeconds(0.1f);
+				Assert.Same(chosen.gameObject, battle.enemyTarget);
+
+				// The call returns when the hero's turn opens the QTE; the ring is in the perfect band 1 s in.
+				game.Call("GameControl.QueueSpecial", "2", "0");
+				Assert.True(QTAControl._current.qtaCircle.activeSelf);
+				EngineHost.RunSeconds(1f);
+				game.Tap("qtaCircle");
+				Assert.Equal(1, battle.perfectQTACount);
+				float hp = chosen.HPRem;
+				RunUntil(() => chosen.HPRem < hp);
+
+				RunUntil(() => Shown(battle.pnlDialog));
+				game.Tap("pnlDialog");
+				RunUntil(() => Shown(battle.pnlVictory));
+				game.Tap("pnlVictory");
+				game.Tap("btnOverviewNextStage");
+				Assert.Equal("MainMenu", game.Scene);
+				Assert.Equal(2, PlanetChooseControl._current.stageActiveIdx);
+				Assert.Equal(1, account.stars[0].s1);
+			}
+		}
+
+		[Fact]
+		public void ATeamTooWeakLosesRetriesAndQuitsToTheStageSelectFromThePause()
+		{
+			using (GameRun game = new GameRun())
+			{
+				// The leader alone against stage 10.
+				GameServer.Account account = StartStory(game, 10, a => a.heroes.Find(h => h.code == "H06_01").team[0] = 0);
+				GameControl battle = GameControl._current;
+				Assert.Single(battle.heroes);
+				game.Tap("btnSkip");
+				game.Call("GameControl.SetDoubleSpeed");
+				Assert.Equal(2f, Time.timeScale);
+				RunUntil(() => Shown(battle.pnlDefeat));
+				Assert.Empty(account.stars);
+
+				game.Tap("btnRetry");
+				Assert.Equal("battle", game.Scene);
+				Assert.Equal(10, GameControl.lvlIdx);
+				Assert.Equal(0, account.stamina);
+				game.Tap("btnSkip");
+				RunUntil(() => GameControl._current.isStarted);
+				game.Tap("btnPause");
+				Assert.Equal(0f, Time.timeScale);
+				Assert.True(GameControl._current.pnlPause.activeSelf);
+				game.Tap("btnExit");
+				Assert.Equal("MainMenu", game.Scene);
+				Assert.True(MenuControl._current.pnlStageSelect.activeSelf);
+			}
+		}
+	}
+}
