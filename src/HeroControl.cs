@@ -985,6 +985,9 @@ public class HeroControl:MonoBehaviour
 		i++;
 
 		if (isCrit) {
+			if (!isProta) {
+				GameControl._current.criticalCount++;
+			}
 			GameUIControl._current.ShowStatus (gameObject, "CRITICIAL!", i * 0.5f);
 			i++;
 		}
@@ -2304,8 +2307,8 @@ public class HeroControl:MonoBehaviour
 
 	/// <summary>
 	/// This returns the first buff that passes its condition. Later passing copies are folded into
-	/// it, and the fold writes into the stored object. CHANCE and similar conditions are re-rolled
-	/// on every call.
+	/// a copy of it, so the stored buffs keep their own values. CHANCE and similar conditions are
+	/// re-rolled on every call.
 	/// </summary>
 	public BuffStatus GetBuff(string code, Skill.CondType cond = Skill.CondType.NONE){
 		BuffStatus bs = null;
@@ -2357,6 +2360,9 @@ public class HeroControl:MonoBehaviour
 				if (bs == null) {
 					bs = b;
 				} else {
+					if (buffOn.Contains (bs)) {
+						bs = new BuffStatus (bs.buffCode, bs.point, bs.dur, bs.isNegative, bs.isInstance, bs.cond, bs.condType, bs.secondDur, bs.exacPoint);
+					}
 					if (GetBuffType (code) == "STACK") {	
 						// STACK sums the flat values if the first match has any. Otherwise it sums
 						// the percentages.
