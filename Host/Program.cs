@@ -101,7 +101,7 @@ namespace Host
 		static bool QteOpen()
 		{
 			QTAControl qta = QTAControl._current;
-			return qta != null && (qta.qtaCircle.activeSelf || qta.qtaSeries.activeSelf || qta.qtaRoullette.activeSelf || qta.qtaBar.activeSelf);
+			return qta != null && GameControl._current != null && GameControl._current.isStarted && (qta.qtaCircle.activeSelf || qta.qtaSeries.activeSelf || qta.qtaRoullette.activeSelf || qta.qtaBar.activeSelf);
 		}
 	}
 
