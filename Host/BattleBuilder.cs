@@ -71,7 +71,6 @@ namespace Host
 			GameObject sound = Obj(root, "Sound", true);
 			game.bgmSources = new AudioSource[] { Add<AudioSource>(sound, "BGM", true) };
 			game.sfxSources = new AudioSource[] { Add<AudioSource>(sound, "SFX", true) };
-			game.asVictory = Add<AudioSource>(sound, "asVictory", true);
 
 			// Battle UI: the turn bar holds the two icon templates as children 0 and 1.
 			game.pnlGameUI = Obj(canvas, "pnlGameUI", true);
@@ -136,7 +135,6 @@ namespace Host
 			game.txtNoItem = Obj(game.pnlOverview, "txtNoItem", false);
 			game.txtGundu = Add<Text>(game.pnlOverview, "txtGundu", true);
 			game.txtGunduBonus = Add<Text>(game.pnlOverview, "txtGunduBonus", true);
-			game.heroVictoryStages = Obj(root, "heroVictoryStages", false);
 			game.pnlTeamMembers = Objs(game.pnlOverview, "pnlTeamMember", 3);
 			game.pnlTeamExtras = Objs(game.pnlOverview, "pnlTeamExtra", 3);
 
@@ -160,7 +158,6 @@ namespace Host
 			game.txtPointE = Add<Text>(game.pnlPreview, "txtPointE", true);
 			game.txtRankE = Add<Text>(game.pnlPreview, "txtRankE", true);
 			game.txtPlayerLvle = Add<Text>(game.pnlPreview, "txtPlayerLvle", true);
-			game.pnlBGGameOver = Obj(canvas, "pnlBGGameOver", false);
 
 			// Pause: child 0 is the window that closes the panel; the stars sit in its child 1.
 			game.pnlPause = Dialog(canvas, "pnlPause");
