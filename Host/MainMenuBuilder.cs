@@ -84,7 +84,6 @@ namespace Host
 			menu.pnlHelp = Obj(canvas, "pnlHelp", false);
 			menu.pnlPeek = Dialog(canvas, "pnlPeek");
 			menu.pnlPeek.AddComponent<GachaPeekControl>();
-			menu.pnlPack = new GameObject[] { Obj(canvas, "pnlPack", false) };
 			menu.pnlRate = Obj(canvas, "pnlRate", false);
 			menu.pnlCodex = Obj(canvas, "pnlCodex", false);
 			menu.pnlCodexStar = Obj(menu.pnlCodex, "pnlCodexStar", true);
@@ -102,6 +101,31 @@ namespace Host
 			menu.pnlShop = shop.gameObject;
 			HeroShopControl heroShop = Add<HeroShopControl>(canvas, "pnlHeroShop", false);
 			heroShop.bgItemRarity = new Color[4];
+			// The tabs; each footer's refresh button asks first; the gacha tab's pulls (one a hero gacha list);
+			// the limited tab's pack cards, each opening its pack window.
+			for (int i = 0; i < shop.tabs.Length; i++) { int tab = i; shop.tabs[i].onClick.AddListener(() => shop.ChangeTab(tab)); }
+			shop.pnlRefreshConfirm = RefreshConfirm(shop.pnlFooter = Obj(shop.gameObject, "pnlFooter", false), shop.RefreshShop);
+			heroShop.pnlRefreshConfirm = RefreshConfirm(heroShop.pnlFooter = Obj(heroShop.gameObject, "pnlFooter", true), heroShop.RefreshShop);
+			shop.pnlListingGacha = Obj(shop.gameObject, "pnlListingGacha", false);
+			shop.pnlListingPackages = Obj(shop.gameObject, "pnlListingPackages", false);
+			for (int i = 0; i < 3; i++)
+			{
+				int type = i;
+				Button pull = Add<Button>(shop.pnlListingGacha, "btnGacha", true);
+				Add<Text>(pull.gameObject, "Text", true).text = WordingControl.GetLocalizedString("GACHA_NAME_0" + (i + 1));
+				pull.onClick.AddListener(() => PlayerData.GetCurrent().GetGachaHero(type, codes => menu.ShowOpenedGacha(codes), menu.ShowError));
+			}
+			menu.pnlPack = new GameObject[2];
+			for (int i = 0; i < menu.pnlPack.Length; i++)
+			{
+				int pack = i;
+				Add<Button>(shop.pnlListingPackages, "btnPack", true).onClick.AddListener(() => menu.OpenPack(pack));
+				menu.pnlPack[i] = Dialog(canvas, "pnlPack");
+				GameObject window = menu.pnlPack[i].transform.GetChild(0).gameObject;
+				foreach (string text in new[] { "txtPackName", "txtPackPrice", "txtPackLimit" }) Add<Text>(window, text, true);
+				Add<Button>(window, "btnBuyPack", true);
+				Add<Button>(window, "btnClosePack", true).onClick.AddListener(window.GetComponent<ImageCloseAnimation>().CloseAnimation);
+			}
 			menu.pnlHeroShop = heroShop.gameObject;
 
 			// Heroes: the three hero lists share one hero detail, which holds the power-up, rank-up,
@@ -267,6 +291,15 @@ namespace Host
 			menu.tutorialChapterStarts = new int[] { 0, 5, 13, 18, 24 };
 
 			root.SetActive(true);
+		}
+
+		/// <summary>The footer's refresh button opens the confirm popup, whose button refreshes.</summary>
+		static GameObject RefreshConfirm(GameObject footer, UnityEngine.Events.UnityAction refresh)
+		{
+			PopupControl confirm = Add<PopupControl>(footer.transform.parent.gameObject, "pnlRefreshConfirm", false);
+			Add<Button>(footer, "btnRefresh", true).onClick.AddListener(confirm.Open);
+			Add<Button>(confirm.gameObject, "btnConfirmRefresh", true).onClick.AddListener(refresh);
+			return confirm.gameObject;
 		}
 
 		static GameObject Obj(GameObject parent, string name, bool active)

@@ -428,7 +428,7 @@ public class HeroShopControl : MonoBehaviour
             }
             else if (N["errorcode"].AsInt == 111)
             {
-                MenuControl._current.ShowError(null, WordingControl.GetLocalizedString("UI_SHOP_08"), 9101);
+                MenuControl._current.ShowError(null, WordingControl.GetLocalizedString("UI_SHOP_08"), 9103);
             }
         }
     }

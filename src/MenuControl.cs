@@ -262,7 +262,8 @@ public class MenuControl : MonoBehaviour {
 	/// <summary>
 	/// Codes in twoBtnErrorCode get a second button to the screen that fixes the error; any other
 	/// nonzero code is fatal and its button goes back to the title. Code 0 shows the text as it is
-	/// and keeps the current callback.
+	/// and clears the callback, so its OK sends nothing (a request that did not reach the server
+	/// sets its retry again: ServerConnection).
 	/// </summary>
 	public void ShowError (string error, int errorcode = 0) {
 		Transform box = pnlError.transform.GetChild(0);
@@ -325,6 +326,7 @@ public class MenuControl : MonoBehaviour {
 				}
 			}
 		} else {
+			SetErrorCallback(null);
 			Debug.Log(error);
 			pnlError.SetActive(true);
 			box.GetChild(1).GetComponent<Text>().text = error;
@@ -824,6 +826,11 @@ public class MenuControl : MonoBehaviour {
 	/// reopens its stage detail or team preview, any other screen simply stays.
 	/// </summary>
 	public void OpenShopFromPlanetChoose (int tab) {
+		if (pnlShop.activeSelf) {
+			// From a message over the open shop: only the tab changes.
+			pnlShop.GetComponent<ShopControl>().ChangeTab(tab);
+			return;
+		}
 		ShopControl.currTab = tab;
 		ShopControl.shopCloseCallback = null;
 		if (pnlStageSelect.activeSelf) {
@@ -907,6 +914,35 @@ public class MenuControl : MonoBehaviour {
 
 	public void ClosePeek () {
 		pnlPeek.transform.GetChild(0).GetComponent<ImageCloseAnimation>().CloseAnimation();
+	}
+
+	/// <summary>
+	/// A pack card of the shop's limited tab (6): pack window idx shows the shop's cocoa pack idx
+	/// (ShopControl.kokoPackageList) with its price and its purchase log against the limit; its
+	/// button buys the pack while under the limit and says sold out at it.
+	/// </summary>
+	public void OpenPack (int idx) {
+		ShopControl.ShopItem pack = ShopControl.kokoPackageList[idx];
+		ShopControl.GetBuyLog(pack.itemId, (result) => {
+			DismissLoading();
+			JSONNode n = JSON.Parse(result);
+			bool soldOut = n["data"]["bought"].AsInt >= n["data"]["maxbuy"].AsInt;
+			Transform window = pnlPack[idx].transform.GetChild(0);
+			window.GetChild(0).GetComponent<Text>().text = pack.itemId;
+			window.GetChild(1).GetComponent<Text>().text = pnlShop.GetComponent<ShopControl>().GetPrice(pack.itemId, false);
+			window.GetChild(2).GetComponent<Text>().text = n["data"]["bought"].AsInt + "/" + n["data"]["maxbuy"].AsInt;
+			Button buy = window.GetChild(3).GetComponent<Button>();
+			buy.onClick.RemoveAllListeners();
+			buy.onClick.AddListener(() => {
+				pnlPack[idx].SetActive(false);
+				if (soldOut) {
+					ShowError(WordingControl.GetLocalizedString("UI_SHOP_NOTIF_01"));
+				} else {
+					pnlShop.GetComponent<ShopControl>().BuyKokoPack(pack.itemId);
+				}
+			});
+			pnlPack[idx].SetActive(true);
+		}, ShowError);
 	}
 
 	public bool CheckActivePackWindow () {

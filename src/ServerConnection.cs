@@ -4,7 +4,8 @@ using UnityEngine;
 /// <summary>
 /// Posts a form to the game server from a coroutine on the owner. An HTTP answer goes raw to
 /// onComplete, whatever its result field says (the callers decode it); no answer or an HTTP error
-/// goes to onError with readable text and code 0, so the error dialog keeps its retry.
+/// goes to onError with readable text and code 0; the menu's error dialog then re-sends the same
+/// request, the one retry a message keeps.
 /// </summary>
 public class ServerConnection
 {
@@ -39,7 +40,11 @@ public class ServerConnection
 		{
 			Debug.Log("Post " + url + " failed: " + www.error);
 			if (onError != null)
+			{
 				onError("Connection failed. Please check your connection and try again.", (int)Error.OK);
+				if (owner is MenuControl)
+					((MenuControl)owner).SetErrorCallback(() => SendPost(url, form, onComplete, onError));
+			}
 			yield break;
 		}
 

@@ -142,6 +142,7 @@ namespace GameServer
 			new Premium { code = "premiumenergy3", amount = 30, koko = 25 },
 			new Premium { code = "premiumpack1", amount = 1, koko = 100, maxbuy = 1, contents = new[] { ("GUNDU", 20000), ("EL_01", 5), ("EL_02", 5), ("STAMINA", 10), ("COSTUME_H00", 1) } },
 			new Premium { code = "premiumpack2", amount = 1, sku = "pack_starter", maxbuy = 1, contents = new[] { ("KOKO", 100), ("GUNDU", 50000), ("HGACHA", 0) } },
+			new Premium { code = "premiumpack3", amount = 1, koko = 300, maxbuy = 3, contents = new[] { ("GUNDU", 50000), ("STAMINA", 30), ("IGACHA", 0) } },
 		};
 
 		static readonly int[] AdAmount = { 0, 500, 5, 5 };
