@@ -69,6 +69,11 @@ namespace Host
 			// Dialogs: child 0 is the window whose close animation hides the panel.
 			menu.pnlLoading = Obj(canvas, "pnlLoading", false);
 			menu.pnlError = Dialog(canvas, "pnlError");
+			// The message: title, text, OK (its callback; Back presses it) and the second button of a two-button code.
+			GameObject box = menu.pnlError.transform.GetChild(0).gameObject;
+			foreach (string text in new[] { "txtTitle", "txtMessage" }) Add<Text>(box, text, true);
+			Add<Button>(box, "btnOK", true).onClick.AddListener(menu.ErrorCallback);
+			Add<Text>(Add<Button>(box, "btnSecond", false).gameObject, "Text", true);
 			menu.pnlLoadGame = Dialog(canvas, "pnlLoadGame");
 			Add<Text>(menu.pnlLoadGame.transform.GetChild(0).gameObject, "Title", true);
 			menu.txtLoadGame = Add<Text>(menu.pnlLoadGame.transform.GetChild(0).gameObject, "txtLoadGame", true);
@@ -79,6 +84,7 @@ namespace Host
 			gotItem.PopUpMessage = Add<Text>(gotItem.gameObject, "PopUpMessage", true);
 			gotItem.quantityText = Add<Text>(gotItem.gameObject, "quantityText", true);
 			gotItem.popUpIcon = Add<Image>(gotItem.gameObject, "popUpIcon", true).gameObject;
+			Add<Button>(gotItem.gameObject, "btnGotItem", true).onClick.AddListener(gotItem.closeMenu);
 			menu.pnlGotItem = gotItem.gameObject;
 			menu.pnlItemDetail = Add<ItemDetailControl>(canvas, "pnlItemDetail", false).gameObject;
 			menu.pnlHelp = Obj(canvas, "pnlHelp", false);
@@ -87,6 +93,8 @@ namespace Host
 			menu.pnlRate = Obj(canvas, "pnlRate", false);
 			menu.pnlCodex = Obj(canvas, "pnlCodex", false);
 			menu.pnlCodexStar = Obj(menu.pnlCodex, "pnlCodexStar", true);
+			menu.txtCodexName = Add<Text>(menu.pnlCodex, "txtCodexName", true);
+			menu.txtCodexTitle = Add<Text>(menu.pnlCodex, "txtCodexTitle", true);
 			for (int i = 0; i < 5; i++) Obj(menu.pnlCodexStar, "star" + i, true);
 
 			// Shops.
@@ -107,6 +115,12 @@ namespace Host
 			shop.pnlRefreshConfirm = RefreshConfirm(shop.pnlFooter = Obj(shop.gameObject, "pnlFooter", false), shop.RefreshShop);
 			heroShop.pnlRefreshConfirm = RefreshConfirm(heroShop.pnlFooter = Obj(heroShop.gameObject, "pnlFooter", true), heroShop.RefreshShop);
 			shop.pnlListingGacha = Obj(shop.gameObject, "pnlListingGacha", false);
+			shop.pnlListingSlot = Obj(shop.gameObject, "pnlListingSlot", false);
+			GameObject slots = Obj(shop.pnlListingSlot, "Content", true);
+			shop.txtCurrHero = Add<Text>(slots, "txtCurrHero", true); shop.txtAfterHero = Add<Text>(slots, "txtAfterHero", true);
+			shop.txtCurrInven = Add<Text>(slots, "txtCurrInven", true); shop.txtAfterInven = Add<Text>(slots, "txtAfterInven", true);
+			Add<Button>(slots, "btnHeroSlot", true).onClick.AddListener(() => shop.BuySlot(0));
+			Add<Button>(slots, "btnItemSlot", true).onClick.AddListener(() => shop.BuySlot(1));
 			shop.pnlListingPackages = Obj(shop.gameObject, "pnlListingPackages", false);
 			for (int i = 0; i < 3; i++)
 			{

@@ -222,6 +222,9 @@ public class PvpShopControl : MonoBehaviour
         int appver = PlayerData.GetCurrent().ServerStatus(status["appver"].ToString());
         if (status["result"].AsInt == 1 && appver == 1) {
             MenuControl._current.RefreshPlayerData();
+            // data is "code;amount": an item drawn at once, or a hero gacha or selector sent to the mail.
+            string[] got = status["data"].Value.Split(';');
+            MenuControl._current.pnlGotItem.GetComponent<ItemGetPopupController>().ItemGetPopUp(got[0], got.Length > 1 ? int.Parse(got[1]) : 1, got[0] == "HGACHA" || got[0] == "SELECTOR");
             MenuControl._current.OpenGetItem();
             // After a purchase the list is fetched again, and RefreshList rebuilds every row from
             // the new data.

@@ -251,7 +251,7 @@ namespace GameServer
 			return Req.Ok(amount + ":1;");
 		}
 
-		// ---- PvP shop: bought with PvP points; gachas are drawn at once, selectors arrive as mail ----
+		// ---- PvP shop: bought with PvP points; item gachas are drawn at once, hero gachas and selectors arrive as mail ----
 
 		static readonly (string code, int amount, int price)[] pvpShop =
 		{
@@ -276,7 +276,7 @@ namespace GameServer
 			if (x.code == "HGACHA" && r.S.HeroSlotsFull(a)) return Req.Err(141);
 			if (x.code == "IGACHA" && r.S.ItemSlotsFull(a)) return Req.Err(141);
 			a.pvppt -= x.price;
-			if (x.code == "SELECTOR") { r.S.AddMail(a, "PvP shop", "SELECTOR", x.amount); return Req.Ok("SELECTOR;" + x.amount); }
+			if (x.code != "IGACHA") { r.S.AddMail(a, "PvP shop", x.code, x.amount); return Req.Ok(x.code + ";1"); }
 			string got = r.S.Grant(a, x.code, x.amount, out int amount, out _);
 			return Req.Ok(got + ";" + amount);
 		}
