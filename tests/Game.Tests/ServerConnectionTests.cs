@@ -41,5 +41,19 @@ namespace Game.Tests
 				Assert.Equal(0, code);
 			}
 		}
+
+		[Fact]
+		public void TheMenusMessageResendsARequestThatDidNotReachTheServer()
+		{
+			using (GameRun game = new GameRun())
+			{
+				game.LaunchReturning();
+				game.Server.Stop();
+				game.Call("MenuControl.RefreshPlayerData");
+				int before = game.Log.Length;
+				game.Call("MenuControl.ErrorCallback");
+				Assert.Contains("getplayerdetail.php failed", game.Log.Substring(before));
+			}
+		}
 	}
 }
