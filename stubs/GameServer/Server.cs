@@ -48,7 +48,10 @@
 //   premium shop codes          premiumkoko1..3 (store products, realmoneyandroid koko_60/koko_330/
 //                               koko_700), premiumgundu1..3 and premiumenergy1,3 (koko),
 //                               premiumenergy2 (friend points), premiumpack1 (koko, once),
-//                               premiumpack2 (store product pack_starter, once)
+//                               premiumpack2 (store product pack_starter, once), premiumpack3 (koko,
+//                               three times)
+//   /player/shop/buypvpshop.php data "code;amount": an item gacha's item at once, else "HGACHA;1" or
+//                               "SELECTOR;1" with the gacha or selector sent as a mail
 //   first login                 H00_01 (leader, team 1 slot 1), H06_01 (inventory id 1, team 1
 //                               slot 2), 5000 koko, 100000 gundu, 500 friend points, stamina 10/10,
 //                               PvP stamina 5/5, mails "Welcome" (KOKO 100, SELECTOR 0)
