@@ -205,12 +205,12 @@ namespace Game.Tests
 				Tap("btnPvpShop");
 				Transform list = PvpShopControl._current.pnlListing.transform;
 				ItemGetPopupController popup = MenuControl._current.pnlGotItem.GetComponent<ItemGetPopupController>();
-				int items = a.items.Sum(i => i.amount);
+				var items = a.items.GroupBy(i => i.code).ToDictionary(g => g.Key, g => g.Sum(i => i.amount));
 
 				Press(list.GetChild(3).GetChild(1));
 				Assert.Equal(350, a.pvppt);
-				Assert.True(a.items.Sum(i => i.amount) > items);
-				Assert.Equal(MenuControl._current.itemTemplate.GetItemByCode(a.items.Last().code).nama, popup.itemName.text);
+				string got = a.items.GroupBy(i => i.code).Single(g => g.Sum(i => i.amount) > (items.TryGetValue(g.Key, out int n) ? n : 0)).Key;
+				Assert.Equal(MenuControl._current.itemTemplate.GetItemByCode(got).nama, popup.itemName.text);
 				Tap("btnGotItem");
 
 				Press(list.GetChild(1).GetChild(1));
