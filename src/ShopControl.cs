@@ -1143,12 +1143,12 @@ public class ShopControl : MonoBehaviour, IStoreListener
         else if (currTab == 7)
         {
 
-            // Previews the slot counts before and after one purchase.
+            // Previews the slot counts before and after one purchase, which adds 5 (BuySlotSuccess).
             txtCurrHero.text = "" + PlayerData._current.charSlot;
-            txtAfterHero.text = "" + (PlayerData._current.charSlot + 4);
+            txtAfterHero.text = "" + (PlayerData._current.charSlot + 5);
 
             txtCurrInven.text = "" + PlayerData._current.InventorySlot;
-            txtAfterInven.text = "" + (PlayerData._current.InventorySlot + 4);
+            txtAfterInven.text = "" + (PlayerData._current.InventorySlot + 5);
 
             pnlListingRandom.SetActive(false);
             pnlListingPremium.SetActive(false);

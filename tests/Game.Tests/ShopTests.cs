@@ -182,10 +182,11 @@ namespace Game.Tests
 				GameServer.Account a = Player(game);
 				game.Call("MenuControl.OpenShop", "7");
 				int slots = a.maxcharslot;
+				string after = Shop.txtAfterHero.text;
 				Tap("btnHeroSlot");
 				Assert.Equal(slots + 5, a.maxcharslot);
 				Assert.Equal(a.maxcharslot, PlayerData._current.charSlot);
-				Assert.Equal("" + a.maxcharslot, Shop.txtCurrHero.text);
+				Assert.Equal(after, Shop.txtCurrHero.text);
 
 				a.maxitemslot = 300;
 				Tap("btnItemSlot");
