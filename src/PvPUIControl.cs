@@ -512,7 +512,8 @@ public class PvPUIControl : MonoBehaviour
 				// division. With a divider of 100, 250 exp shows as 2.
 				int divider = ExpTable.GetPlusExp(code);
 				enemyFormation += "." + (n["heroplusexp"].AsInt/divider);
-				enemyFormation += "." + n["costumeid"].AsInt + ";";
+				enemyFormation += "." + n["costumeid"].AsInt;
+				enemyFormation += "." + n["transcendstat"].AsInt + ";";
 			}
 			OpenPreviewPvp();
 			Debug.Log(enemyFormation);
@@ -623,7 +624,7 @@ public class PvPUIControl : MonoBehaviour
 				for(int j = 0; j < 3; j++){
 					if(j < d.star)
 					{
-						if(PlayerData.GetCurrent().characterInventory[i].transcendstat > j)
+						if(int.Parse(enemyF[i].Split(new char[]{'.'},System.StringSplitOptions.RemoveEmptyEntries)[4]) > j)
 						{
 							currSlot.transform.GetChild(0).GetChild(1).GetChild(j).GetComponent<Image>().sprite = MenuControl._current.heroStarTranscend[1];
 						}	

@@ -228,7 +228,8 @@ namespace GameServer
 
 		// ---- friends ----
 
-		/// Friends are other accounts on this server whose ids the player added.
+		/// Friends are other accounts on this server whose ids the player added, and the bot players of
+		/// the PvP ladder, whom every account has as friends from the start.
 		static HashSet<string> FriendsOf(Account a) => a.friends;
 
 		[Api("/player/friend/addfriend.php")]
@@ -253,14 +254,18 @@ namespace GameServer
 			var list = new JsonArray();
 			foreach (string id in FriendsOf(a))
 			{
-				if (!s.Accounts.TryGetValue(id, out var f)) continue;
-				var leader = f.heroes.FirstOrDefault(h => h.inv == f.leaderid) ?? f.heroes.FirstOrDefault();
+				// Another account (its leader) or a bot player of the PvP ladder (its first hero).
+				var f = s.Accounts.TryGetValue(id, out var acc)
+					? new Opponent { userid = acc.userid, username = acc.username, points = acc.pvpPoints, playerexp = acc.playerexp, heroes = acc.heroes.Where(h => h.inv == acc.leaderid).Concat(acc.heroes).ToList() }
+					: ApiBattle.Bots(s).FirstOrDefault(o => o.userid == id);
+				if (f == null) continue;
+				var leader = f.heroes.FirstOrDefault();
 				a.giftReadyAt.TryGetValue(id, out var ready);
 				list.Add(new JsonObject
 				{
 					["friendid"] = f.userid, ["username"] = f.username, ["playerlv"] = State.PlayerLevel(f.playerexp),
 					["leaderid"] = leader?.code ?? "H00_01", ["leaderexp"] = leader?.exp ?? 0, ["leaderplusexp"] = leader?.plusexp ?? 0,
-					["pvppt"] = f.pvpPoints, ["fpcd"] = Math.Max(0, (int)(ready - s.Now).TotalSeconds),
+					["pvppt"] = f.points, ["fpcd"] = Math.Max(0, (int)(ready - s.Now).TotalSeconds),
 					["friendcd"] = a.giftReadyAt.TryGetValue("ally:" + id, out var ally) ? Math.Max(0, (int)(ally - s.Now).TotalSeconds) : 0,
 					["costumeid"] = leader?.costume ?? 0, ["transcendstat"] = leader?.transcend ?? 0,
 				});
@@ -274,10 +279,10 @@ namespace GameServer
 			var a = r.A;
 			var s = r.S;
 			string id = r["friendid"];
-			if (!FriendsOf(a).Contains(id) || !s.Accounts.TryGetValue(id, out var f)) return Req.Err(111);
+			if (!FriendsOf(a).Contains(id)) return Req.Err(111);
 			if (a.giftReadyAt.TryGetValue(id, out var ready) && ready > s.Now) return Req.Err(121);
 			a.giftReadyAt[id] = s.Now.AddHours(24);
-			f.friendpt += 10;
+			if (s.Accounts.TryGetValue(id, out var f)) f.friendpt += 10;
 			a.friendpt += 10;
 			return Req.Ok(new JsonObject { ["friendpt"] = a.friendpt, ["fpcd"] = 86400 });
 		}

@@ -84,6 +84,8 @@ namespace GameServer
 			var s = r.S;
 			int world = r.Int("world"), stage = r.Int("stage"), alive = r.Int("heroalive");
 			a.pendingStage = (-1, -1);
+			// The client reports a lost dungeon battle here too: it ends the dungeon entry.
+			a.dungeonPending = 0;
 			if (alive == 0) return Req.Ok();
 			a.extraReady = true;
 			var list = world <= 0 ? a.tutorialStars : a.stars;
@@ -149,6 +151,9 @@ namespace GameServer
 			if (now.Date > a.dungeonDay.Date) { a.dungeonDay = now; a.dungeonParts = 0; }
 		}
 
+		/// The dungeon of the day as the client counts it: weekday 1..7 (Sunday 7), entry day-1.
+		static int Weekday(State s) => (int)s.Now.DayOfWeek == 0 ? 7 : (int)s.Now.DayOfWeek;
+
 		[Api("/player/specialdungeon/dungeonget.php")]
 		static JsonNode DungeonGet(Req r)
 		{
@@ -158,7 +163,7 @@ namespace GameServer
 			var now = s.Now;
 			return Req.Ok(new JsonObject
 			{
-				["day"] = (int)now.DayOfWeek == 0 ? 7 : (int)now.DayOfWeek,
+				["day"] = Weekday(s),
 				["totalpart"] = a.dungeonParts,
 				["timediff"] = Math.Max(1, (int)(now.Date.AddDays(1) - now).TotalSeconds),
 			});
@@ -176,7 +181,7 @@ namespace GameServer
 			if (a.heroes.Count >= a.maxcharslot) return Req.Err(131);
 			a.koko -= cost;
 			a.dungeonParts++;
-			a.dungeonPending = true;
+			a.dungeonPending = Weekday(r.S);
 			return Req.Ok(new JsonObject { ["totalpart"] = a.dungeonParts });
 		}
 
@@ -184,12 +189,11 @@ namespace GameServer
 		static JsonNode DungeonCleared(Req r)
 		{
 			var a = r.A;
-			if (!a.dungeonPending) return Req.Err(121);
-			a.dungeonPending = false;
-			var now = r.S.Now;
+			// The entry the account started (and hasn't lost since), on the day it was started.
+			int day = a.dungeonPending;
+			if (day == 0) return Req.Err(121);
+			a.dungeonPending = 0;
 			var list = r.D.DungeonStages;
-			// The client's dungeon of the day: weekday 1..7, entry day-1 (Sunday, 0, wraps to 6).
-			int day = (int)now.DayOfWeek == 0 ? 7 : (int)now.DayOfWeek;
 			var def = list.Count > 0 ? list[Math.Min(list.Count - 1, day - 1)] : null;
 			int gundu = def?.gundu ?? 0;
 			a.gundu += gundu;
@@ -208,7 +212,7 @@ namespace GameServer
 		static readonly string[] BotNames = { "Rookie", "Ranger", "Captain", "Veteran", "Champion" };
 
 		/// Bot players of the ladder (made once per server from the hero pool), besides real accounts.
-		static List<Opponent> Bots(State s)
+		public static List<Opponent> Bots(State s)
 		{
 			lock (s)
 			{
@@ -316,14 +320,15 @@ namespace GameServer
 			return Req.Ok(new JsonObject { ["pts"] = a.pvpPoints, ["ptsget"] = delta, ["wincount"] = a.pvpWin, ["losecount"] = a.pvpLose });
 		}
 
-		/// The season reward: koko by points (10 + points/10), once a season.
+		/// The season reward: koko by points (10 + points/10), once a season, sent to the mailbox
+		/// (the client's popup says so).
 		[Api("/player/pvp/getreward.php")]
 		static JsonNode GetReward(Req r)
 		{
 			var a = r.A;
 			if (a.pvpRewardClaimed == 1) return Req.Err(121);
 			int koko = 10 + a.pvpPoints / 10;
-			a.koko += koko;
+			r.S.AddMail(a, "PvP season reward", "KOKO", koko);
 			a.pvpRewardClaimed = 1;
 			return Req.Ok(new JsonObject { ["koko"] = koko });
 		}

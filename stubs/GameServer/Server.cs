@@ -51,7 +51,9 @@
 //                               premiumpack2 (store product pack_starter, once)
 //   first login                 H00_01 (leader, team 1 slot 1), H06_01 (inventory id 1, team 1
 //                               slot 2), 5000 koko, 100000 gundu, 500 friend points, stamina 10/10,
-//                               PvP stamina 5/5, mails "Welcome" (KOKO 100, SELECTOR 0)
+//                               PvP stamina 5/5, mails "Welcome" (KOKO 100, SELECTOR 0), the PvP
+//                               ladder's bot players as friends (getfriendlist; their first hero leads)
+//   /player/pvp/getreward.php   the season reward, 10 + points/10 koko, arrives as a mail
 //   Server.State.Offset         moves the server's clock on (stamina, shops, check-in, quests)
 //
 // Adding an endpoint from another file: any static method `static JsonNode Name(Req r)` in this

@@ -44,7 +44,7 @@ namespace GameServer
 		public DateTime itemShopAt, heroShopAt;
 		public int itemShopRefreshes, heroShopRefreshes;
 		public Dictionary<int, DateTime> adReadyAt = new Dictionary<int, DateTime>();
-		public int dungeonParts; public DateTime dungeonDay; public bool dungeonPending;
+		public int dungeonParts, dungeonPending; public DateTime dungeonDay;
 		public int pvpPoints, pvpWin, pvpLose, pvpRewardClaimed;
 		public Opponent pendingOpponent;
 		public Dictionary<string, int> packLog = new Dictionary<string, int>();
@@ -124,6 +124,7 @@ namespace GameServer
 			leader.team[0] = 1;
 			a.leaderid = leader.inv;
 			foreach (var h in a.heroes) h.isnew = 0;
+			foreach (var bot in ApiBattle.Bots(this)) a.friends.Add(bot.userid);
 			AddMail(a, "Welcome", "KOKO", 100);
 			AddMail(a, "Welcome", "SELECTOR", 0);
 			Accounts[userid] = a;
