@@ -141,6 +141,8 @@ public class MenuControl : MonoBehaviour {
 
 	void Awake () {
 		_current = this;
+		// A friend's leader is borrowed for the battles started from the team preview only.
+		FriendUiControl.ClearFriend();
 
 		itemTemplate.RefreshList();
 		costumeList.RefreshList();
