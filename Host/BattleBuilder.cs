@@ -118,7 +118,9 @@ namespace Host
 			game.pnlVictory.AddComponent<Button>().onClick.AddListener(() => game.ShowOverview(0));
 
 			game.pnlOverview = Obj(canvas, "pnlOverview", false);
+			// Children 6 to 8 and 10 animate at the end; child 11 offers the extra loot for a rewarded video.
 			for (int i = 0; i < 12; i++) Obj(game.pnlOverview, "part" + i, i != 11);
+			Button(game.pnlOverview.transform.GetChild(11).gameObject, "btnWatchAd", "WATCH AD", game.ShowAd);
 			game.pnlOverviewStageName = Obj(game.pnlOverview, "pnlOverviewStageName", true);
 			Add<Text>(game.pnlOverviewStageName, "label", true);
 			Add<Text>(game.pnlOverviewStageName, "txtStageName", true);
@@ -165,7 +167,8 @@ namespace Host
 			Add<Text>(game.pnlPause.transform.GetChild(0).gameObject, "txtTitle", true).text = "PAUSE";
 			StarGoals(Obj(game.pnlPause.transform.GetChild(0).gameObject, "pnlStars", true));
 			Button(game.pnlPause.transform.GetChild(0).gameObject, "btnResume", "RESUME", () => game.Pause(false));
-			Button(game.pnlPause.transform.GetChild(0).gameObject, "btnExit", "EXIT", game.QuitToStage);
+			// Leaving from the pause runs time again first, then quits to the stage select.
+			Button(game.pnlPause.transform.GetChild(0).gameObject, "btnExit", "EXIT", game.NormalizeTime).GetComponent<Button>().onClick.AddListener(game.QuitToStage);
 			game.pnlPause2 = Dialog(canvas, "pnlPause2");
 			Button(game.pnlPause2.transform.GetChild(0).gameObject, "btnResume", "RESUME", () => game.Pause(false));
 			game.pnlSetting = Obj(canvas, "pnlSetting", false);
