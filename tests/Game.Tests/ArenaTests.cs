@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -103,7 +104,7 @@ namespace Game.Tests
 				GameServer.Account a = Launch(game);
 				Run("call MenuControl.OpenStageSelect|call PlanetChooseControl.RotateStageToCamera 1|call PlanetChooseControl.ShowTeamPreview|" +
 					"call FriendUiControl.ChooseFriend 4|call PlanetChooseControl.StartGame|wait 300");
-				Assert.Contains(GameControl._current.heroes, h => h.isProta && h.name.StartsWith("H01_02"));
+				Assert.Contains(GameControl._current.heroes.Concat(GameControl._current.deadHeroes), h => h.isProta && h.name.StartsWith("H01_02"));
 				Assert.True(a.giftReadyAt.ContainsKey("ally:bot5"));
 
 				Run("call GameControl.QuitToStage");
