@@ -69,6 +69,11 @@ namespace Host
 			// Dialogs: child 0 is the window whose close animation hides the panel.
 			menu.pnlLoading = Obj(canvas, "pnlLoading", false);
 			menu.pnlError = Dialog(canvas, "pnlError");
+			// The message: title, text, OK (its callback; Back presses it) and the second button of a two-button code.
+			GameObject box = menu.pnlError.transform.GetChild(0).gameObject;
+			foreach (string text in new[] { "txtTitle", "txtMessage" }) Add<Text>(box, text, true);
+			Add<Button>(box, "btnOK", true).onClick.AddListener(menu.ErrorCallback);
+			Add<Text>(Add<Button>(box, "btnSecond", false).gameObject, "Text", true);
 			menu.pnlLoadGame = Dialog(canvas, "pnlLoadGame");
 			Add<Text>(menu.pnlLoadGame.transform.GetChild(0).gameObject, "Title", true);
 			menu.txtLoadGame = Add<Text>(menu.pnlLoadGame.transform.GetChild(0).gameObject, "txtLoadGame", true);
@@ -79,15 +84,17 @@ namespace Host
 			gotItem.PopUpMessage = Add<Text>(gotItem.gameObject, "PopUpMessage", true);
 			gotItem.quantityText = Add<Text>(gotItem.gameObject, "quantityText", true);
 			gotItem.popUpIcon = Add<Image>(gotItem.gameObject, "popUpIcon", true).gameObject;
+			Add<Button>(gotItem.gameObject, "btnGotItem", true).onClick.AddListener(gotItem.closeMenu);
 			menu.pnlGotItem = gotItem.gameObject;
 			menu.pnlItemDetail = Add<ItemDetailControl>(canvas, "pnlItemDetail", false).gameObject;
 			menu.pnlHelp = Obj(canvas, "pnlHelp", false);
 			menu.pnlPeek = Dialog(canvas, "pnlPeek");
 			menu.pnlPeek.AddComponent<GachaPeekControl>();
-			menu.pnlPack = new GameObject[] { Obj(canvas, "pnlPack", false) };
 			menu.pnlRate = Obj(canvas, "pnlRate", false);
 			menu.pnlCodex = Obj(canvas, "pnlCodex", false);
 			menu.pnlCodexStar = Obj(menu.pnlCodex, "pnlCodexStar", true);
+			menu.txtCodexName = Add<Text>(menu.pnlCodex, "txtCodexName", true);
+			menu.txtCodexTitle = Add<Text>(menu.pnlCodex, "txtCodexTitle", true);
 			for (int i = 0; i < 5; i++) Obj(menu.pnlCodexStar, "star" + i, true);
 
 			// Shops.
@@ -102,6 +109,37 @@ namespace Host
 			menu.pnlShop = shop.gameObject;
 			HeroShopControl heroShop = Add<HeroShopControl>(canvas, "pnlHeroShop", false);
 			heroShop.bgItemRarity = new Color[4];
+			// The tabs; each footer's refresh button asks first; the gacha tab's pulls (one a hero gacha list);
+			// the limited tab's pack cards, each opening its pack window.
+			for (int i = 0; i < shop.tabs.Length; i++) { int tab = i; shop.tabs[i].onClick.AddListener(() => shop.ChangeTab(tab)); }
+			shop.pnlRefreshConfirm = RefreshConfirm(shop.pnlFooter = Obj(shop.gameObject, "pnlFooter", false), shop.RefreshShop);
+			heroShop.pnlRefreshConfirm = RefreshConfirm(heroShop.pnlFooter = Obj(heroShop.gameObject, "pnlFooter", true), heroShop.RefreshShop);
+			shop.pnlListingGacha = Obj(shop.gameObject, "pnlListingGacha", false);
+			shop.pnlListingSlot = Obj(shop.gameObject, "pnlListingSlot", false);
+			GameObject slots = Obj(shop.pnlListingSlot, "Content", true);
+			shop.txtCurrHero = Add<Text>(slots, "txtCurrHero", true); shop.txtAfterHero = Add<Text>(slots, "txtAfterHero", true);
+			shop.txtCurrInven = Add<Text>(slots, "txtCurrInven", true); shop.txtAfterInven = Add<Text>(slots, "txtAfterInven", true);
+			Add<Button>(slots, "btnHeroSlot", true).onClick.AddListener(() => shop.BuySlot(0));
+			Add<Button>(slots, "btnItemSlot", true).onClick.AddListener(() => shop.BuySlot(1));
+			shop.pnlListingPackages = Obj(shop.gameObject, "pnlListingPackages", false);
+			for (int i = 0; i < 3; i++)
+			{
+				int type = i;
+				Button pull = Add<Button>(shop.pnlListingGacha, "btnGacha", true);
+				Add<Text>(pull.gameObject, "Text", true).text = WordingControl.GetLocalizedString("GACHA_NAME_0" + (i + 1));
+				pull.onClick.AddListener(() => PlayerData.GetCurrent().GetGachaHero(type, codes => menu.ShowOpenedGacha(codes), menu.ShowError));
+			}
+			menu.pnlPack = new GameObject[2];
+			for (int i = 0; i < menu.pnlPack.Length; i++)
+			{
+				int pack = i;
+				Add<Button>(shop.pnlListingPackages, "btnPack", true).onClick.AddListener(() => menu.OpenPack(pack));
+				menu.pnlPack[i] = Dialog(canvas, "pnlPack");
+				GameObject window = menu.pnlPack[i].transform.GetChild(0).gameObject;
+				foreach (string text in new[] { "txtPackName", "txtPackPrice", "txtPackLimit" }) Add<Text>(window, text, true);
+				Add<Button>(window, "btnBuyPack", true);
+				Add<Button>(window, "btnClosePack", true).onClick.AddListener(window.GetComponent<ImageCloseAnimation>().CloseAnimation);
+			}
 			menu.pnlHeroShop = heroShop.gameObject;
 
 			// Heroes: the three hero lists share one hero detail, which holds the power-up, rank-up,
@@ -269,7 +307,16 @@ namespace Host
 			root.SetActive(true);
 		}
 
-		internal static GameObject Obj(GameObject parent, string name, bool active)
+		/// <summary>The footer's refresh button opens the confirm popup, whose button refreshes.</summary>
+		static GameObject RefreshConfirm(GameObject footer, UnityEngine.Events.UnityAction refresh)
+		{
+			PopupControl confirm = Add<PopupControl>(footer.transform.parent.gameObject, "pnlRefreshConfirm", false);
+			Add<Button>(footer, "btnRefresh", true).onClick.AddListener(confirm.Open);
+			Add<Button>(confirm.gameObject, "btnConfirmRefresh", true).onClick.AddListener(refresh);
+			return confirm.gameObject;
+		}
+
+		static GameObject Obj(GameObject parent, string name, bool active)
 		{
 			GameObject go = new GameObject(name);
 			go.transform.SetParent(parent.transform);
@@ -277,12 +324,12 @@ namespace Host
 			return go;
 		}
 
-		internal static T Add<T>(GameObject parent, string name, bool active) where T : Component
+		static T Add<T>(GameObject parent, string name, bool active) where T : Component
 		{
 			return Obj(parent, name, active).AddComponent<T>();
 		}
 
-		internal static GameObject[] Objs(GameObject parent, string name, int count)
+		static GameObject[] Objs(GameObject parent, string name, int count)
 		{
 			GameObject[] objs = new GameObject[count];
 			for (int i = 0; i < count; i++) objs[i] = Obj(parent, name + i, true);
@@ -312,7 +359,7 @@ namespace Host
 		}
 
 		/// <summary>A hidden dialog whose child 0 (the window) closes the whole panel.</summary>
-		internal static GameObject Dialog(GameObject parent, string name)
+		static GameObject Dialog(GameObject parent, string name)
 		{
 			GameObject panel = Obj(parent, name, false);
 			ImageCloseAnimation close = Add<ImageCloseAnimation>(panel, "Window", true);

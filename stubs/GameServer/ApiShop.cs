@@ -142,6 +142,7 @@ namespace GameServer
 			new Premium { code = "premiumenergy3", amount = 30, koko = 25 },
 			new Premium { code = "premiumpack1", amount = 1, koko = 100, maxbuy = 1, contents = new[] { ("GUNDU", 20000), ("EL_01", 5), ("EL_02", 5), ("STAMINA", 10), ("COSTUME_H00", 1) } },
 			new Premium { code = "premiumpack2", amount = 1, sku = "pack_starter", maxbuy = 1, contents = new[] { ("KOKO", 100), ("GUNDU", 50000), ("HGACHA", 0) } },
+			new Premium { code = "premiumpack3", amount = 1, koko = 300, maxbuy = 3, contents = new[] { ("GUNDU", 50000), ("STAMINA", 30), ("IGACHA", 0) } },
 		};
 
 		static readonly int[] AdAmount = { 0, 500, 5, 5 };
@@ -250,7 +251,7 @@ namespace GameServer
 			return Req.Ok(amount + ":1;");
 		}
 
-		// ---- PvP shop: bought with PvP points; gachas are drawn at once, selectors arrive as mail ----
+		// ---- PvP shop: bought with PvP points; item gachas are drawn at once, hero gachas and selectors arrive as mail ----
 
 		static readonly (string code, int amount, int price)[] pvpShop =
 		{
@@ -275,7 +276,7 @@ namespace GameServer
 			if (x.code == "HGACHA" && r.S.HeroSlotsFull(a)) return Req.Err(141);
 			if (x.code == "IGACHA" && r.S.ItemSlotsFull(a)) return Req.Err(141);
 			a.pvppt -= x.price;
-			if (x.code == "SELECTOR") { r.S.AddMail(a, "PvP shop", "SELECTOR", x.amount); return Req.Ok("SELECTOR;" + x.amount); }
+			if (x.code != "IGACHA") { r.S.AddMail(a, "PvP shop", x.code, x.amount); return Req.Ok(x.code + ";1"); }
 			string got = r.S.Grant(a, x.code, x.amount, out int amount, out _);
 			return Req.Ok(got + ";" + amount);
 		}
