@@ -139,6 +139,11 @@ namespace Host
 			InventoryControl inventory = Add<InventoryControl>(canvas, "pnlInventory", false);
 			inventory.mainCamera = camera;
 			inventory.pnlDetailEq = Add<ItemDetailControl>(inventory.gameObject, "pnlDetailEq", false).gameObject;
+			// The sell confirm starts hidden; its No button closes it beside DismissSellConfirm's click.
+			inventory.pnlConfirm = Obj(inventory.gameObject, "pnlConfirm", false);
+			Button sellNo = Add<Button>(inventory.pnlConfirm, "btnNo", true);
+			sellNo.onClick.AddListener(inventory.DismissSellConfirm);
+			sellNo.onClick.AddListener(() => inventory.pnlConfirm.SetActive(false));
 			menu.pnlInventory = inventory.gameObject;
 
 			CostumeListControl costumes = Add<CostumeListControl>(canvas, "pnlCostum", false);
@@ -151,7 +156,8 @@ namespace Host
 			menu.pnlCostum = costumes.gameObject;
 
 			// Stage select with its own camera, planets and team preview.
-			PlanetChooseControl planet = Add<PlanetChooseControl>(canvas, "pnlStageSelect", false);
+			// Awake from the scene's start (the dungeon's hero detail sends its errors to it), hidden once the menu is built.
+			PlanetChooseControl planet = Add<PlanetChooseControl>(canvas, "pnlStageSelect", true);
 			planet.mainCamera = Add<Camera>(planet.gameObject, "mainCamera", true);
 			planet.galaxyList = Add<GalaxyList>(planet.gameObject, "galaxyList", true);
 			Galaxy galaxy = new Galaxy();
@@ -225,13 +231,23 @@ namespace Host
 			quest.pnlCOmppletion = Obj(quest.gameObject, "pnlCOmppletion", true);
 			Obj(quest.pnlCOmppletion, "bar", true);
 			Add<Button>(quest.pnlCOmppletion, "btnCollect", true).onClick.AddListener(() => quest.ClaimReward(5));
+			// Card templates: child 0 the quest card (clones show as made; state children 3 to 5 start hidden),
+			// child 1 the hidden achievement card.
+			quest.pnlQuestList = Obj(quest.gameObject, "pnlQuestList", true);
+			Card(quest.pnlQuestList, "questCard", true, "txtName", "reward", "desc", "-progress", "-btnClaim", "-claimed");
+			Card(quest.pnlQuestList, "achievementCard", false, "txtName", "icon", "desc", "reward", "-progress", "-btnClaim", "-claimed");
 			menu.pnlDailyQuest = quest.gameObject;
 			DailyCheckinControl checkin = Add<DailyCheckinControl>(canvas, "pnlDailyCheckin", false);
 			checkin.tabControl = Add<DailyCheckinTabControl>(checkin.gameObject, "tabControl", true);
 			checkin.frameColors = new Color[] { Color.white, new Color(1f, 0.92f, 0.016f), Color.gray };
 			menu.pnlDailyCheckin = checkin.gameObject;
 			MailControl mail = Add<MailControl>(canvas, "pnlMail", false);
-			mail.pnlSelector = Add<SelectorControl>(canvas, "pnlSelector", false).gameObject;
+			SelectorControl selector = Add<SelectorControl>(canvas, "pnlSelector", false);
+			// Card templates: child 0 a hero card, child 1 an item card; each clone shows its child 0.
+			selector.container = Obj(selector.gameObject, "container", true);
+			Card(selector.container, "heroCard", true, "-card", "btnPick");
+			Card(selector.container, "itemCard", true, "-card", "btnPick");
+			mail.pnlSelector = selector.gameObject;
 			menu.pnlMail = mail.gameObject;
 			menu.pnlNews = Dialog(canvas, "pnlNews");
 			menu.pnlNews.AddComponent<NewsUIControl>();
@@ -267,6 +283,7 @@ namespace Host
 			menu.tutorialChapterStarts = new int[] { 0, 5, 13, 18, 24 };
 
 			root.SetActive(true);
+			planet.gameObject.SetActive(false);
 		}
 
 		static GameObject Obj(GameObject parent, string name, bool active)
@@ -294,6 +311,13 @@ namespace Host
 			Button[] buttons = new Button[count];
 			for (int i = 0; i < count; i++) buttons[i] = Add<Button>(parent, name + i, true);
 			return buttons;
+		}
+
+		/// <summary>A card template: one child a name, in order; a name starting with '-' starts hidden.</summary>
+		static void Card(GameObject parent, string name, bool active, params string[] children)
+		{
+			GameObject card = Obj(parent, name, active);
+			foreach (string child in children) Obj(card, child.TrimStart('-'), !child.StartsWith("-"));
 		}
 
 		/// <summary>A hidden dialog holding a form: child 0 of the window's child 0 a title, then one InputField a name.</summary>

@@ -533,6 +533,8 @@ public class DailyQuestControl : MonoBehaviour
 
                 if (MenuControl._current.dailyQuestList.dailyQs.quests[claimedQuest - 1].gundu > 0)
                     MenuControl._current.pnlGotItem.GetComponent<ItemGetPopupController>().ItemGetPopUp("MARBLE", MenuControl._current.dailyQuestList.dailyQs.quests[claimedQuest - 1].gundu, false);
+
+                MenuControl._current.OpenGetItem();
             }
         }
     }

@@ -188,7 +188,7 @@ public class MailControl : MonoBehaviour {
 				MenuControl._current.ShowOpenedGacha(code, true);
 			}else{
 				MenuControl._current.RefreshPlayerData();
-				MenuControl._current.pnlGotItem.GetComponent<ItemGetPopupController>().ItemGetPopUp(code, n["data"]["amount"].AsInt, true);
+				MenuControl._current.pnlGotItem.GetComponent<ItemGetPopupController>().ItemGetPopUp(code, n["data"]["amount"].AsInt, false);
 				MenuControl._current.OpenGetItem();
 			}
 		}else{

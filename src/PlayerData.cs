@@ -1127,7 +1127,7 @@ public class PlayerData
 		this.onError  = onError;
 		this.onSuccess = onSuccess;
 
-		MenuControl._current.SendAPI(ServerConnection.hosturl + "/player/hero/evolvehero.php",form,PowerUpHeroSuccess,onError);
+		MenuControl._current.SendAPI(ServerConnection.hosturl + "/player/hero/evolvehero.php",form,RankUpHeroSuccess,onError);
 	}
 	
 	private void RankUpHeroSuccess(string result)

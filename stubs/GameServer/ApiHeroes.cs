@@ -101,12 +101,14 @@ namespace GameServer
 			if (star >= 3 || r.D.Hero(next) == null) return Req.Err(151);
 			int i = Math.Min(State.EvolveGundu.Length - 1, State.Idx(d));
 			string element = "EL_0" + ((d?.tipe ?? 0) + 1);
-			if (a.gundu < State.EvolveGundu[i]) return Req.Err(111);
+			// HeroRankUpControl's codes: 161 marbles short, 171 elements short.
+			if (a.gundu < State.EvolveGundu[i]) return Req.Err(161);
 			if (s.ItemCount(a, element) < State.EvolveElements[i]) return Req.Err(171);
 			a.gundu -= State.EvolveGundu[i];
 			s.TakeItem(a, element, State.EvolveElements[i]);
 			h.code = next;
 			h.exp = 0;
+			h.plusexp = 0;
 			a.codex.Add(next);
 			return Req.Ok(new JsonObject { ["heroid"] = h.code });
 		}
