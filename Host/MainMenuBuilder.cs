@@ -141,6 +141,8 @@ namespace Host
 			inventory.pnlDetailEq = Add<ItemDetailControl>(inventory.gameObject, "pnlDetailEq", false).gameObject;
 			// The sell confirm starts hidden; its No button closes it beside DismissSellConfirm's click.
 			inventory.pnlConfirm = Obj(inventory.gameObject, "pnlConfirm", false);
+			inventory.txtItemConfirm = Add<Text>(inventory.pnlConfirm, "txtItemConfirm", true);
+			inventory.txtPriceConfirm = Add<Text>(inventory.pnlConfirm, "txtPriceConfirm", true);
 			Button sellNo = Add<Button>(inventory.pnlConfirm, "btnNo", true);
 			sellNo.onClick.AddListener(inventory.DismissSellConfirm);
 			sellNo.onClick.AddListener(() => inventory.pnlConfirm.SetActive(false));
@@ -150,7 +152,9 @@ namespace Host
 			costumes.pnlCharacterList = Obj(costumes.gameObject, "pnlCharacterList", true);
 			CostumeDetailControl costumeDetail = Add<CostumeDetailControl>(canvas, "pnlCostumeDetail", false);
 			costumeDetail.pnlCostumeList = Obj(costumeDetail.gameObject, "pnlCostumeList", true);
-			costumeDetail.pnlAvailableHeroList = Obj(costumeDetail.gameObject, "pnlAvailableHeroList", true);
+			// The hero choice is a dialog whose window closes it once a hero is picked.
+			costumeDetail.pnlHeroSelection = Dialog(costumeDetail.gameObject, "pnlHeroSelection");
+			costumeDetail.pnlAvailableHeroList = Obj(costumeDetail.pnlHeroSelection.transform.GetChild(0).gameObject, "pnlAvailableHeroList", true);
 			costumeDetail.cardBackSmall = new Sprite[4];
 			costumes.pnlCostumeDetail = costumeDetail.gameObject;
 			menu.pnlCostum = costumes.gameObject;

@@ -618,7 +618,7 @@ public class PlayerData
 					costumeInventory.Add(costItem);
 			}
 
-			Debug.Log("suskesnya" + onSuccess.Method.ToString());
+			Debug.Log("suskesnya" + onSuccess);
 			if(onSuccess != null)
 				onSuccess.Invoke(string.Empty);
 		}
