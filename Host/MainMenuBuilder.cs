@@ -260,11 +260,11 @@ namespace Host
 			setting.pnlLoadGame = menu.pnlLoadGame;
 			setting.txtLoadGame = menu.txtLoadGame;
 			// The account forms: Window / Form / fields 1 to 4, each field's child 1 the Text it shows. The 8e and
-			// portal buttons open their login forms; the login form's Register button opens the registration form.
+			// portal buttons open their login forms; the login form's Register button turns it into the registration form.
 			setting.pnlEiteLogin = Form(canvas, "pnlEiteLogin", "inputUsername", "inputPassword");
 			setting.pnlEiteRegis = Form(canvas, "pnlEiteRegis", "inputUsername", "inputEmail", "inputPassword", "inputConfirm");
 			setting.pnlMMOGLogin = Form(canvas, "pnlMMOGLogin", "inputUsername", "inputPassword");
-			Add<Button>(setting.pnlEiteLogin.transform.GetChild(0).gameObject, "btnRegister", true).onClick.AddListener(() => setting.pnlEiteRegis.SetActive(true));
+			Add<Button>(setting.pnlEiteLogin.transform.GetChild(0).gameObject, "btnRegister", true).onClick.AddListener(() => { setting.pnlEiteLogin.SetActive(false); setting.pnlEiteRegis.SetActive(true); });
 			setting.btnEE = Obj(setting.gameObject, "btnEE", true);
 			setting.btnEE.AddComponent<Button>().onClick.AddListener(() => setting.pnlEiteLogin.SetActive(true));
 			setting.btnMMOG = Obj(setting.gameObject, "btnMMOG", true);

@@ -600,6 +600,14 @@ public class MenuControl : MonoBehaviour {
 			pnlNews.GetComponent<NewsUIControl>().OpenNews();
 		}
 	}
+
+	/// <summary>
+	/// A news banner's "func:MenuControl.Method" link: NewsUIControl calls this on an instance of its
+	/// own, so the method runs on the menu of the scene.
+	/// </summary>
+	public void InvokeFromNews (string method) {
+		_current.Invoke(method, 0f);
+	}
 	#endregion
 
 	#region Social

@@ -221,10 +221,9 @@ namespace GameServer
 		}
 
 		[Api("/player/getnews.php")]
-		static JsonNode News(Req r) => Req.Ok(new JsonArray(new JsonObject
-		{
-			["imgUrl"] = r.Server.Url + "/news/banner1.png", ["url"] = "http://www.portal.example/news/1",
-		}));
+		static JsonNode News(Req r) => Req.Ok(new JsonArray(System.IO.File.ReadAllLines(System.IO.Path.Combine(AppContext.BaseDirectory, "news.txt"))
+			.Where(l => l.Length > 0 && l[0] != '#').Select(l => l.Split(' '))
+			.Select(w => (JsonNode)new JsonObject { ["imgUrl"] = r.Server.Url + "/news/" + w[0], ["url"] = w[1] }).ToArray()));
 
 		// ---- friends ----
 

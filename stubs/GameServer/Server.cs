@@ -38,7 +38,7 @@
 //                               errorcode 121 already claimed today. getplayerdetail's getreward is 1
 //                               while today's day is unclaimed (a new day each 24 h from the last claim).
 //                               HGACHA/IGACHA/SELECTOR rewards arrive as a mail.
-//   /player/getnews.php         -> data[]{imgUrl, url} (imgUrl served by this server under /news/)
+//   /player/getnews.php         -> data[]{imgUrl, url}, the banners of news.txt (imgUrl served by this server under /news/)
 //   /player/friend/sendgift.php userid, friendid -> data{friendpt (the sender's new total), fpcd (s)};
 //                               errorcode 121 still cooling down, 111 no such friend
 //
