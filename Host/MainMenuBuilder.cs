@@ -244,6 +244,8 @@ namespace Host
 			DailyCheckinControl checkin = Add<DailyCheckinControl>(canvas, "pnlDailyCheckin", false);
 			checkin.tabControl = Add<DailyCheckinTabControl>(checkin.gameObject, "tabControl", true);
 			checkin.frameColors = new Color[] { Color.white, new Color(1f, 0.92f, 0.016f), Color.gray };
+			// One tab a week of the 28-day calendar.
+			for (int i = 0; i < 4; i++) { int week = i; Add<Button>(checkin.tabControl.gameObject, "tabWeek" + (i + 1), true).onClick.AddListener(() => checkin.SwitchTab(week)); }
 			menu.pnlDailyCheckin = checkin.gameObject;
 			MailControl mail = Add<MailControl>(canvas, "pnlMail", false);
 			SelectorControl selector = Add<SelectorControl>(canvas, "pnlSelector", false);
