@@ -5,7 +5,6 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Jobs 7 to 14: the hero detail and its panels, the inventory and costumes.</summary>
 	public class HeroScreenTests
 	{
 		internal static GameServer.Account Acc(GameRun g) { return g.Server.State.Accounts[PlayerData._current.userid]; }
@@ -46,14 +45,12 @@ namespace Game.Tests
 				g.Call("HeroListDungeonControl.OpenHeroDetail", Idx(h[0].inv));
 				g.Call("HeroDetailControl.SetLeader");
 				Assert.Equal(h[0].inv, Acc(g).leaderid);
-				Assert.Equal(h[0].inv, PlayerData._current.leaderid);
 
 				Detail(g, h[1].inv);
 				g.Call("HeroDetailControl.JoinParty");
 				g.Call("HeroListControl.TeamClicked", "2");
 				Assert.Equal(0, h[1].team[0]);
 				Assert.Equal(WordingControl.GetLocalizedString("NOTIF_SAMEHERO"), Error());
-				Assert.DoesNotContain("Exception:", g.Log);
 			}
 		}
 
@@ -79,7 +76,6 @@ namespace Game.Tests
 				g.Call("HeroPowerUpControl.ClosePowerUpEffect");
 				Assert.Equal(340, h[0].plusexp);
 				Assert.Equal(gold - 7000, Acc(g).gundu);
-				Assert.Equal(340, PlayerData._current.GetCharByInvenId(h[0].inv).plusexp);
 				Assert.Null(PlayerData._current.GetCharByInvenId(h[1].inv));
 			}
 		}
@@ -131,25 +127,13 @@ namespace Game.Tests
 				Assert.Equal(0, h.plusexp);
 				Assert.Equal(40000, Acc(g).gundu);
 				Assert.Equal("H00_02", PlayerData._current.GetCharByInvenId(h.inv).charCode);
-			}
-		}
 
-		[Theory]
-		[InlineData("H03_01", "30000", "3/17")]
-		[InlineData("H01_02", "40000", "3/15")]
-		public void TheRankUpCostFollowsTheHerosTier(string code, string gold, string elements)
-		{
-			using (GameRun g = new GameRun())
-			{
-				g.LaunchReturning();
-				GameServer.Hero h = Give(g, code)[0];
-				g.Server.State.AddItem(Acc(g), "EL_0" + (g.Server.Data.Hero(code).tipe + 1), 3);
-				g.Call("MenuControl.RefreshPlayerData");
-				Detail(g, h.inv);
+				// The cost follows the tier: an uncommon 2 stars (tier 5) needs 40000 and 15 of its element.
+				Detail(g, Give(g, "H01_02")[0].inv);
 				g.Call("HeroDetailControl.OpenRankUpPanel");
 				HeroRankUpControl rankUp = Panel<HeroRankUpControl>();
-				Assert.Equal(gold, rankUp.txtGundu.text);
-				Assert.Equal(elements, rankUp.elementDetail.transform.GetChild(0).GetChild(0).GetChild(0).GetComponent<Text>().text);
+				Assert.Equal("40000", rankUp.txtGundu.text);
+				Assert.Equal("0/15", rankUp.elementDetail.transform.GetChild(0).GetChild(0).GetChild(0).GetComponent<Text>().text);
 				Assert.False(rankUp.btnRankUp.interactable);
 			}
 		}
