@@ -177,13 +177,22 @@ namespace Host
 			InventoryControl inventory = Add<InventoryControl>(canvas, "pnlInventory", false);
 			inventory.mainCamera = camera;
 			inventory.pnlDetailEq = Add<ItemDetailControl>(inventory.gameObject, "pnlDetailEq", false).gameObject;
+			// The sell confirm starts hidden; its No button closes it beside DismissSellConfirm's click.
+			inventory.pnlConfirm = Obj(inventory.gameObject, "pnlConfirm", false);
+			inventory.txtItemConfirm = Add<Text>(inventory.pnlConfirm, "txtItemConfirm", true);
+			inventory.txtPriceConfirm = Add<Text>(inventory.pnlConfirm, "txtPriceConfirm", true);
+			Button sellNo = Add<Button>(inventory.pnlConfirm, "btnNo", true);
+			sellNo.onClick.AddListener(inventory.DismissSellConfirm);
+			sellNo.onClick.AddListener(() => inventory.pnlConfirm.SetActive(false));
 			menu.pnlInventory = inventory.gameObject;
 
 			CostumeListControl costumes = Add<CostumeListControl>(canvas, "pnlCostum", false);
 			costumes.pnlCharacterList = Obj(costumes.gameObject, "pnlCharacterList", true);
 			CostumeDetailControl costumeDetail = Add<CostumeDetailControl>(canvas, "pnlCostumeDetail", false);
 			costumeDetail.pnlCostumeList = Obj(costumeDetail.gameObject, "pnlCostumeList", true);
-			costumeDetail.pnlAvailableHeroList = Obj(costumeDetail.gameObject, "pnlAvailableHeroList", true);
+			// The hero choice is a dialog whose window closes it once a hero is picked.
+			costumeDetail.pnlHeroSelection = Dialog(costumeDetail.gameObject, "pnlHeroSelection");
+			costumeDetail.pnlAvailableHeroList = Obj(costumeDetail.pnlHeroSelection.transform.GetChild(0).gameObject, "pnlAvailableHeroList", true);
 			costumeDetail.cardBackSmall = new Sprite[4];
 			costumes.pnlCostumeDetail = costumeDetail.gameObject;
 			menu.pnlCostum = costumes.gameObject;
@@ -223,6 +232,9 @@ namespace Host
 			planet.stageColors = new Color[] { new Color(1f, 0.92f, 0.016f), Color.white, Color.gray };
 			planet.pnlTeamSelect = Add<TeamPreviewControl>(planet.gameObject, "pnlTeamSelect", false).gameObject;
 			Add<FriendUiControl>(planet.pnlTeamSelect, "pnlFriend", true);
+			// The stage select's dungeon button (the way into the daily dungeon).
+			planet.btnDungeon = Obj(planet.gameObject, "btnDungeon", true);
+			planet.btnDungeon.AddComponent<Button>().onClick.AddListener(menu.OpenSpecialDungeon);
 			menu.pnlStageSelect = planet.gameObject;
 
 			DungeonUIControl dungeon = Add<DungeonUIControl>(canvas, "pnlDungeon", false);
@@ -263,13 +275,25 @@ namespace Host
 			quest.pnlCOmppletion = Obj(quest.gameObject, "pnlCOmppletion", true);
 			Obj(quest.pnlCOmppletion, "bar", true);
 			Add<Button>(quest.pnlCOmppletion, "btnCollect", true).onClick.AddListener(() => quest.ClaimReward(5));
+			// Card templates: child 0 the quest card (clones show as made; state children 3 to 5 start hidden),
+			// child 1 the hidden achievement card.
+			quest.pnlQuestList = Obj(quest.gameObject, "pnlQuestList", true);
+			Card(quest.pnlQuestList, "questCard", true, "txtName", "reward", "desc", "-progress", "-btnClaim", "-claimed");
+			Card(quest.pnlQuestList, "achievementCard", false, "txtName", "icon", "desc", "reward", "-progress", "-btnClaim", "-claimed");
 			menu.pnlDailyQuest = quest.gameObject;
 			DailyCheckinControl checkin = Add<DailyCheckinControl>(canvas, "pnlDailyCheckin", false);
 			checkin.tabControl = Add<DailyCheckinTabControl>(checkin.gameObject, "tabControl", true);
 			checkin.frameColors = new Color[] { Color.white, new Color(1f, 0.92f, 0.016f), Color.gray };
+			// One tab a week of the 28-day calendar.
+			for (int i = 0; i < 4; i++) { int week = i; Add<Button>(checkin.tabControl.gameObject, "tabWeek" + (i + 1), true).onClick.AddListener(() => checkin.SwitchTab(week)); }
 			menu.pnlDailyCheckin = checkin.gameObject;
 			MailControl mail = Add<MailControl>(canvas, "pnlMail", false);
-			mail.pnlSelector = Add<SelectorControl>(canvas, "pnlSelector", false).gameObject;
+			SelectorControl selector = Add<SelectorControl>(canvas, "pnlSelector", false);
+			// Card templates: child 0 a hero card, child 1 an item card; each clone shows its child 0.
+			selector.container = Obj(selector.gameObject, "container", true);
+			Card(selector.container, "heroCard", true, "-card", "btnPick");
+			Card(selector.container, "itemCard", true, "-card", "btnPick");
+			mail.pnlSelector = selector.gameObject;
 			menu.pnlMail = mail.gameObject;
 			menu.pnlNews = Dialog(canvas, "pnlNews");
 			menu.pnlNews.AddComponent<NewsUIControl>();
@@ -278,11 +302,11 @@ namespace Host
 			setting.pnlLoadGame = menu.pnlLoadGame;
 			setting.txtLoadGame = menu.txtLoadGame;
 			// The account forms: Window / Form / fields 1 to 4, each field's child 1 the Text it shows. The 8e and
-			// portal buttons open their login forms; the login form's Register button opens the registration form.
+			// portal buttons open their login forms; the login form's Register button turns it into the registration form.
 			setting.pnlEiteLogin = Form(canvas, "pnlEiteLogin", "inputUsername", "inputPassword");
 			setting.pnlEiteRegis = Form(canvas, "pnlEiteRegis", "inputUsername", "inputEmail", "inputPassword", "inputConfirm");
 			setting.pnlMMOGLogin = Form(canvas, "pnlMMOGLogin", "inputUsername", "inputPassword");
-			Add<Button>(setting.pnlEiteLogin.transform.GetChild(0).gameObject, "btnRegister", true).onClick.AddListener(() => setting.pnlEiteRegis.SetActive(true));
+			Add<Button>(setting.pnlEiteLogin.transform.GetChild(0).gameObject, "btnRegister", true).onClick.AddListener(() => { setting.pnlEiteLogin.SetActive(false); setting.pnlEiteRegis.SetActive(true); });
 			setting.btnEE = Obj(setting.gameObject, "btnEE", true);
 			setting.btnEE.AddComponent<Button>().onClick.AddListener(() => setting.pnlEiteLogin.SetActive(true));
 			setting.btnMMOG = Obj(setting.gameObject, "btnMMOG", true);
@@ -341,6 +365,13 @@ namespace Host
 			Button[] buttons = new Button[count];
 			for (int i = 0; i < count; i++) buttons[i] = Add<Button>(parent, name + i, true);
 			return buttons;
+		}
+
+		/// <summary>A card template: one child a name, in order; a name starting with '-' starts hidden.</summary>
+		static void Card(GameObject parent, string name, bool active, params string[] children)
+		{
+			GameObject card = Obj(parent, name, active);
+			foreach (string child in children) Obj(card, child.TrimStart('-'), !child.StartsWith("-"));
 		}
 
 		/// <summary>A hidden dialog holding a form: child 0 of the window's child 0 a title, then one InputField a name.</summary>

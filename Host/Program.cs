@@ -24,12 +24,16 @@ namespace Host
 			string data = Path.Combine(Directory.GetCurrentDirectory(), "data");
 			// A fixed port keeps the addresses the game saves (news banners) the same from run to run.
 			int port = 8780;
+			string patch = null;
 			for (int i = 0; i < args.Length - 1; i++)
 			{
 				if (args[i] == "--data") data = Path.GetFullPath(args[i + 1]);
 				if (args[i] == "--port") port = int.Parse(args[i + 1]);
+				if (args[i] == "--patch") patch = args[i + 1];
 			}
 			GameServer.Server server = Boot.Start(data, port);
+			// The patch server's address, the stand-in's unless given.
+			if (patch != null) BundlesReferences.URL_ASSETBUNDLE = patch;
 			try
 			{
 				Boot.Launch();

@@ -618,7 +618,7 @@ public class PlayerData
 					costumeInventory.Add(costItem);
 			}
 
-			Debug.Log("suskesnya" + onSuccess.Method.ToString());
+			Debug.Log("suskesnya" + onSuccess);
 			if(onSuccess != null)
 				onSuccess.Invoke(string.Empty);
 		}
@@ -1127,7 +1127,7 @@ public class PlayerData
 		this.onError  = onError;
 		this.onSuccess = onSuccess;
 
-		MenuControl._current.SendAPI(ServerConnection.hosturl + "/player/hero/evolvehero.php",form,PowerUpHeroSuccess,onError);
+		MenuControl._current.SendAPI(ServerConnection.hosturl + "/player/hero/evolvehero.php",form,RankUpHeroSuccess,onError);
 	}
 	
 	private void RankUpHeroSuccess(string result)
