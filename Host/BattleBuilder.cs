@@ -2,6 +2,7 @@
 // QTAControl and CameraRotateControl, wired as the scene file would.
 using UnityEngine;
 using UnityEngine.UI;
+using static Host.MainMenuBuilder;
 
 namespace Host
 {
@@ -247,39 +248,6 @@ namespace Host
 			qta.missBanner = Add<Animator>(qta.gameObject, "missBanner", true).gameObject;
 
 			root.SetActive(true);
-		}
-
-		static GameObject Obj(GameObject parent, string name, bool active)
-		{
-			GameObject go = new GameObject(name);
-			go.transform.SetParent(parent.transform);
-			go.SetActive(active);
-			return go;
-		}
-
-		static T Add<T>(GameObject parent, string name, bool active) where T : Component
-		{
-			return Obj(parent, name, active).AddComponent<T>();
-		}
-
-		static GameObject[] Objs(GameObject parent, string name, int count)
-		{
-			GameObject[] objs = new GameObject[count];
-			for (int i = 0; i < count; i++) objs[i] = Obj(parent, name + i, true);
-			return objs;
-		}
-
-		/// <summary>A hidden dialog whose child 0 (the window) closes the whole panel.</summary>
-		static GameObject Dialog(GameObject parent, string name)
-		{
-			GameObject panel = Obj(parent, name, false);
-			ImageCloseAnimation close = Add<ImageCloseAnimation>(panel, "Window", true);
-			close.gameObject.AddComponent<CanvasGroup>();
-			close.animationType = ImageAnimationType.fadein;
-			close.animationTime = 0.2f;
-			close.finalAlpha = 0f;
-			close.disableParentInstead = true;
-			return panel;
 		}
 
 		/// <summary>Three star goals, each an icon (child 0) and a description (child 1), faded by a CanvasGroup.</summary>

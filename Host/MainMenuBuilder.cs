@@ -340,7 +340,7 @@ namespace Host
 			return confirm.gameObject;
 		}
 
-		static GameObject Obj(GameObject parent, string name, bool active)
+		internal static GameObject Obj(GameObject parent, string name, bool active)
 		{
 			GameObject go = new GameObject(name);
 			go.transform.SetParent(parent.transform);
@@ -348,12 +348,12 @@ namespace Host
 			return go;
 		}
 
-		static T Add<T>(GameObject parent, string name, bool active) where T : Component
+		internal static T Add<T>(GameObject parent, string name, bool active) where T : Component
 		{
 			return Obj(parent, name, active).AddComponent<T>();
 		}
 
-		static GameObject[] Objs(GameObject parent, string name, int count)
+		internal static GameObject[] Objs(GameObject parent, string name, int count)
 		{
 			GameObject[] objs = new GameObject[count];
 			for (int i = 0; i < count; i++) objs[i] = Obj(parent, name + i, true);
@@ -389,8 +389,8 @@ namespace Host
 			return panel;
 		}
 
-		/// <summary>A hidden dialog whose child 0 (the window) closes the whole panel.</summary>
-		static GameObject Dialog(GameObject parent, string name)
+		/// <summary>A hidden dialog whose child 0 (the window) closes the whole panel (the battle builder shares these helpers).</summary>
+		internal static GameObject Dialog(GameObject parent, string name)
 		{
 			GameObject panel = Obj(parent, name, false);
 			ImageCloseAnimation close = Add<ImageCloseAnimation>(panel, "Window", true);
