@@ -62,7 +62,7 @@ namespace Game.Tests
 				Assert.True(list.GetChild(4).GetChild(5).gameObject.activeSelf);
 
 				g.Call("DailyQuestControl.ClaimReward", "3");
-				Assert.Equal("Error Claim", HeroScreenTests.Error());
+				Assert.Equal("Error Claim", GameRun.Message());
 				Assert.Equal(gold + 500, Acc(g).gundu);
 
 				foreach (string what in new[] { "CLEARSTAGE", "GACHA", "PVP" }) g.Server.State.Count(Acc(g), what, 3);
@@ -186,7 +186,7 @@ namespace Game.Tests
 					Host.Commands.Type(field, text);
 					if (error == null) continue;
 					g.Call("SettingControlUI.ElnenexRegister");
-					Assert.Equal(WordingControl.GetLocalizedString(error), HeroScreenTests.Error());
+					Assert.Equal(WordingControl.GetLocalizedString(error), GameRun.Message());
 				}
 				Assert.DoesNotContain("8eregister", g.Log);
 				Host.Commands.Type("inputConfirm", "secret1");

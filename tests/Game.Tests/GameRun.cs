@@ -53,11 +53,18 @@ namespace Game.Tests
 			return r;
 		}
 
-		public string Tap(string name)
+		public string Tap(string name, int n = 1)
 		{
-			string r = Host.Commands.Tap(name);
+			string r = Host.Commands.Tap(name, n);
 			Host.Boot.Idle();
 			return r;
+		}
+
+		/// <summary>The open message's text, or null.</summary>
+		public static string Message()
+		{
+			GameObject error = MenuControl._current.pnlError;
+			return error.activeSelf ? error.transform.GetChild(0).GetChild(1).GetComponent<UnityEngine.UI.Text>().text : null;
 		}
 
 		public string Scene { get { return SceneManager.GetActiveScene().name; } }

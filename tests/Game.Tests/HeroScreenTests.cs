@@ -24,12 +24,6 @@ namespace Game.Tests
 			g.Call("HeroListControl.OpenHeroDetail", Idx(inv));
 		}
 
-		internal static string Error()
-		{
-			GameObject error = MenuControl._current.pnlError;
-			return error.activeSelf ? error.transform.GetChild(0).GetChild(1).GetComponent<Text>().text : null;
-		}
-
 		static T Panel<T>() where T : Component { return MenuControl._current.pnlHeroDetail.GetComponentInChildren<T>(true); }
 
 		[Fact]
@@ -52,7 +46,7 @@ namespace Game.Tests
 				g.Call("HeroDetailControl.JoinParty");
 				g.Call("HeroListControl.TeamClicked", "2");
 				Assert.Equal(0, h[1].team[0]);
-				Assert.Equal(WordingControl.GetLocalizedString("NOTIF_SAMEHERO"), Error());
+				Assert.Equal(WordingControl.GetLocalizedString("NOTIF_SAMEHERO"), GameRun.Message());
 			}
 		}
 
@@ -68,7 +62,7 @@ namespace Game.Tests
 				Detail(g, h[0].inv);
 				g.Call("HeroDetailControl.OpenPowerUpPanel");
 				g.Call("HeroPowerUpControl.OpenConfirmation");
-				Assert.Equal(WordingControl.GetLocalizedString("NOTIF_PU_NOMAT"), Error());
+				Assert.Equal(WordingControl.GetLocalizedString("NOTIF_PU_NOMAT"), GameRun.Message());
 
 				g.Call("HeroPowerUpControl.SetTumbal", h[1].inv.ToString());
 				g.Call("HeroPowerUpControl.SetTumbal", h[2].inv.ToString());
@@ -99,7 +93,7 @@ namespace Game.Tests
 				Acc(g).gundu = 1000;
 				g.Call("MenuControl.RefreshPlayerData");
 				g.Call("HeroPowerUpControl.OpenConfirmation");
-				Assert.Equal(WordingControl.GetLocalizedString("NOTIF_NOTENOUGH_01"), Error());
+				Assert.Equal(WordingControl.GetLocalizedString("NOTIF_NOTENOUGH_01"), GameRun.Message());
 				Assert.Equal(0, h[0].plusexp);
 			}
 		}
@@ -118,7 +112,7 @@ namespace Game.Tests
 				Detail(g, h.inv);
 				g.Call("HeroDetailControl.OpenRankUpPanel");
 				g.Call("HeroRankUpControl.RankUp");
-				Assert.Equal(WordingControl.GetLocalizedString("NOTIF_NOTENOUGH_04"), Error());
+				Assert.Equal(WordingControl.GetLocalizedString("NOTIF_NOTENOUGH_04"), GameRun.Message());
 				Assert.Equal("H00_01", h.code);
 
 				g.Server.State.AddItem(Acc(g), "EL_01", 6);

@@ -30,7 +30,7 @@ namespace Game.Tests
 				account.koko = 5;
 				shop.RefreshShop();
 				Host.Boot.Idle();
-				Tap("btnSecond");
+				game.Tap("btnSecond");
 				Assert.Equal(1, ShopControl.currTab);
 			}
 		}
@@ -58,22 +58,17 @@ namespace Game.Tests
 		static GameServer.Account Player(GameRun game)
 		{
 			game.LaunchReturning();
-			Tap("btnGotItem");
+			game.Tap("btnGotItem");
 			return game.Server.State.Accounts[PlayerData._current.userid];
 		}
 
 		static ShopControl Shop { get { return MenuControl._current.pnlShop.GetComponent<ShopControl>(); } }
-
-		static void Tap(string name, int n = 1) { Host.Commands.Tap(name, n); Host.Boot.Idle(); }
 
 		static void Press(Transform button) { button.GetComponent<Button>().onClick.Invoke(); Host.Boot.Idle(); }
 
 		static string Text(Transform t) { return t.GetComponent<Text>().text; }
 
 		static string Word(string code) { return WordingControl.GetLocalizedString(code); }
-
-		/// <summary>The open message's text, or null.</summary>
-		static string Message() { return MenuControl._current.pnlError.activeSelf ? Text(MenuControl._current.pnlError.transform.GetChild(0).GetChild(1)) : null; }
 
 		/// <summary>Card i of a shop listing (child 0 of the content is the template).</summary>
 		static Transform Card(GameObject listing, int i) { return listing.transform.GetChild(0).GetChild(i + 1); }
@@ -103,15 +98,15 @@ namespace Game.Tests
 
 				int before = a.koko;
 				Assert.Equal("25", shop.txtRefreshCost.text);
-				Tap("btnRefresh");
-				Tap("btnConfirmRefresh");
+				game.Tap("btnRefresh");
+				game.Tap("btnConfirmRefresh");
 				Assert.Equal(before - 25, a.koko);
 				Assert.Equal("50", shop.txtRefreshCost.text);
 
 				a.gundu = 0;
 				Press(Card(shop.pnlListingRandom, shop.shopList.FindIndex(o => o.gunduPrice > 0 && o.kokoPrice == 0)).GetChild(0).GetChild(1));
-				Assert.Equal(Word("NOTIF_NOTENOUGH_01"), Message());
-				Tap("btnSecond");
+				Assert.Equal(Word("NOTIF_NOTENOUGH_01"), GameRun.Message());
+				game.Tap("btnSecond");
 				Assert.Equal(3, ShopControl.currTab);
 			}
 		}
@@ -135,7 +130,7 @@ namespace Game.Tests
 				Assert.Contains(shop.gunduShopList[0].qty.ToString("#,0"), Text(MenuControl._current.pnlGotItem.GetComponent<ItemGetPopupController>().PopUpMessage.transform));
 
 				// An energy offer priced in friend points takes friend points.
-				Tap("tab4");
+				game.Tap("tab4");
 				int fp = shop.energyShopList.FindIndex(o => o.friendPrice > 0), friendpt = a.friendpt, stamina = a.stamina;
 				Press(Card(shop.pnlListingPremium, fp).GetChild(0).GetChild(2));
 				Assert.Equal(friendpt - shop.energyShopList[fp].friendPrice, a.friendpt);
@@ -143,9 +138,9 @@ namespace Game.Tests
 
 				a.koko = 0;
 				Press(Card(shop.pnlListingPremium, shop.energyShopList.FindIndex(o => o.kokoPrice > 0)).GetChild(0).GetChild(2));
-				Assert.Equal(Word("NOTIF_NOTENOUGH_03"), Message());
+				Assert.Equal(Word("NOTIF_NOTENOUGH_03"), GameRun.Message());
 				// The message's Shop button over the open shop changes its tab.
-				Tap("btnSecond");
+				game.Tap("btnSecond");
 				Assert.Equal(Word("UI_SHOP_03"), Text(Card(shop.pnlListingPremium, 0).GetChild(0).GetChild(0).GetChild(2)));
 			}
 		}
@@ -160,14 +155,14 @@ namespace Game.Tests
 				Transform ad = MenuControl._current.pnlShop.GetComponent<ShopControl>().pnlListingPremium.transform.GetChild(0).GetChild(0).GetChild(1);
 				int koko = a.koko, gundu = a.gundu, stamina = a.stamina;
 				Press(ad);
-				Tap("tab3");
+				game.Tap("tab3");
 				Press(ad);
-				Tap("tab4");
+				game.Tap("tab4");
 				Press(ad);
 				Assert.Equal(new[] { koko + 5, gundu + 500, stamina + 5 }, new[] { a.koko, a.gundu, a.stamina });
 
 				// Tab 2 shares the cocoa ad's cooldown.
-				Tap("tab2");
+				game.Tap("tab2");
 				Press(ad);
 				Assert.Equal(koko + 5, a.koko);
 				Assert.Equal(3, game.Log.Split("/player/watchedad.php ->").Length - 1);
@@ -183,14 +178,14 @@ namespace Game.Tests
 				game.Call("MenuControl.OpenShop", "7");
 				int slots = a.maxcharslot;
 				string after = Shop.txtAfterHero.text;
-				Tap("btnHeroSlot");
+				game.Tap("btnHeroSlot");
 				Assert.Equal(slots + 5, a.maxcharslot);
 				Assert.Equal(a.maxcharslot, PlayerData._current.charSlot);
 				Assert.Equal(after, Shop.txtCurrHero.text);
 
 				a.maxitemslot = 300;
-				Tap("btnItemSlot");
-				Assert.Equal(Word("UI_SHOP_NOTIF_02"), Message());
+				game.Tap("btnItemSlot");
+				Assert.Equal(Word("UI_SHOP_NOTIF_02"), GameRun.Message());
 				Assert.Equal(300, a.maxitemslot);
 			}
 		}
@@ -203,7 +198,7 @@ namespace Game.Tests
 				GameServer.Account a = Player(game);
 				a.pvppt = 400;
 				game.Call("MenuControl.OpenPvp");
-				Tap("btnPvpShop");
+				game.Tap("btnPvpShop");
 				Transform list = PvpShopControl._current.pnlListing.transform;
 				ItemGetPopupController popup = MenuControl._current.pnlGotItem.GetComponent<ItemGetPopupController>();
 				var items = a.items.GroupBy(i => i.code).ToDictionary(g => g.Key, g => g.Sum(i => i.amount));
@@ -212,7 +207,7 @@ namespace Game.Tests
 				Assert.Equal(350, a.pvppt);
 				string got = a.items.GroupBy(i => i.code).Single(g => g.Sum(i => i.amount) > (items.TryGetValue(g.Key, out int n) ? n : 0)).Key;
 				Assert.Equal(MenuControl._current.itemTemplate.GetItemByCode(got).nama, popup.itemName.text);
-				Tap("btnGotItem");
+				game.Tap("btnGotItem");
 
 				Press(list.GetChild(1).GetChild(1));
 				Assert.Equal(250, a.pvppt);
@@ -220,7 +215,7 @@ namespace Game.Tests
 				Assert.EndsWith(Word("POPUP_ACQ_08"), popup.PopUpMessage.text);
 
 				Press(list.GetChild(2).GetChild(1));
-				Assert.Equal(Word("NOTIF_NOTENOUGH_06"), Message());
+				Assert.Equal(Word("NOTIF_NOTENOUGH_06"), GameRun.Message());
 				Assert.Equal(250, a.pvppt);
 			}
 		}
@@ -233,7 +228,7 @@ namespace Game.Tests
 				GameServer.Account a = Player(game);
 				game.Call("MenuControl.OpenShop", "8");
 				int koko = a.koko, heroes = a.heroes.Count;
-				Tap("btnGacha", 2);
+				game.Tap("btnGacha", 2);
 				EngineHost.RunSeconds(3);
 				Assert.Equal(koko - 50, a.koko);
 				Assert.Equal(heroes + 1, a.heroes.Count);
@@ -250,13 +245,13 @@ namespace Game.Tests
 				Assert.True(reveal.btnDone.activeSelf);
 
 				a.koko = 10;
-				Tap("btnGacha");
-				Assert.Equal(Word("UI_SHOP_08"), Message());
-				Tap("btnOK");
+				game.Tap("btnGacha");
+				Assert.Equal(Word("UI_SHOP_08"), GameRun.Message());
+				game.Tap("btnOK");
 				a.koko = 100;
 				a.maxcharslot = a.heroes.Count;
-				Tap("btnGacha");
-				Assert.Equal(Word("UI_MAIL_10"), Message());
+				game.Tap("btnGacha");
+				Assert.Equal(Word("UI_MAIL_10"), GameRun.Message());
 			}
 		}
 
@@ -268,28 +263,28 @@ namespace Game.Tests
 				GameServer.Account a = Player(game);
 				game.Call("MenuControl.OpenShop", "6");
 				Transform window = MenuControl._current.pnlPack[0].transform.GetChild(0);
-				Tap("btnPack");
+				game.Tap("btnPack");
 				Assert.Equal(new[] { "100", "0/1" }, new[] { Text(window.GetChild(1)), Text(window.GetChild(2)) });
 				int koko = a.koko;
-				Tap("btnBuyPack");
+				game.Tap("btnBuyPack");
 				Assert.Equal(koko - 100, a.koko);
-				Assert.Equal(Word("POPUP_TRANS_2"), Message());
+				Assert.Equal(Word("POPUP_TRANS_2"), GameRun.Message());
 
 				// OK closes the message; it used to re-send the purchase, whose pack was already cleared.
 				int before = game.Log.Length;
-				Tap("btnOK");
+				game.Tap("btnOK");
 				Assert.DoesNotContain("[server] POST", game.Log.Substring(before));
 				Assert.DoesNotContain("Exception", game.Log.Substring(before));
 
-				Tap("btnPack");
+				game.Tap("btnPack");
 				Assert.Equal("1/1", Text(window.GetChild(2)));
-				Tap("btnBuyPack");
-				Assert.Equal(Word("UI_SHOP_NOTIF_01"), Message());
+				game.Tap("btnBuyPack");
+				Assert.Equal(Word("UI_SHOP_NOTIF_01"), GameRun.Message());
 				Assert.Equal(koko - 100, a.koko);
 
 				// A discounted store offer shows its price before the discount: 100 / (100 - 10) of $0.99.
-				Tap("btnOK");
-				Tap("tab1");
+				game.Tap("btnOK");
+				game.Tap("tab1");
 				Assert.Equal("USD1.1", Text(Card(Shop.pnlListingPremium, 1).GetChild(0).GetChild(0).GetChild(4).GetChild(2)));
 			}
 		}
