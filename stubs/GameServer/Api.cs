@@ -51,8 +51,6 @@ namespace GameServer
 		{
 			var a = r.S.Create(null);
 			if (r["facebookid"] != "") a.facebookid = r["facebookid"];
-			if (r["googleid"] != "") a.googleid = r["googleid"];
-			if (r["username"] != "") a.username = r["username"];
 			return Req.Ok(new JsonObject { ["userid"] = a.userid, ["secret"] = a.secret });
 		}
 
@@ -259,31 +257,16 @@ namespace GameServer
 					: ApiBattle.Bots(s).FirstOrDefault(o => o.userid == id);
 				if (f == null) continue;
 				var leader = f.heroes.FirstOrDefault();
-				a.giftReadyAt.TryGetValue(id, out var ready);
 				list.Add(new JsonObject
 				{
 					["friendid"] = f.userid, ["username"] = f.username, ["playerlv"] = State.PlayerLevel(f.playerexp),
 					["leaderid"] = leader?.code ?? "H00_01", ["leaderexp"] = leader?.exp ?? 0, ["leaderplusexp"] = leader?.plusexp ?? 0,
-					["pvppt"] = f.points, ["fpcd"] = Math.Max(0, (int)(ready - s.Now).TotalSeconds),
+					["pvppt"] = f.points, ["fpcd"] = 0,
 					["friendcd"] = a.giftReadyAt.TryGetValue("ally:" + id, out var ally) ? Math.Max(0, (int)(ally - s.Now).TotalSeconds) : 0,
 					["costumeid"] = leader?.costume ?? 0, ["transcendstat"] = leader?.transcend ?? 0,
 				});
 			}
 			return Req.Ok(list);
-		}
-
-		[Api("/player/friend/sendgift.php")]
-		static JsonNode SendGift(Req r)
-		{
-			var a = r.A;
-			var s = r.S;
-			string id = r["friendid"];
-			if (!FriendsOf(a).Contains(id)) return Req.Err(111);
-			if (a.giftReadyAt.TryGetValue(id, out var ready) && ready > s.Now) return Req.Err(121);
-			a.giftReadyAt[id] = s.Now.AddHours(24);
-			if (s.Accounts.TryGetValue(id, out var f)) f.friendpt += 10;
-			a.friendpt += 10;
-			return Req.Ok(new JsonObject { ["friendpt"] = a.friendpt, ["fpcd"] = 86400 });
 		}
 
 		/// A friend's leader fought beside the player: both get friend points, the ally cools down 6 h.

@@ -9,14 +9,14 @@
 //   /patch/CRC/<bundle>.ver        "version;crc": version from the bundle's content, crc 0 (unchecked)
 //   /patch/<bundle>                zip of <dataRoot>/AssetBundles/<bundle>/ (made at Start)
 //
-// Game server: POST (form-urlencoded) or GET, /player/....php, every endpoint of
-// shared/notes/server-api.md. Replies: HTTP 200 JSON, {"result":1|0|-1,"errorcode":N,"data":...},
+// Game server: POST (form-urlencoded) or GET, /player/....php, every endpoint the client (src/) calls.
+// Replies: HTTP 200 JSON, {"result":1|0|-1,"errorcode":N,"data":...},
 // ints 1/0 never true/false, never null, appver omitted. Unknown path: {"result":0} and a log line.
 // userid picks the account (an unknown userid is taken as a new account with that id; no userid:
 // the last account used); a secret other than the one the account's last sign-in gave answers 911.
 //
 // Endpoints the missing classes use (not in the source; shapes fixed here):
-//   /player/register.php        devicetype [, facebookid, googleid, username]
+//   /player/register.php        devicetype [, facebookid]
 //                               -> data{userid, secret}   (a new account in the first-login state)
 //   /player/login.php           userid | googleid | facebookid | 8eid | mmogid
 //                               -> data{userid, secret} (a new secret: the old one expires); a social id nobody holds: result 0, errorcode 131;
@@ -39,8 +39,6 @@
 //                               while today's day is unclaimed (a new day each 24 h from the last claim).
 //                               HGACHA/IGACHA/SELECTOR rewards arrive as a mail.
 //   /player/getnews.php         -> data[]{imgUrl, url}, the banners of news.txt (imgUrl served by this server under /news/)
-//   /player/friend/sendgift.php userid, friendid -> data{friendpt (the sender's new total), fpcd (s)};
-//                               errorcode 121 still cooling down, 111 no such friend
 //
 // Server-side rules the client's data doesn't give (so the callers know them):
 //   /player/gacha/dogacha.php   one draw from selectorlist.xml entry `gachacategory` for 50 koko
