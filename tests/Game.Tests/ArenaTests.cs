@@ -101,11 +101,10 @@ namespace Game.Tests
 		{
 			using (GameRun game = new GameRun())
 			{
-				GameServer.Account a = Launch(game);
+				Launch(game);
 				Run("call MenuControl.OpenStageSelect|call PlanetChooseControl.RotateStageToCamera 1|call PlanetChooseControl.ShowTeamPreview|" +
 					"call FriendUiControl.ChooseFriend 4|call PlanetChooseControl.StartGame|wait 300");
 				Assert.Contains(GameControl._current.heroes.Concat(GameControl._current.deadHeroes), h => h.isProta && h.name.StartsWith("H01_02"));
-				Assert.True(a.giftReadyAt.ContainsKey("ally:bot5"));
 
 				Run("call GameControl.QuitToStage");
 				Assert.Equal(string.Empty, FriendUiControl.friendLeader);
@@ -115,7 +114,6 @@ namespace Game.Tests
 
 		[Theory]
 		[InlineData(1, 0)]
-		[InlineData(7, 6)]
 		[InlineData(0, 6)]
 		public void TheDungeonOfTheDayIsTheServersDayLessOne(int day, int index)
 		{

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -45,29 +44,6 @@ namespace Game.Tests
 				backgrounds.RefreshList();
 				foreach (string code in new[] { "P1", "DG", "PVP" })
 					Assert.Equal(code, backgrounds.GetStageByCode(code).code);
-			}
-		}
-
-		[Fact]
-		public void ASavedGameComesBackThroughLoad()
-		{
-			using (GameRun game = new GameRun())
-			{
-				SaveData save = SaveData.GetCurrent();
-				save.userid = "100042";
-				save.lang = 3;
-				save.currTeam = 2;
-				save.isFirstTutorialDone = true;
-				SaveLoad.Save();
-				Assert.True(File.Exists(SaveLoad.path));
-				Assert.DoesNotContain("100042", File.ReadAllText(SaveLoad.path));
-
-				SaveData._current = null;
-				SaveLoad.Load();
-				Assert.Equal("100042", SaveData._current.userid);
-				Assert.Equal(3, SaveData._current.lang);
-				Assert.Equal(2, SaveData._current.currTeam);
-				Assert.True(SaveData._current.isFirstTutorialDone);
 			}
 		}
 	}

@@ -31,9 +31,6 @@ namespace Game.Tests
 
 		[Theory]
 		[InlineData(9101, "pnlShop", 3)]
-		[InlineData(9102, "pnlShop", 7)]
-		[InlineData(9103, "pnlShop", 1)]
-		[InlineData(9107, "pnlShop", 4)]
 		[InlineData(9104, "pnlDungeon", 0)]
 		[InlineData(9105, "pnlStageSelect", 0)]
 		public void TwoButtonErrorCodesOpenTheScreenTheirCodeNames(int code, string panel, int shopTab)

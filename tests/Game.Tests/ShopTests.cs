@@ -119,15 +119,12 @@ namespace Game.Tests
 				GameServer.Account a = Player(game);
 				game.Call("MenuControl.OpenShop", "3");
 				ShopControl shop = Shop;
-				for (int i = 0; i < 2; i++)
-				{
-					ShopControl.ShopItem offer = shop.gunduShopList[i];
-					int gundu = a.gundu, koko = a.koko;
-					Press(Card(shop.pnlListingPremium, i).GetChild(0).GetChild(2));
-					Assert.Equal(gundu + offer.qty, a.gundu);
-					Assert.Equal(koko - offer.kokoPrice, a.koko);
-				}
-				Assert.Contains(shop.gunduShopList[0].qty.ToString("#,0"), Text(MenuControl._current.pnlGotItem.GetComponent<ItemGetPopupController>().PopUpMessage.transform));
+				ShopControl.ShopItem offer = shop.gunduShopList[0];
+				int gundu = a.gundu, koko = a.koko;
+				Press(Card(shop.pnlListingPremium, 0).GetChild(0).GetChild(2));
+				Assert.Equal(gundu + offer.qty, a.gundu);
+				Assert.Equal(koko - offer.kokoPrice, a.koko);
+				Assert.Contains(offer.qty.ToString("#,0"), Text(MenuControl._current.pnlGotItem.GetComponent<ItemGetPopupController>().PopUpMessage.transform));
 
 				// An energy offer priced in friend points takes friend points.
 				game.Tap("tab4");

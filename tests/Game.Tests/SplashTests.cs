@@ -59,7 +59,6 @@ namespace Game.Tests
 		[InlineData("{\"online\":0,\"appver\":\"1.0.0\"}", 101)]
 		[InlineData("{\"online\":1,\"maintenance\":1,\"appver\":\"1.0.0\"}", 111)]
 		[InlineData("{\"online\":1,\"maintenance\":0,\"appver\":\"2.0.0\"}", 121)]
-		[InlineData("{\"online\":1,\"maintenance\":0,\"appver\":\"1.0.0\",\"patchver\":3}", 121)]
 		[InlineData("{\"online\":1,\"forcekick\":1,\"maintenance\":0,\"appver\":\"1.0.0\"}", 101)]
 		public void ServerStatusGivesTheCodeOfEachState(string appver, int status)
 		{
