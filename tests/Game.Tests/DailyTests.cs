@@ -26,7 +26,12 @@ namespace Game.Tests
 				Start(g);
 				g.Call("MenuControl.OpenMail");
 				MailControl mail = UnityEngine.Object.FindObjectOfType<MailControl>();
-				g.Call("MailControl.ClaimMail", mail.mails.Single(m => m.code == "KOKO").mailid);
+				MailControl.Mail koko = mail.mails.Single(m => m.code == "KOKO");
+				int diamond = PlayerData._current.diamond;
+				mail.container.transform.GetChild(mail.mails.IndexOf(koko) + 1).GetChild(3).GetComponent<Button>().onClick.Invoke();
+				Host.Boot.Idle();
+				Assert.Equal(diamond + koko.amount, PlayerData._current.diamond);
+				Assert.DoesNotContain(mail.mails, m => m.mailid == koko.mailid);
 				Assert.EndsWith(WordingControl.GetLocalizedString("POPUP_ACQ_09"), Popup());
 
 				g.Call("MailControl.ClaimMail", mail.mails.Single(m => m.code == "SELECTOR").mailid);
@@ -171,7 +176,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheRegistrationFormChecksItsFieldsAndAnEightELinkWinsOverThePortal()
+		public void TheRegistrationFormChecksItsFieldsThenItsAccountSignsInAndItsLinkLocksThePortal()
 		{
 			using (GameRun g = new GameRun())
 			{
@@ -193,10 +198,11 @@ namespace Game.Tests
 				g.Call("SettingControlUI.ElnenexRegister");
 				Assert.Contains("8eregister.php -> result 1", g.Log);
 
-				Acc(g).eeid = "77";
-				Acc(g).mmogid = "88";
-				g.Call("MenuControl.RefreshPlayerData");
-				g.Call("SettingControlUI.RefreshSocialButtons");
+				// The login form it opens signs the new portal account in and links it to this player.
+				Host.Commands.Type("inputUsername", "hero1");
+				Host.Commands.Type("inputPassword", "secret1");
+				g.Call("SettingControlUI.ElnenexLogin");
+				Assert.Equal(Acc(g).eeid, PlayerData._current.eeid);
 				SettingControlUI setting = MenuControl._current.pnlSetting.GetComponent<SettingControlUI>();
 				Assert.Equal(WordingControl.GetLocalizedString("UI_SETTING_12"), setting.btnEE.transform.GetChild(0).GetComponent<Text>().text);
 				Assert.Equal(WordingControl.GetLocalizedString("UI_SETTING_13"), setting.btnMMOG.transform.GetChild(0).GetComponent<Text>().text);
