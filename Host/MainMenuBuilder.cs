@@ -173,6 +173,9 @@ namespace Host
 			heroList.mainCamera = camera;
 			heroList.pnlCharacterList = Obj(heroList.gameObject, "pnlCharacterList", true);
 			menu.pnlCharacters = heroList.gameObject;
+			// The team slots (slot1 to slot3): a tap is TeamClicked with the slot's index.
+			GameObject[] teamSlots = { heroList.slot1 = Obj(heroList.gameObject, "slot1", true), heroList.slot2 = Obj(heroList.gameObject, "slot2", true), heroList.slot3 = Obj(heroList.gameObject, "slot3", true) };
+			for (int i = 0; i < teamSlots.Length; i++) { int id = i; teamSlots[i].AddComponent<Button>().onClick.AddListener(() => heroList.TeamClicked(id)); }
 
 			InventoryControl inventory = Add<InventoryControl>(canvas, "pnlInventory", false);
 			inventory.mainCamera = camera;
@@ -217,11 +220,11 @@ namespace Host
 			planet.pnlLoadGame = menu.pnlLoadGame;
 			planet.txtLoadGame = menu.txtLoadGame;
 			planet.tutorialStagePoints = Objs(planet.gameObject, "tutorialStagePoint", 8);
-			// Each tutorial point's button is its last child; point i opens tutorial stage i.
+			// Each tutorial point's button (btnStage1 to btnStage8) is its last child; point i opens tutorial stage i.
 			for (int i = 0; i < planet.tutorialStagePoints.Length; i++)
 			{
 				int stage = i;
-				Add<Button>(planet.tutorialStagePoints[i], "Button", true).onClick.AddListener(() => planet.RotateStageToCamera(stage));
+				Add<Button>(planet.tutorialStagePoints[i], "btnStage" + (i + 1), true).onClick.AddListener(() => planet.RotateStageToCamera(stage));
 			}
 			planet.pnlStar = Objs(planet.gameObject, "star", 3);
 			planet.starSprites = new Sprite[16];
@@ -327,8 +330,44 @@ namespace Host
 			menu.tutorials = Objs(menu.pnlTutorial, "tutorial", 40);
 			foreach (GameObject t in menu.tutorials) t.SetActive(false);
 			menu.tutorialChapterStarts = new int[] { 0, 5, 13, 18, 24 };
+			// Each step the code shows names what to do; its button does what the step points at and moves
+			// the chapter on. The hero cards the steps point at are the controls' tutorial cards.
+			// Chapter 1, power-up: the hero list's tutorial card is the first hero.
+			Step(menu, 5, "Heroes: tap to see your heroes", () => { menu.ShowTutorial(1); menu.OpenCharacters(); });
+			heroList.heroCardTutorials = new GameObject[] { Obj(menu.tutorials[6], "heroCard", true), Obj(menu.tutorials[19], "heroCard", true) };
+			Step(menu, 6, "Tap your leader", () => heroList.OpenHeroDetail(0));
+			Step(menu, 7, "Power Up: tap to strengthen your leader", () => { menu.NextTutorial(2); heroDetail.OpenPowerUpPanel(); });
+			powerUp.heroCardTutorials = new GameObject[] { Obj(menu.tutorials[8], "heroCard", true) };
+			Step(menu, 8, "Tap this hero to feed it to your leader", () => powerUp.SetTumbal(2));
+			Step(menu, 9, "Power Up: tap", () => { menu.ShowTutorial(5); powerUp.OpenConfirmation(); });
+			Step(menu, 10, "Tap to confirm the power-up", powerUp.PowerUp);
+			Step(menu, 11, "Your leader is stronger. Tap to go back", () => { powerUp.ClosePowerUpEffectTutorial(""); menu.ShowTutorial(7); });
+			Step(menu, 12, "Adventure: tap, then play the next stage", () => { menu.NextTutorial(7); menu.OpenStageSelect(); });
+			// Chapter 2, the hero shop's free hero: the card is drawn into step 2 while step 1 shows.
+			Step(menu, 13, "Hero Shop: tap to hire a new hero", () => { menu.OpenHeroShop(); menu.ShowTutorial(1); });
+			Step(menu, 14, "Heroes here cost friend points or cocoa; the first is free. Tap", () => menu.ShowTutorial(2));
+			heroShop.tutorialCards = new GameObject[] { Obj(menu.tutorials[15], "heroCard", true) };
+			Step(menu, 15, "Tap the hero to hire it", () => { menu.NextTutorial(2); heroShop.tutorialCards[0].transform.GetChild(1).GetComponent<Button>().onClick.Invoke(); });
+			Step(menu, 17, "A new hero! Tap, then play the next stage", () => { gacha.CloseSingle(); menu.NextTutorial(4); menu.OpenStageSelect(); });
+			// Chapter 3, the team: the new hero joins in the middle slot (slot2, the only one the list accepts).
+			Step(menu, 18, "Heroes: tap to put your new hero in the team", () => menu.OpenCharacters());
+			Step(menu, 19, "Tap your new hero", () => { menu.NextTutorial(1); heroList.OpenHeroDetail(0); });
+			Step(menu, 20, "Join Team: tap, then tap the middle slot", () => { menu.NextTutorial(2); heroDetail.JoinParty(); });
+			Step(menu, 22, "Your team is set. Tap, then play the next stage", () => { menu.NextTutorial(4); menu.OpenStageSelect(); });
+			// Chapter 4, the stage select: tutorial stage 5 from its point, the stage detail and the team preview.
+			Step(menu, 24, "Adventure: tap, then tap stage 5", () => { menu.NextTutorial(0); menu.OpenStageSelect(); });
+			Step(menu, 26, "The stage's enemies, loot and stars. Tap", () => menu.ShowTutorial(3));
+			Step(menu, 27, "Team: tap to see who fights", () => { menu.NextTutorial(3); planet.ShowTeamPreview(); });
+			Step(menu, 29, "Start: tap to fight", () => { menu.ShowTutorial(7); planet.StartGame(); });
 
 			root.SetActive(true);
+		}
+
+		/// <summary>A tutorial step's text and the button that covers it.</summary>
+		static void Step(MenuControl menu, int idx, string text, UnityEngine.Events.UnityAction tap)
+		{
+			Add<Text>(menu.tutorials[idx], "txtTutorial", true).text = text;
+			menu.tutorials[idx].AddComponent<Button>().onClick.AddListener(tap);
 		}
 
 		/// <summary>The footer's refresh button opens the confirm popup, whose button refreshes.</summary>

@@ -209,9 +209,10 @@ public class MenuControl : MonoBehaviour {
 		isToDG = false;
 		isGoToHeroes = false;
 
-		if (toStage) {
+		if (toStage && PlayerData.GetCurrent().currTutorialIdx >= 5) {
 			// PlanetChooseControl reads its own flag in Awake and OnEnable and then opens the
-			// stage at nextStageId.
+			// stage at nextStageId. Until the menu tutorial is done, Next (a tutorial stage's only
+			// way out) comes back to the cockpit, where the next chapter starts.
 			PlanetChooseControl.isNextStage = true;
 			OpenStageSelect();
 		} else if (toPvp) {

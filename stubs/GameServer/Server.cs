@@ -51,7 +51,7 @@
 //   /player/shop/buypvpshop.php data "code;amount": an item gacha's item at once, else "HGACHA;1" or
 //                               "SELECTOR;1" with the gacha or selector sent as a mail
 //   first login                 H00_01 (leader, team 1 slot 1), H06_01 (inventory id 1, team 1
-//                               slot 2), 5000 koko, 100000 gundu, 500 friend points, stamina 10/10,
+//                               slot 3), an H00_01 at inventory id 2 to power up with, 5000 koko, 100000 gundu, 500 friend points, stamina 10/10,
 //                               PvP stamina 5/5, mails "Welcome" (KOKO 100, SELECTOR 0), the PvP
 //                               ladder's bot players as friends (getfriendlist; their first hero leads)
 //   /player/pvp/getreward.php   the season reward, 10 + points/10 koko, arrives as a mail

@@ -111,15 +111,17 @@ namespace GameServer
 			return a;
 		}
 
-		/// A new account in the first-login state: H00_01 the leader (team 1 slot 1) and the guest
-		/// H06_01 at inventory id 1 (team 1 slot 2) that the tutorial removes.
+		/// A new account in the first-login state: H00_01 the leader (team 1 slot 1), the guest
+		/// H06_01 at inventory id 1 (team 1 slot 3) that the tutorial removes, and at inventory
+		/// id 2 the hero the power-up tutorial feeds to the leader; the team tutorial fills slot 2.
 		public Account Create(string userid)
 		{
 			if (userid == null) { int n = 100001 + Accounts.Count; while (Accounts.ContainsKey(n.ToString())) n++; userid = n.ToString(); }
 			var a = new Account { userid = userid, secret = Guid.NewGuid().ToString("N"), username = "Player" + userid };
 			a.staminaTs = a.pvpStaminaTs = a.questDay = a.dungeonDay = Now;
-			if (Data.Hero("H06_01") != null) { var g = AddHero(a, "H06_01"); g.team[0] = 2; }
+			if (Data.Hero("H06_01") != null) { var g = AddHero(a, "H06_01"); g.team[0] = 3; }
 			else a.nextInv = 2;
+			AddHero(a, "H00_01");
 			var leader = AddHero(a, "H00_01");
 			leader.team[0] = 1;
 			a.leaderid = leader.inv;

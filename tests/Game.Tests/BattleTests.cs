@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -90,7 +92,7 @@ namespace Game.Tests
 				Assert.True(battle.timeElapsed <= 60 && battle.skillCount > 0);
 				Assert.Equal(new[] { 1, 1, 0 }, new[] { account.stars[0].s1, account.stars[0].s2, account.stars[0].s3 });
 				Assert.Equal(gundu + 100, account.gundu);
-				Assert.Equal(20, account.heroes.Find(h => h.code == "H00_01").exp);
+				Assert.Equal(20, account.heroes.Find(h => h.inv == account.leaderid).exp);
 				Assert.Equal(1f, battle.pnlVictory.transform.GetChild(2).GetChild(1).GetComponent<CanvasGroup>().alpha);
 
 				game.Tap("pnlVictory");
@@ -111,12 +113,12 @@ namespace Game.Tests
 				game.Tap("btnSkip");
 				RunUntil(() => battle.currStage == 1 && battle.isStarted);
 				HeroControl chosen = battle.enemies[1];
-				Assert.Equal("touched H01_01(Clone)", Host.Commands.Tap("H01_01(Clone)"));
+				Assert.Equal("touched H01_01(Clone)", Host.Commands.Tap("H01_01(Clone)", 2));
 				EngineHost.RunSeconds(0.1f);
 				Assert.Same(chosen.gameObject, battle.enemyTarget);
 
 				// The call returns when the hero's turn opens the QTE; the ring is in the perfect band 1 s in.
-				game.Call("GameControl.QueueSpecial", "2", "0");
+				game.Call("GameControl.QueueSpecial", account.leaderid.ToString(), "0");
 				Assert.True(QTAControl._current.qtaCircle.activeSelf);
 				EngineHost.RunSeconds(1f);
 				game.Tap("qtaCircle");
@@ -162,6 +164,35 @@ namespace Game.Tests
 				game.Tap("btnExit");
 				Assert.Equal("MainMenu", game.Scene);
 				Assert.True(MenuControl._current.pnlStageSelect.activeSelf);
+			}
+		}
+
+		[Fact]
+		public void TheTutorialLeadsThroughEachMenuChapterToTheStoryStagesTheTeamItLeavesWins()
+		{
+			using (GameRun game = new GameRun())
+			{
+				game.Launch();
+				string menu = "wait 20|tap pnlDialog|tap pnlDialog|tap pnlDialog|wait 3|tap tutorial0|wait 30|tap tutorial1|wait 10|tap tutorial2|wait 5|tap tutorial8|tap tutorial9|wait 2|tap tutorial3|wait 10|tap tutorial4|wait 100|tap pnlDialog|wait 10|tap pnlVictory|wait 10|tap tutorial5|tap tutorial6|tap tutorial7|tap btnOverviewMenu";
+				string stage = "|call PlanetChooseControl.ShowTeamPreview|call PlanetChooseControl.StartGame|call GameControl.SetAuto True|wait 300|tap pnlDialog|wait 10|tap pnlVictory|wait 10|tap btnOverviewNextStage";
+				string script = menu + "|tap tutorial5|tap tutorial6|tap tutorial7|tap tutorial8|tap tutorial9|tap tutorial10|wait 3|tap tutorial11|tap tutorial12|tap btnStage2" + stage
+					+ "|tap tutorial13|tap tutorial14|tap tutorial15|wait 10|tap tutorial17|tap btnStage3" + stage
+					+ "|tap tutorial18|tap tutorial19|tap tutorial20|tap slot2|tap tutorial22|tap btnStage4" + stage
+					+ "|tap tutorial24|tap btnStage5|tap tutorial26|tap tutorial27|tap tutorial29|wait 300|tap pnlVictory|wait 10|tap btnOverviewMenu"
+					+ "|call MenuControl.OpenStageSelect|call PlanetChooseControl.RotateStageToCamera 1" + stage.Replace("StartGame", "StartGame|tap btnSkip") + stage;
+				Host.Commands.Run(new StringReader(script.Replace('|', '\n')), new StringWriter());
+
+				GameServer.Account account = game.Server.State.Accounts[PlayerData._current.userid];
+				// The tutorial card hires the shop's first hero through buyheroshoptutorial.php, for free.
+				Assert.Equal((1, 500, account.heroShop[0].code), (account.heroShop[0].bought, account.friendpt, account.heroes.Last().code));
+				Assert.Equal(100, account.heroes.Find(h => h.inv == account.leaderid).plusexp);
+				Assert.DoesNotContain(account.heroes, h => h.code == "H06_01");
+				// The leader, powered up with the hero at inventory id 2, and the shop's hero in the middle slot.
+				Assert.Equal(new[] { account.leaderid, account.heroes.Last().inv }, account.heroes.Where(h => h.team[0] > 0).OrderBy(h => h.team[0]).Select(h => h.inv));
+				Assert.Equal(5, account.tutorialidx);
+				Assert.Equal(5, account.tutorialStars.Count);
+				Assert.Equal(2, account.stars.Count);
+				Assert.Equal("MainMenu", game.Scene);
 			}
 		}
 	}

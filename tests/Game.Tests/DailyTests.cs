@@ -97,7 +97,7 @@ namespace Game.Tests
 				Assert.Equal(koko + 10, Acc(g).koko);
 				Assert.StartsWith("10 ", Popup());
 				g.Call("DailyQuestControl.ChangeTab", "1");
-				Assert.Equal("3/10", list.GetChild(3).GetChild(4).GetChild(0).GetComponent<Text>().text);
+				Assert.Equal("4/10", list.GetChild(3).GetChild(4).GetChild(0).GetComponent<Text>().text);
 			}
 		}
 

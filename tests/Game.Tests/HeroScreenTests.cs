@@ -140,7 +140,8 @@ namespace Game.Tests
 			using (GameRun g = new GameRun())
 			{
 				g.LaunchReturning();
-				// The starting Ardan (inventory 2) leads and H06_01 is in the team; only a free copy of Ardan is offered.
+				// The starting Ardan leads and H06_01 is in the team; without the tutorial's fodder only a free copy of Ardan is offered.
+				Acc(g).heroes.RemoveAll(x => x.inv == 2);
 				GameServer.Hero[] h = Give(g, "H00_01", "H00_01", "H01_01");
 				Acc(g).heroes.First(x => x.inv == h[1].inv).team[0] = 3;
 				g.Call("MenuControl.RefreshPlayerData");
@@ -237,9 +238,9 @@ namespace Game.Tests
 				Host.Commands.Tap("GameObject (0)(Clone)", 2);
 				Host.Boot.Idle();
 				g.Call("CostumeDetailControl.EquipCostume");
-				GameServer.Hero ardan = Acc(g).heroes.Single(x => x.inv == 2);
+				GameServer.Hero ardan = Acc(g).heroes.Single(x => x.inv == Acc(g).leaderid);
 				Assert.Equal(1, ardan.costume);
-				Detail(g, 2);
+				Detail(g, ardan.inv);
 				Assert.Equal("(+5)", Panel<HeroDetailControl>().txtAttackPlus.text);
 			}
 		}

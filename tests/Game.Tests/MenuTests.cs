@@ -20,12 +20,12 @@ namespace Game.Tests
 				game.LaunchReturning();
 				game.Call("MenuControl.OpenCharacters", "False");
 				Transform list = HeroListControl._current.pnlCharacterList.transform;
-				Assert.Equal(2, ActiveCards(list));
+				Assert.Equal(3, ActiveCards(list));
 
 				game.Server.State.AddHero(game.Server.State.Accounts[PlayerData._current.userid], "H01_01");
 				game.Call("MenuControl.RefreshPlayerData");
-				Assert.Equal(3, ActiveCards(list));
-				Assert.Equal(3, PlayerData._current.characterInventory.Count);
+				Assert.Equal(4, ActiveCards(list));
+				Assert.Equal(4, PlayerData._current.characterInventory.Count);
 			}
 		}
 

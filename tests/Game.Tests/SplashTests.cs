@@ -17,7 +17,7 @@ namespace Game.Tests
 				Assert.Equal("Prolog", game.Scene);
 				Assert.False(string.IsNullOrEmpty(SaveData._current.userid));
 				Assert.True(game.Server.State.Accounts.ContainsKey(SaveData._current.userid));
-				Assert.Equal(2, PlayerData._current.characterInventory.Count);
+				Assert.Equal(3, PlayerData._current.characterInventory.Count);
 
 				EngineHost.RunSeconds(30);
 				Host.Boot.Idle();
@@ -46,7 +46,7 @@ namespace Game.Tests
 				// The day's check-in, claimed when the menu opens, adds to what the server held.
 				Assert.Equal(game.Server.State.Accounts[userid].koko, PlayerData._current.diamond);
 				Assert.InRange(PlayerData._current.diamond, 4322, 5000);
-				Assert.Equal(2, PlayerData._current.characterInventory.Count);
+				Assert.Equal(3, PlayerData._current.characterInventory.Count);
 				Assert.True(MenuControl._current.pnlCockpit.activeSelf);
 				Assert.Contains(PlayerData._current.diamond.ToString("#,0"), Object.FindObjectOfType<CurrencyBarControl>().txtDiamond.text);
 			}
