@@ -40,7 +40,7 @@ namespace Host
 			PvpTable.Tier tier = new PvpTable.Tier();
 			tier.min = 0;
 			tier.max = int.MaxValue;
-			tier.nama = "PVP_TIER_01";
+			tier.nama = "Bronze";
 			tier.level = 1;
 			game.pvpTable.tiers = new PvpTable.Tier[] { tier };
 

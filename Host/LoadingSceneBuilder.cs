@@ -16,6 +16,11 @@ namespace Host
 			check.pnlError = new GameObject("pnlError");
 			check.pnlError.transform.SetParent(root.transform);
 			check.pnlError.SetActive(false);
+			// Its message and retry button (the scene's own words: the wording is in the bundles not yet downloaded).
+			Rect(check.pnlError, "txtError", 0, 0, 600, 100).AddComponent<Text>().text = "Download failed. Please check your connection.";
+			GameObject retry = Rect(check.pnlError, "btnRetry", 0, -100, 200, 80);
+			retry.AddComponent<Button>().onClick.AddListener(check.ReloadScene);
+			Rect(retry, "Text", 0, 0, 200, 80).AddComponent<Text>().text = "RETRY";
 
 			// The slide show's two image slots.
 			SlideShowControl slides = Rect(root, "pnlSlideShow", 0, 0, 1280, 720).AddComponent<SlideShowControl>();

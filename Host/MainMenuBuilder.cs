@@ -77,6 +77,9 @@ namespace Host
 			menu.pnlLoadGame = Dialog(canvas, "pnlLoadGame");
 			Add<Text>(menu.pnlLoadGame.transform.GetChild(0).gameObject, "Title", true);
 			menu.txtLoadGame = Add<Text>(menu.pnlLoadGame.transform.GetChild(0).gameObject, "txtLoadGame", true);
+			// Its yes and no (the restore prompt's and the language change's answers).
+			Add<Button>(menu.pnlLoadGame.transform.GetChild(0).gameObject, "btnYes", true).onClick.AddListener(menu.Yes);
+			Add<Button>(menu.pnlLoadGame.transform.GetChild(0).gameObject, "btnNo", true).onClick.AddListener(menu.No);
 			// The reward popup is filled while still hidden (Open shows it).
 			ItemGetPopupController gotItem = Add<ItemGetPopupController>(canvas, "pnlGotItem", false);
 			gotItem.titleText = Add<Text>(gotItem.gameObject, "titleText", true);
@@ -264,15 +267,15 @@ namespace Host
 			PvpTable.Tier tier = new PvpTable.Tier();
 			tier.min = 0;
 			tier.max = int.MaxValue;
-			tier.nama = "PVP_TIER_01";
+			tier.nama = "Bronze";
 			tier.level = 1;
 			pvp.pvpTable.tiers = new PvpTable.Tier[] { tier };
 			menu.pnlPvp = pvp.gameObject;
 
 			// Quests, check-in, mail, news, settings, gacha.
 			DailyQuestControl quest = Add<DailyQuestControl>(canvas, "pnlDailyQuest", false);
-			// The footer's child 1 collects the last quest (all the others done), position 5.
-			quest.pnlCOmppletion = Obj(quest.gameObject, "pnlCOmppletion", true);
+			// The footer (daily tab only) holds the completion panel, whose child 1 collects the last quest (all the others done), position 5.
+			quest.pnlCOmppletion = Obj(quest.pnlFooter = Obj(quest.gameObject, "pnlFooter", true), "pnlCOmppletion", true);
 			Obj(quest.pnlCOmppletion, "bar", true);
 			Add<Button>(quest.pnlCOmppletion, "btnCollect", true).onClick.AddListener(() => quest.ClaimReward(5));
 			// Card templates: child 0 the quest card (clones show as made; state children 3 to 5 start hidden),
