@@ -58,6 +58,8 @@ namespace Host
 		{
 			GameServer.Server server = new GameServer.Server(AppContext.BaseDirectory);
 			server.Start(port);
+			// The server's time goes on with the engine's virtual time.
+			server.State.Clock = () => Time.unscaledTime;
 			BundlesReferences.URL_ASSETBUNDLE = server.Url + "/patch/";
 			ServerConnection.hosturl = server.Url;
 			Directory.CreateDirectory(dataDir);

@@ -145,7 +145,7 @@ namespace GameServer
 			new Premium { code = "premiumpack3", amount = 1, koko = 300, maxbuy = 3, contents = new[] { ("GUNDU", 50000), ("STAMINA", 30), ("IGACHA", 0) } },
 		};
 
-		static readonly int[] AdAmount = { 0, 500, 5, 5 };
+		static readonly int[] AdAmount = { 0, 500, 5, 4 };
 		const int AdCooldown = 3600;
 
 		static int AdLeft(State s, Account a, int type) => a.adReadyAt.TryGetValue(type, out var t) ? Math.Max(0, (int)(t - s.Now).TotalSeconds) : 0;

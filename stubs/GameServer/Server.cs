@@ -57,7 +57,7 @@
 //                               PvP stamina 5/5, mails "Welcome" (KOKO 100, SELECTOR 0), the PvP
 //                               ladder's bot players as friends (getfriendlist; their first hero leads)
 //   /player/pvp/getreward.php   the season reward, 10 + points/10 koko, arrives as a mail
-//   Server.State.Offset         moves the server's clock on (stamina, shops, check-in, quests)
+//   Server.State.Clock, Offset  its time: start + Clock() s (the host's virtual time) + Offset (stamina, shops, check-in, quests)
 //
 // Adding an endpoint from another file: any static method `static JsonNode Name(Req r)` in this
 // assembly marked [Api("/player/x.php")] is routed (see Api.cs for Req and the reply helpers).

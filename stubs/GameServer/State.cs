@@ -68,7 +68,10 @@ namespace GameServer
 		public readonly Random Rng = new Random(7);
 		/// Added to the clock, so a test can move the server's time on.
 		public TimeSpan Offset;
-		public DateTime Now => DateTime.UtcNow + Offset;
+		/// Seconds since the start on the host's clock (its virtual time, which `wait` runs on), set by the host.
+		public Func<double> Clock = () => 0;
+		readonly DateTime start = DateTime.UtcNow;
+		public DateTime Now => start + Offset + TimeSpan.FromSeconds(Clock());
 
 		// The client's own tables (ExpTable, HeroPowerUpControl, HeroRankUpControl).
 		public static readonly int[] PlayerTable = {

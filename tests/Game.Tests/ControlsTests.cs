@@ -43,6 +43,9 @@ namespace Game.Tests
 
 				EngineHost.RunSeconds(301);
 				Assert.StartsWith("8", bar.txtStamina.text);
+				// The server's stamina came back in the same time.
+				game.Call("MenuControl.RefreshPlayerData");
+				Assert.StartsWith("8", bar.txtStamina.text);
 			}
 		}
 	}

@@ -25,6 +25,8 @@ namespace Game.Tests
 		/// <summary>A new start of the program on the same data folder and server.</summary>
 		public void Fresh()
 		{
+			// The server's time goes on from where the engine's clock, about to restart, left it.
+			Server.State.Offset += TimeSpan.FromSeconds(Time.unscaledTime);
 			EngineHost.Reset();
 			PlayerData._current = null;
 			SaveData._current = null;

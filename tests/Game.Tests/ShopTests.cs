@@ -159,13 +159,18 @@ namespace Game.Tests
 				Press(ad);
 				game.Tap("tab4");
 				Press(ad);
-				Assert.Equal(new[] { koko + 5, gundu + 500, stamina + 5 }, new[] { a.koko, a.gundu, a.stamina });
+				Assert.Equal(new[] { koko + 5, gundu + 500, stamina + 4 }, new[] { a.koko, a.gundu, a.stamina });
 
 				// Tab 2 shares the cocoa ad's cooldown.
 				game.Tap("tab2");
 				Press(ad);
 				Assert.Equal(koko + 5, a.koko);
 				Assert.Equal(3, game.Log.Split("/player/watchedad.php ->").Length - 1);
+
+				// Once the cooldown has passed (on the server too), it pays again.
+				EngineHost.RunSeconds(3601);
+				Press(ad);
+				Assert.Equal(koko + 10, a.koko);
 			}
 		}
 
