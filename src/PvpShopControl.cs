@@ -224,8 +224,18 @@ public class PvpShopControl : MonoBehaviour
             MenuControl._current.RefreshPlayerData();
             // data is "code;amount": an item drawn at once, or a hero gacha or selector sent to the mail.
             string[] got = status["data"].Value.Split(';');
-            MenuControl._current.pnlGotItem.GetComponent<ItemGetPopupController>().ItemGetPopUp(got[0], got.Length > 1 ? int.Parse(got[1]) : 1, got[0] == "HGACHA" || got[0] == "SELECTOR");
+            bool mail = got[0] == "HGACHA" || got[0] == "SELECTOR";
+            int amount = got.Length > 1 ? int.Parse(got[1]) : 1;
+            ItemGetPopupController popup = MenuControl._current.pnlGotItem.GetComponent<ItemGetPopupController>();
+            popup.ItemGetPopUp(got[0], amount, mail);
             MenuControl._current.OpenGetItem();
+            // The popup names no gacha or selector: it shows the bought row's name, as the row does.
+            if (mail) {
+                GachaDetail info = MenuControl._current.gachaList.details.details[shopList[randomItemId].tipe];
+                popup.Open();
+                popup.itemName.text = WordingControl.GetLocalizedString(got[0] == "HGACHA" ? info.name : info.nameslc);
+                popup.PopUpMessage.text = amount + " " + popup.itemName.text + " " + WordingControl.GetLocalizedString("POPUP_ACQ_08");
+            }
             // After a purchase the list is fetched again, and RefreshList rebuilds every row from
             // the new data.
             GetShopList();
