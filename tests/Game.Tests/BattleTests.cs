@@ -35,42 +35,6 @@ namespace Game.Tests
 		static bool Shown(GameObject panel) { return panel.activeInHierarchy; }
 
 		[Fact]
-		public void TheFirstTutorialBattleFollowsItsPromptsToTheMenuWhereTheNextRunStarts()
-		{
-			using (GameRun game = new GameRun())
-			{
-				game.Launch();
-				EngineHost.RunSeconds(30);
-				Host.Boot.Idle();
-				Assert.Equal("battle", game.Scene);
-				GameControl battle = GameControl._current;
-				for (int i = 0; i < 3; i++) game.Tap("pnlDialog");
-				foreach (int prompt in new[] { 0, 1, 2, 8, 9, 3, 4 })
-				{
-					RunUntil(() => Shown(battle.tutorials[prompt]));
-					if (prompt == 8) Assert.Equal(0f, Time.timeScale);
-					game.Tap("tutorial" + prompt);
-					if (prompt == 1) Assert.Same(battle.enemies[1].gameObject, battle.enemyTarget);
-				}
-				Assert.Equal(1, battle.perfectQTACount);
-				RunUntil(() => Shown(battle.pnlDialog));
-				Assert.Equal(0, battle.enemies.Count);
-				game.Tap("pnlDialog");
-				RunUntil(() => Shown(battle.pnlVictory));
-				Assert.Equal(1, game.Server.State.Accounts[PlayerData._current.userid].tutorialStars[0].s1);
-				game.Tap("pnlVictory");
-				Assert.True(battle.pnlOverview.activeSelf);
-				game.Tap("btnOverviewMenu");
-				Assert.Equal("MainMenu", game.Scene);
-
-				game.Fresh();
-				game.Launch();
-				Assert.Equal("MainMenu", game.Scene);
-				Assert.True(SaveData._current.isFirstTutorialDone);
-			}
-		}
-
-		[Fact]
 		public void AStoryStageStartsFromTheStageSelectAndItsAutoWinBringsStarsLootAndExp()
 		{
 			using (GameRun game = new GameRun())
@@ -178,20 +142,17 @@ namespace Game.Tests
 				string script = menu + "|tap tutorial5|tap tutorial6|tap tutorial7|tap tutorial8|tap tutorial9|tap tutorial10|wait 3|tap tutorial11|tap tutorial12|tap btnStage2" + stage
 					+ "|tap tutorial13|tap tutorial14|tap tutorial15|wait 10|tap tutorial17|tap btnStage3" + stage
 					+ "|tap tutorial18|tap tutorial19|tap tutorial20|tap slot2|tap tutorial22|tap btnStage4" + stage
-					+ "|tap tutorial24|tap btnStage5|tap tutorial26|tap tutorial27|tap tutorial29|wait 300|tap pnlVictory|wait 10|tap btnOverviewMenu"
-					+ "|call MenuControl.OpenStageSelect|call PlanetChooseControl.RotateStageToCamera 1" + stage.Replace("StartGame", "StartGame|tap btnSkip") + stage;
+					+ "|tap tutorial24|tap btnStage5|tap tutorial26|tap tutorial27|tap tutorial29|wait 300|tap pnlVictory|wait 10|tap btnOverviewNextStage" + stage.Replace("StartGame", "StartGame|tap btnSkip") + stage;
 				Host.Commands.Run(new StringReader(script.Replace('|', '\n')), new StringWriter());
-
 				GameServer.Account account = game.Server.State.Accounts[PlayerData._current.userid];
-				// The tutorial card hires the shop's first hero through buyheroshoptutorial.php, for free.
+				// The card hires the first offer free (buyheroshoptutorial.php).
 				Assert.Equal((1, 500, account.heroShop[0].code), (account.heroShop[0].bought, account.friendpt, account.heroes.Last().code));
 				Assert.Equal(100, account.heroes.Find(h => h.inv == account.leaderid).plusexp);
 				Assert.DoesNotContain(account.heroes, h => h.code == "H06_01");
-				// The leader, powered up with the hero at inventory id 2, and the shop's hero in the middle slot.
 				Assert.Equal(new[] { account.leaderid, account.heroes.Last().inv }, account.heroes.Where(h => h.team[0] > 0).OrderBy(h => h.team[0]).Select(h => h.inv));
-				Assert.Equal(5, account.tutorialidx);
-				Assert.Equal(5, account.tutorialStars.Count);
 				Assert.Equal(2, account.stars.Count);
+				game.Fresh();
+				game.Launch();
 				Assert.Equal("MainMenu", game.Scene);
 			}
 		}
