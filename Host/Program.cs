@@ -1,12 +1,6 @@
 // The start: does the part of Unity's player and of the scene files that are not here, and no more.
-// `dotnet run --project Host [--data DIR]`, then a player's taps on standard input, one a line:
-//   call Type.Method [args]   a public method of the active scene's component of that type, as a button's OnClick
-//   wait SECONDS              virtual seconds
-//   scene                     prints the active scene
-//   tap NAME [N]              presses the Button of the active object of that name (the Nth, from 1, in hierarchy order)
-//   type NAME TEXT            sets the text of the active InputField of that name
-//   show                      prints every active Text and InputField, one a line with its object's name
-//   quit
+// `dotnet run --project Host [--data DIR] [--port N] [--patch URL]`, then a player's taps on standard input,
+// one a line (README lists them).
 using System;
 using System.IO;
 using System.Linq;

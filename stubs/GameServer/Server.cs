@@ -1,64 +1,18 @@
 // Stand-in for the game's own game server and patch server: one HttpListener on 127.0.0.1.
 //
-// Contract: new Server(dataRoot) (dataRoot holds Resources/ and AssetBundles/, i.e. the Game output
-// folder), Start(port; 0 for a free one), Url ("http://127.0.0.1:PORT", no trailing slash), Stop().
-// The host sets BundlesReferences.URL_ASSETBUNDLE = Url + "/patch/" and ServerConnection.hosturl = Url.
-//
-// Patch server (GET; HEAD answers the same headers with Content-Length and no body):
-//   /patch/CRC/AssetBundles.list   one bundle name a line (LF), the folders of <dataRoot>/AssetBundles
-//   /patch/CRC/<bundle>.ver        "version;crc": version from the bundle's content, crc 0 (unchecked)
-//   /patch/<bundle>                zip of <dataRoot>/AssetBundles/<bundle>/ (made at Start)
-//
-// Game server: POST (form-urlencoded) or GET, /player/....php, every endpoint the client (src/) calls.
-// Replies: HTTP 200 JSON, {"result":1|0|-1,"errorcode":N,"data":...},
-// ints 1/0 never true/false, never null, appver omitted. Unknown path: {"result":0} and a log line.
-// userid picks the account (an unknown userid is taken as a new account with that id; no userid:
-// the last account used); a secret other than the one the account's last sign-in gave answers 911.
-//
-// Endpoints the missing classes use (not in the source; shapes fixed here):
-//   /player/register.php        devicetype [, facebookid]
-//                               -> data{userid, secret}   (a new account in the first-login state)
-//   /player/login.php           userid | googleid | facebookid | 8eid | mmogid
-//                               -> data{userid, secret} (a new secret: the old one expires); a social id nobody holds: result 0, errorcode 131;
-//                               an unknown userid is taken as that account (the server keeps no files)
-//   /player/mail/getmail.php    userid -> data[]{mailid (str), title (str), message (str), code (str),
-//                               amount (int)}. code: KOKO, GUNDU, STAMINA, FRIENDPT, PVPPT, HEROSLOT,
-//                               ITEMSLOT, a hero code, an item code, COSTUME_<base code> (amount = the
-//                               costume id), HGACHA / IGACHA (amount = the
-//                               selectorlist index drawn from), SELECTOR (amount = the selectorlist
-//                               index = SelectorControl.tipe; claimed through selector/pickselector.php
-//                               with mailid, which removes the mail)
-//   /player/mail/claimmail.php  userid, mailid -> data{mailid, code, amount}: what was granted (a hero
-//                               code for HGACHA, "itemcode" for IGACHA); the mail is removed.
-//                               errorcode 121 no such mail, 131 a SELECTOR mail (use pickselector),
-//                               141 hero slots full (UI_MAIL_10), 151 item slots full (UI_MAIL_12)
-//   /player/checkin/claim.php   userid -> data (str) = the dailycheckin.xml reward of the day claimed,
-//                               "KOKO;n", "GUNDU;n" or the row's item "TYPE;value"; also top-level
-//                               currentreward (int, days claimed after this one) and getreward 0.
-//                               errorcode 121 already claimed today. getplayerdetail's getreward is 1
-//                               while today's day is unclaimed (a new day each 24 h from the last claim).
-//                               HGACHA/IGACHA/SELECTOR rewards arrive as a mail.
-//   /player/getnews.php         -> data[]{imgUrl, url}, the banners of news.txt (imgUrl served by this server under /news/)
-//
-// Server-side rules the client's data doesn't give (so the callers know them):
-//   /player/gacha/dogacha.php   one draw from selectorlist.xml entry `gachacategory` for 50 koko
-//                               -> data "CODE;" (errorcode 141 koko short, 151 hero slots full)
-//   premium shop codes          premiumkoko1..3 (store products, realmoneyandroid koko_60/koko_330/
-//                               koko_700), premiumgundu1..3 and premiumenergy1,3 (koko),
-//                               premiumenergy2 (friend points), premiumpack1 (koko, once),
-//                               premiumpack2 (store product pack_starter, once), premiumpack3 (koko,
-//                               three times)
-//   /player/shop/buypvpshop.php data "code;amount": an item gacha's item at once, else "HGACHA;1" or
-//                               "SELECTOR;1" with the gacha or selector sent as a mail
-//   first login                 H00_01 (leader, team 1 slot 1), H06_01 (inventory id 1, team 1
-//                               slot 3), an H00_01 at inventory id 2 to power up with, 5000 koko, 100000 gundu, 500 friend points, stamina 10/10,
-//                               PvP stamina 5/5, mails "Welcome" (KOKO 100, SELECTOR 0), the PvP
-//                               ladder's bot players as friends (getfriendlist; their first hero leads)
-//   /player/pvp/getreward.php   the season reward, 10 + points/10 koko, arrives as a mail
-//   Server.State.Clock, Offset  its time: start + Clock() s (the host's virtual time) + Offset (stamina, shops, check-in, quests)
-//
-// Adding an endpoint from another file: any static method `static JsonNode Name(Req r)` in this
-// assembly marked [Api("/player/x.php")] is routed (see Api.cs for Req and the reply helpers).
+// new Server(dataRoot) (dataRoot holds Resources/ and AssetBundles/, the Game output folder), Start(port; 0
+// for a free one), Url, Stop(). The host points BundlesReferences.URL_ASSETBUNDLE at Url + "/patch/" and
+// ServerConnection.hosturl at Url.
+// Patch server: /patch/CRC/AssetBundles.list, /patch/CRC/<bundle>.ver ("version;crc") and /patch/<bundle>,
+// a zip of <dataRoot>/AssetBundles/<bundle>/.
+// Game server: /player/....php, every endpoint the client (src/) calls, each a static method marked
+// [Api("/player/x.php")] (Api.cs holds Req and the reply helpers), answering {"result","errorcode","data"}
+// from the account the userid picks (a new one for an unknown userid); a secret other than the one the
+// account's last sign-in gave answers 911. An unknown path answers {"result":0} and logs.
+// A new account: H00_01 the leader (team 1 slot 1), H06_01 (inventory id 1, team 1 slot 3), an H00_01 at
+// inventory id 2 to power up with, 5000 koko, 100000 gundu, 500 friend points, two welcome mails and the
+// PvP ladder's bot players as friends. State.Clock and Offset give its time: start + Clock() s (the host's
+// virtual time) + Offset.
 
 using System;
 using System.Collections.Generic;
