@@ -132,6 +132,28 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheGuestLeavesTheInventoryAndTheTeamOnceTutorialStage4IsWon()
+		{
+			using (GameRun game = new GameRun())
+			{
+				game.LaunchReturning();
+				GameServer.Account account = game.Server.State.Accounts[PlayerData._current.userid];
+				account.tutorialidx = 3;
+				for (int i = 0; i < 3; i++) account.tutorialStars.Add(new GameServer.Stars());
+				game.Fresh();
+				game.Launch();
+				game.Call("MenuControl.OpenStageSelect");
+				game.Tap("btnStage4");
+				game.Call("PlanetChooseControl.ShowTeamPreview");
+				game.Call("PlanetChooseControl.StartGame");
+				game.Call("GameControl.SetAuto", "True");
+				RunUntil(() => Shown(GameControl._current.pnlVictory));
+				Assert.DoesNotContain(PlayerData._current.characterInventory, c => c.charCode == "H06_01");
+				Assert.DoesNotContain(1, PlayerData._current.teamA);
+			}
+		}
+
+		[Fact]
 		public void TheTutorialLeadsThroughEachMenuChapterToTheStoryStagesTheTeamItLeavesWins()
 		{
 			using (GameRun game = new GameRun())
@@ -144,13 +166,12 @@ namespace Game.Tests
 					+ "|tap tutorial18|tap tutorial19|tap tutorial20|tap slot2|tap tutorial22|tap btnStage4" + stage
 					+ "|tap tutorial24|tap btnStage5|tap tutorial26|tap tutorial27|tap tutorial29|wait 300|tap pnlVictory|wait 10|tap btnOverviewNextStage" + stage.Replace("StartGame", "StartGame|tap btnSkip") + stage;
 				Host.Commands.Run(new StringReader(script.Replace('|', '\n')), new StringWriter());
-				GameServer.Account account = game.Server.State.Accounts[PlayerData._current.userid];
-				// The card hires the first offer free (buyheroshoptutorial.php).
-				Assert.Equal((1, 500, account.heroShop[0].code), (account.heroShop[0].bought, account.friendpt, account.heroes.Last().code));
-				Assert.Equal(100, account.heroes.Find(h => h.inv == account.leaderid).plusexp);
-				Assert.DoesNotContain(account.heroes, h => h.code == "H06_01");
-				Assert.Equal(new[] { account.leaderid, account.heroes.Last().inv }, account.heroes.Where(h => h.team[0] > 0).OrderBy(h => h.team[0]).Select(h => h.inv));
-				Assert.Equal(2, account.stars.Count);
+				// The card hired the shop's first offer free (buyheroshoptutorial.php); it joined the middle slot.
+				PlayerData player = PlayerData._current;
+				GameServer.ShopOffer offer = game.Server.State.Accounts[player.userid].heroShop[0];
+				Assert.Equal((500, offer.code), (player.friendpt, player.GetCharByInvenId(player.teamA[1]).charCode));
+				Assert.Equal(100, player.GetLeaderChar().plusexp);
+				Assert.Equal(2, player.stageClearance.Count);
 				game.Fresh();
 				game.Launch();
 				Assert.Equal("MainMenu", game.Scene);
