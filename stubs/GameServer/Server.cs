@@ -119,13 +119,14 @@ namespace GameServer
 
 		void Send(HttpListenerContext ctx, int status, string type, byte[] body, string log)
 		{
+			// Logged before the reply, so the line comes before whatever the client does with it.
+			if (log != null) Console.WriteLine("[server] " + ctx.Request.HttpMethod + " " + log);
 			var res = ctx.Response;
 			res.StatusCode = status;
 			res.ContentType = type;
 			res.ContentLength64 = body.Length;
 			if (ctx.Request.HttpMethod != "HEAD") res.OutputStream.Write(body, 0, body.Length);
 			res.OutputStream.Close();
-			if (log != null) Console.WriteLine("[server] " + ctx.Request.HttpMethod + " " + log);
 		}
 
 		// ---- patch server ----

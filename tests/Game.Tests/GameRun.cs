@@ -32,6 +32,7 @@ namespace Game.Tests
 			SaveData._current = null;
 			BundlesReferences.Bundles.Clear();
 			BundleList.bundlelist = null;
+			GameControl.isPvp = GameControl.isDungeon = false;
 			EngineHost.PersistentDataPath = DataDir;
 			SaveLoad.path = DataDir + "/savedGames.ec";
 		}
