@@ -147,8 +147,7 @@ namespace UnityEngine
 			if (c is MonoBehaviour mb) Engine.behaviours.Add(mb);
 			if (c is Animator an) Engine.animators.Add(an);
 			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type rt in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-					if (rt != null && !rt.IsAbstract && GetComponentNoAdd(rt) == null) AddComponent(rt);
+				if (rc.m_Type0 != null && !rc.m_Type0.IsAbstract && GetComponentNoAdd(rc.m_Type0) == null) AddComponent(rc.m_Type0);
 			if (activeInHierarchy) Engine.Wake(c);
 			return c;
 		}
