@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -136,16 +135,7 @@ namespace Game.Tests
 		{
 			using (GameRun game = new GameRun())
 			{
-				game.LaunchReturning();
-				GameServer.Account account = game.Server.State.Accounts[PlayerData._current.userid];
-				account.tutorialidx = 3;
-				for (int i = 0; i < 3; i++) account.tutorialStars.Add(new GameServer.Stars());
-				game.Fresh();
-				game.Launch();
-				game.Call("MenuControl.OpenStageSelect");
-				game.Tap("btnStage4");
-				game.Call("PlanetChooseControl.ShowTeamPreview");
-				game.Call("PlanetChooseControl.StartGame");
+				StartStory(game, 3, a => a.tutorialidx = 3);
 				game.Call("GameControl.SetAuto", "True");
 				RunUntil(() => Shown(GameControl._current.pnlVictory));
 				Assert.DoesNotContain(PlayerData._current.characterInventory, c => c.charCode == "H06_01");
@@ -159,17 +149,16 @@ namespace Game.Tests
 			using (GameRun game = new GameRun())
 			{
 				game.Launch();
-				string menu = "wait 20|tap pnlDialog|tap pnlDialog|tap pnlDialog|wait 3|tap tutorial0|wait 30|tap tutorial1|wait 10|tap tutorial2|wait 5|tap tutorial8|tap tutorial9|wait 2|tap tutorial3|wait 10|tap tutorial4|wait 100|tap pnlDialog|wait 10|tap pnlVictory|wait 10|tap tutorial5|tap tutorial6|tap tutorial7|tap btnOverviewMenu";
+				string script = "wait 20|tap pnlDialog|tap pnlDialog|tap pnlDialog|wait 3|tap tutorial0|wait 30|tap tutorial1|wait 10|tap tutorial2|wait 5|tap tutorial8|tap tutorial9|wait 2|tap tutorial3|wait 10|tap tutorial4|wait 100|tap pnlDialog|wait 10|tap pnlVictory|wait 10|tap tutorial5|tap tutorial6|tap tutorial7|tap btnOverviewMenu"
+					+ "|tap tutorial5|tap tutorial6|tap tutorial7|tap tutorial8|tap tutorial9|tap tutorial10|wait 3|tap tutorial11|tap tutorial12|tap btnStage2";
 				string stage = "|call PlanetChooseControl.ShowTeamPreview|call PlanetChooseControl.StartGame|call GameControl.SetAuto True|wait 300|tap pnlDialog|wait 10|tap pnlVictory|wait 10|tap btnOverviewNextStage";
-				string script = menu + "|tap tutorial5|tap tutorial6|tap tutorial7|tap tutorial8|tap tutorial9|tap tutorial10|wait 3|tap tutorial11|tap tutorial12|tap btnStage2" + stage
-					+ "|tap tutorial13|tap tutorial14|tap tutorial15|wait 10|tap tutorial17|tap btnStage3" + stage
+				script += stage + "|tap tutorial13|tap tutorial14|tap tutorial15|wait 10|tap tutorial17|tap btnStage3" + stage
 					+ "|tap tutorial18|tap tutorial19|tap tutorial20|tap slot2|tap tutorial22|tap btnStage4" + stage
 					+ "|tap tutorial24|tap btnStage5|tap tutorial26|tap tutorial27|tap tutorial29|wait 300|tap pnlVictory|wait 10|tap btnOverviewNextStage" + stage.Replace("StartGame", "StartGame|tap btnSkip") + stage;
 				Host.Commands.Run(new StringReader(script.Replace('|', '\n')), new StringWriter());
-				// The card hired the shop's first offer free (buyheroshoptutorial.php); it joined the middle slot.
+				// Hired free (buyheroshoptutorial.php), into the middle slot.
 				PlayerData player = PlayerData._current;
-				GameServer.ShopOffer offer = game.Server.State.Accounts[player.userid].heroShop[0];
-				Assert.Equal((500, offer.code), (player.friendpt, player.GetCharByInvenId(player.teamA[1]).charCode));
+				Assert.Equal((500, game.Server.State.Accounts[player.userid].heroShop[0].code), (player.friendpt, player.GetCharByInvenId(player.teamA[1]).charCode));
 				Assert.Equal(100, player.GetLeaderChar().plusexp);
 				Assert.Equal(2, player.stageClearance.Count);
 				game.Fresh();

@@ -19,7 +19,7 @@ namespace Game.Tests
 
 				EngineHost.RunSeconds(301);
 				Assert.StartsWith("8", bar.txtStamina.text);
-				// The server's stamina came back in the same time.
+				// On the server too.
 				game.Call("MenuControl.RefreshPlayerData");
 				Assert.StartsWith("8", bar.txtStamina.text);
 			}

@@ -198,7 +198,7 @@ namespace Game.Tests
 				g.Call("SettingControlUI.ElnenexRegister");
 				Assert.Contains("8eregister.php -> result 1", g.Log);
 
-				// The login form it opens signs the new portal account in and links it to this player.
+				// Its login form signs in and links the account.
 				Host.Commands.Type("inputUsername", "hero1");
 				Host.Commands.Type("inputPassword", "secret1");
 				g.Call("SettingControlUI.ElnenexLogin");

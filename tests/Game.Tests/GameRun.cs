@@ -25,7 +25,7 @@ namespace Game.Tests
 		/// <summary>A new start of the program on the same data folder and server.</summary>
 		public void Fresh()
 		{
-			// The server's time goes on from where the engine's clock, about to restart, left it.
+			// The server's clock goes on across the restart.
 			Server.State.Offset += TimeSpan.FromSeconds(Time.unscaledTime);
 			EngineHost.Reset();
 			PlayerData._current = null;

@@ -140,7 +140,7 @@ namespace Game.Tests
 			using (GameRun g = new GameRun())
 			{
 				g.LaunchReturning();
-				// The starting Ardan leads and H06_01 is in the team; without the fodder only a free copy of Ardan is offered.
+				// Leader and H06_01 in the team, the fodder gone: only the free copy is offered.
 				Acc(g).heroes.RemoveAll(x => x.inv == 2);
 				GameServer.Hero[] h = Give(g, "H00_01", "H00_01", "H01_01");
 				Acc(g).heroes.First(x => x.inv == h[1].inv).team[0] = 3;

@@ -91,7 +91,7 @@ namespace Game.Tests
 					Assert.Equal(koko ? shown : 0, kokoBefore - a.koko);
 					Assert.Equal(koko ? 0 : shown, gunduBefore - a.gundu);
 				}
-				// A sold card sends nothing.
+				// A sold card sends none.
 				int gundu = a.gundu;
 				Press(Card(shop.pnlListingRandom, cards[0]).GetChild(0).GetChild(1));
 				Assert.Equal(gundu, a.gundu);
@@ -136,7 +136,7 @@ namespace Game.Tests
 				a.koko = 0;
 				Press(Card(shop.pnlListingPremium, shop.energyShopList.FindIndex(o => o.kokoPrice > 0)).GetChild(0).GetChild(2));
 				Assert.Equal(Word("NOTIF_NOTENOUGH_03"), GameRun.Message());
-				// The message's Shop button over the open shop changes its tab.
+				// The message's Shop button changes the open shop's tab.
 				game.Tap("btnSecond");
 				Assert.Equal(Word("UI_SHOP_03"), Text(Card(shop.pnlListingPremium, 0).GetChild(0).GetChild(0).GetChild(2)));
 			}
@@ -164,7 +164,7 @@ namespace Game.Tests
 				Assert.Equal(koko + 5, a.koko);
 				Assert.Equal(3, game.Log.Split("/player/watchedad.php ->").Length - 1);
 
-				// Once the cooldown has passed (on the server too), it pays again.
+				// Past the cooldown (on the server too) it pays again.
 				EngineHost.RunSeconds(3601);
 				Press(ad);
 				Assert.Equal(koko + 10, a.koko);
@@ -272,7 +272,7 @@ namespace Game.Tests
 				Assert.Equal(koko - 100, a.koko);
 				Assert.Equal(Word("POPUP_TRANS_2"), GameRun.Message());
 
-				// OK closes the message; it used to re-send the purchase, whose pack was already cleared.
+				// OK closes the message and sends nothing.
 				int before = game.Log.Length;
 				game.Tap("btnOK");
 				Assert.DoesNotContain("[server] POST", game.Log.Substring(before));
