@@ -228,13 +228,14 @@ public class PvpShopControl : MonoBehaviour
             int amount = got.Length > 1 ? int.Parse(got[1]) : 1;
             ItemGetPopupController popup = MenuControl._current.pnlGotItem.GetComponent<ItemGetPopupController>();
             popup.ItemGetPopUp(got[0], amount, mail);
-            MenuControl._current.OpenGetItem();
-            // The popup names no gacha or selector: it shows the bought row's name, as the row does.
+            // The popup names no gacha or selector: it opens at once and shows the bought row's name, as the row does.
             if (mail) {
                 GachaDetail info = MenuControl._current.gachaList.details.details[shopList[randomItemId].tipe];
                 popup.Open();
                 popup.itemName.text = WordingControl.GetLocalizedString(got[0] == "HGACHA" ? info.name : info.nameslc);
                 popup.PopUpMessage.text = amount + " " + popup.itemName.text + " " + WordingControl.GetLocalizedString("POPUP_ACQ_08");
+            } else {
+                MenuControl._current.OpenGetItem();
             }
             // After a purchase the list is fetched again, and RefreshList rebuilds every row from
             // the new data.
