@@ -262,7 +262,7 @@ namespace GameServer
 					["friendid"] = f.userid, ["username"] = f.username, ["playerlv"] = State.PlayerLevel(f.playerexp),
 					["leaderid"] = leader?.code ?? "H00_01", ["leaderexp"] = leader?.exp ?? 0, ["leaderplusexp"] = leader?.plusexp ?? 0,
 					["pvppt"] = f.points, ["fpcd"] = 0,
-					["friendcd"] = a.giftReadyAt.TryGetValue("ally:" + id, out var ally) ? Math.Max(0, (int)(ally - s.Now).TotalSeconds) : 0,
+					["friendcd"] = a.allyReadyAt.TryGetValue(id, out var ally) ? Math.Max(0, (int)(ally - s.Now).TotalSeconds) : 0,
 					["costumeid"] = leader?.costume ?? 0, ["transcendstat"] = leader?.transcend ?? 0,
 				});
 			}
@@ -274,7 +274,7 @@ namespace GameServer
 		{
 			if (string.IsNullOrEmpty(friendid)) return;
 			a.friendpt += 10;
-			a.giftReadyAt["ally:" + friendid] = s.Now.AddHours(6);
+			a.allyReadyAt[friendid] = s.Now.AddHours(6);
 			if (s.Accounts.TryGetValue(friendid, out var f)) f.friendpt += 5;
 		}
 	}

@@ -49,7 +49,7 @@ namespace GameServer
 		public Opponent pendingOpponent;
 		public Dictionary<string, int> packLog = new Dictionary<string, int>();
 		public List<Mail> mails = new List<Mail>();
-		public Dictionary<string, DateTime> giftReadyAt = new Dictionary<string, DateTime>();
+		public Dictionary<string, DateTime> allyReadyAt = new Dictionary<string, DateTime>();
 		public (int world, int stage) pendingStage = (-1, -1);
 		public int pendingTeam;
 		public bool extraReady;
