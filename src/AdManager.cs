@@ -26,6 +26,9 @@ public class AdManager : MonoBehaviour {
     private bool interstitialLoaded;
 
     void Start () {
+        if (_current != this) {
+            return;
+        }
         Debug.Log("dis stat");
         DontDestroyOnLoad(this.gameObject);
 
@@ -78,6 +81,10 @@ public class AdManager : MonoBehaviour {
     
         // Start subscribes the SDK events through _current, so this must be set in Awake, which
         // Unity runs before any Start.
+        if (_current != null && _current != this) {
+            Destroy(this.gameObject);
+            return;
+        }
         _current = this;
     }
 
@@ -152,6 +159,7 @@ public class AdManager : MonoBehaviour {
             // 1.
             ShowInterstitialTries = 0;
             shouldShowInterstitial = false;
+            interstitialLoaded = false;
         }
         else if (IronSource.Agent.isInterstitialReady() && interstitialLoaded == false)
         {
