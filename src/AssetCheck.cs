@@ -51,8 +51,8 @@ public class AssetCheck : MonoBehaviour
 
     #region Checker
     /// <summary>
-    /// Packs download one after another, and each waits for the previous one to finish. Only a
-    /// failed list fetch sets isError, so the splash scene loads only when the list arrived.
+    /// Packs download one after another, and each waits for the previous one to finish. A failed
+    /// list fetch or pack download sets isError, so the splash scene loads only when all arrived.
     /// </summary>
     IEnumerator Start()
     {
@@ -125,9 +125,16 @@ public class AssetCheck : MonoBehaviour
 
         WebRequest req = WebRequest.Create(BundlesReferences.URL_ASSETBUNDLE + url);
         req.Method = "HEAD";
-        using (WebResponse resp = req.GetResponse())
+        try
         {
-            float.TryParse(resp.ContentLength.ToString(), out ContentLength);
+            using (WebResponse resp = req.GetResponse())
+            {
+                float.TryParse(resp.ContentLength.ToString(), out ContentLength);
+            }
+        }
+        catch (WebException)
+        {
+            ContentLength = 0;
         }
 
         yield return StartCoroutine(GetVersion(url, BundleVersion, BundleCRC));
@@ -150,9 +157,15 @@ public class AssetCheck : MonoBehaviour
 
         yield return www;
 
-        // Registered under the bundle's own name, not its URL. Dictionary.Add throws if two packs
-        // share a name.
-        BundlesReferences.Bundles.Add(www.assetBundle.name, www.assetBundle);
+        if (!string.IsNullOrEmpty(www.error) || www.assetBundle == null)
+        {
+            isError = true;
+            yield break;
+        }
+
+        // Registered under the bundle's own name, not its URL. A later pack with the same name
+        // replaces the earlier entry.
+        BundlesReferences.Bundles[www.assetBundle.name] = www.assetBundle;
 
         Debug.Log(url + " done");
 
