@@ -73,10 +73,18 @@ public class BlurBehind : MonoBehaviour {
         }
  
 		Graphics.Blit(currentTempTexture, destination);
-		myTexture2D = new Texture2D(currentTempTexture.width, currentTempTexture.height);
-		// ReadPixels copies from the active render target, which is destination after the Blit
-		// above.
+		if (myTexture2D == null || myTexture2D.width != currentTempTexture.width || myTexture2D.height != currentTempTexture.height)
+		{
+			if (myTexture2D != null)
+				Destroy(myTexture2D);
+			myTexture2D = new Texture2D(currentTempTexture.width, currentTempTexture.height);
+		}
+		// ReadPixels copies from the active render target, so the blurred texture is made active
+		// for the read and the previous target is restored afterwards.
+		RenderTexture previousActive = RenderTexture.active;
+		RenderTexture.active = currentTempTexture;
 		myTexture2D.ReadPixels(new Rect(0, 0, currentTempTexture.width, currentTempTexture.height),0 ,0);
+		RenderTexture.active = previousActive;
 		myTexture2D.Apply();
         RenderTexture.ReleaseTemporary(currentTempTexture);   
     }

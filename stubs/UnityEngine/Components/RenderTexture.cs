@@ -7,6 +7,7 @@ namespace UnityEngine
 
 		public static RenderTexture GetTemporary(int width, int height, int depth) => new RenderTexture(width, height, depth);
 		public static void ReleaseTemporary(RenderTexture rt) { }
+		public static RenderTexture active { get; set; }
 	}
 
 	public static class Graphics
