@@ -46,7 +46,7 @@ public class BundlesReferences : MonoBehaviour
     public static AssetBundle LookForBundle(string bundleGroupName, string AssetName)
     {
         tempBundles = BundleList.GetBundles(bundleGroupName);
-        for (int i = 0; i < tempBundles.Length; i++)
+        for (int i = 0; tempBundles != null && i < tempBundles.Length; i++)
         {
             if (Bundles.ContainsKey(tempBundles[i].name))
             {
@@ -63,7 +63,7 @@ public class BundlesReferences : MonoBehaviour
     {
         List<T> allAsset = new List<T>();
         tempBundles = BundleList.GetBundles(bundleGroupName);
-        for (int i = 0; i < tempBundles.Length; i++)
+        for (int i = 0; tempBundles != null && i < tempBundles.Length; i++)
         {
             if (Bundles.ContainsKey(tempBundles[i].name))
             {
