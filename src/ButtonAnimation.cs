@@ -56,18 +56,19 @@ public class ButtonAnimation : MonoBehaviour
     /// </summary>
     public void AnimateButtonOnce()
     {
-        // With a delay, the first call hides the object and schedules AnimateButton; the flag lets
+        // With a delay, the first call hides the object and schedules AnimateButtonOnce; the flag lets
         // the delayed call reset itself and fall through to animate.
         if (startDelay > 0 && !delayTriggered)
         {
             gameObject.SetActive(false);
-            Invoke("AnimateButton", startDelay);
+            Invoke("AnimateButtonOnce", startDelay);
             delayTriggered = true;
             return;
         }
         else if (startDelay > 0 && delayTriggered)
         {
             delayTriggered = false;
+            gameObject.SetActive(true);
         }
 
         for (int i = 0; i < childToActivate.Length; i++)
