@@ -329,10 +329,10 @@ public class CameraRotateControl : MonoBehaviour
     {
         if (isProta)
         {
-            CameraMovement(CameraMovementType.move, new Vector3(0.7f, 0.81f, -7.28f), 0.1f, t, isProta);
+            CameraMovement(CameraMovementType.move, new Vector3(0.7f, 0.81f, -7.28f), 0.1f, t, isProta, false, true);
         } else
         {
-            CameraMovement(CameraMovementType.move, new Vector3(-1f, 1.3f, -7.28f), 0.1f, t, isProta);
+            CameraMovement(CameraMovementType.move, new Vector3(-1f, 1.3f, -7.28f), 0.1f, t, isProta, false, true);
         }
     }
 
