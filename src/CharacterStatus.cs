@@ -183,8 +183,8 @@ public class CharacterStatus
 
 		int[] expTemplate= ExpTable.GetTable(star);
 
-		// If exp reaches or passes every table entry, currentLevel stays at 1.
-		int currentLevel = 1;
+		// If exp reaches or passes every table entry, currentLevel stays at the top level.
+		int currentLevel = expTemplate.Length;
 		for (int i = 0; i < expTemplate.Length; i++) {
 			if( this.exp < expTemplate[i] )
 			{
