@@ -98,15 +98,16 @@ public class ComicParentControl : MonoBehaviour
                 {
                     var child = comicPnl[current].transform.GetChild(0).gameObject;
                     var txt = comicPnl[current].transform.GetChild(0).GetComponent<Text>();
-                    // Here the text is replaced even when no translation is found.
-                    if (txt != null)
+                    // Text is replaced only when a translation exists, so a missing key keeps the
+                    // original text.
+                    if (txt != null && WordingControl.GetLocalizedString(txt.text) != "wordsnotfound")
                     {
                         txt.text = WordingControl.GetLocalizedString(txt.text);
                     }
                     if (child.transform.childCount > 0)
                     {
                         txt = child.transform.GetChild(0).GetComponent<Text>();
-                        if (txt != null)
+                        if (txt != null && WordingControl.GetLocalizedString(txt.text) != "wordsnotfound")
                         {
                             txt.text = WordingControl.GetLocalizedString(txt.text);
                         }
