@@ -228,7 +228,7 @@ public class ComicPnlAnimationControl : MonoBehaviour
 		
 			
 		// slowMoPos is the point where the fast part of the move ends. Example for left with x =
-		// 300 and ratio 3: 300 - 300/3 = 200. The top and bottom cases offset y by x, not y.
+		// 300 and ratio 3: 300 - 300/3 = 200. The top and bottom cases offset y by y.
 		if(slowMo)
 		{
 			if(introSource == ComicMovementSource.left)
@@ -243,12 +243,12 @@ public class ComicPnlAnimationControl : MonoBehaviour
 			else		
 			if(introSource == ComicMovementSource.top)
 			{
-				slowMoPos =  new Vector3(transform.localPosition.x,transform.localPosition.y+transform.localPosition.x/slowMoMovementRatio,transform.localPosition.z);
+				slowMoPos =  new Vector3(transform.localPosition.x,transform.localPosition.y+transform.localPosition.y/slowMoMovementRatio,transform.localPosition.z);
 			}
 			else		
 			if(introSource == ComicMovementSource.bottom)
 			{
-				slowMoPos =  new Vector3(transform.localPosition.x,transform.localPosition.y-transform.localPosition.x/slowMoMovementRatio,transform.localPosition.z);
+				slowMoPos =  new Vector3(transform.localPosition.x,transform.localPosition.y-transform.localPosition.y/slowMoMovementRatio,transform.localPosition.z);
 			}
 		}
 		
@@ -365,11 +365,11 @@ public class ComicPnlAnimationControl : MonoBehaviour
 						LeanTween.moveLocalX(gameObject,finalPos.x * (float)((slowMoMovementRatio-1)/slowMoMovementRatio),movementTime).setUseEstimatedTime(true);
 						LeanTween.moveLocalY(gameObject,finalPos.y * (float)((slowMoMovementRatio-1)/slowMoMovementRatio),movementTime).setUseEstimatedTime(true);
 						LeanTween.moveLocalZ(gameObject,finalPos.z * (float)((slowMoMovementRatio-1)/slowMoMovementRatio),movementTime).setOnComplete(()=>{
-							// These second-stage tweens do not use estimated time, so they follow
-							// Time.timeScale, unlike the rest.
-							LeanTween.moveLocalX(gameObject,finalPos.x,slowMoTime).setEase(tweenEase);
-							LeanTween.moveLocalY(gameObject,finalPos.y,slowMoTime).setEase(tweenEase);
-							LeanTween.moveLocalZ(gameObject,finalPos.z,slowMoTime).setEase(tweenEase);
+							// These second-stage tweens use estimated time as well, so they ignore
+							// Time.timeScale like the rest.
+							LeanTween.moveLocalX(gameObject,finalPos.x,slowMoTime).setEase(tweenEase).setUseEstimatedTime(true);
+							LeanTween.moveLocalY(gameObject,finalPos.y,slowMoTime).setEase(tweenEase).setUseEstimatedTime(true);
+							LeanTween.moveLocalZ(gameObject,finalPos.z,slowMoTime).setEase(tweenEase).setUseEstimatedTime(true);
 						}).setUseEstimatedTime(true);
 					}
 					else
@@ -412,7 +412,7 @@ public class ComicPnlAnimationControl : MonoBehaviour
 									ContinueMovement();
 								}).setUseEstimatedTime(true);
 							}).setUseEstimatedTime(true);
-						});
+						}).setUseEstimatedTime(true);
 					}
 					else
 					{
@@ -470,6 +470,7 @@ public class ComicPnlAnimationControl : MonoBehaviour
 	void ContinueMovement()
 	{
 		Debug.Log("kontinue" + gameObject.name);	
+		followupRunning = false;
 		// Starts the followup now, alongside the main action. The later call from the action's
 		// completion returns early once followupRunning is set.
 		if(followupActionDoTogether)
@@ -577,6 +578,7 @@ public class ComicPnlAnimationControl : MonoBehaviour
 		else		//shake
 		if(introMove == ComicActionType.shake)
 		{
+			currentCount = 0.0f;
 			Shake(false);
 		}
 		else		//followPath
@@ -721,7 +723,7 @@ public class ComicPnlAnimationControl : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Runs the second effect on the current state. Without loop it can run only once per enable,
+	/// Runs the second effect on the current state. It can run only once per cycle,
 	/// which stops the double start that comes with followupActionDoTogether.
 	/// </summary>
 	void FollowupAction()
@@ -731,17 +733,26 @@ public class ComicPnlAnimationControl : MonoBehaviour
 			return;
 		}
 		
-		if(!loop)
-		{
-			followupRunning = true;
-		}
+		followupRunning = true;
 		
 		
 		//get final alpha for after anim
 		if(fupAction == ComicActionType.alphachange)
 		{
-			// Reads from Image only, even where the fade itself uses a CanvasGroup.
-			fupFinalAlpha = GetComponent<Image>().color.a;
+			// Reads from the same component the fade uses.
+			if(GetComponent<CanvasGroup>()!=null)
+			{
+				fupFinalAlpha = GetComponent<CanvasGroup>().alpha;
+			}
+			else
+			if(GetComponent<Image>() != null)
+			{
+				fupFinalAlpha = GetComponent<Image>().color.a;
+			}
+			else
+			{
+				fupFinalAlpha = GetComponent<Text>().color.a;
+			}
 		}
 		
 		//get final scale for after anim
@@ -786,10 +797,20 @@ public class ComicPnlAnimationControl : MonoBehaviour
 			}
 			else
 			{
-				GetComponent<Image>().color = new Color(1.0f,1.0f,1.0f,fupIntroAlpha);
-				LeanTween.color(GetComponent<RectTransform>(),new Color(1.0f,1.0f,1.0f,fupFinalAlpha),fupActionTime).setEase(LeanTweenType.easeOutCubic).setOnComplete(()=>{
-					Outro();
-				}).setUseEstimatedTime(true);
+				if(GetComponent<Image>() != null)
+				{
+					GetComponent<Image>().color = new Color(1.0f,1.0f,1.0f,fupIntroAlpha);
+					LeanTween.color(GetComponent<RectTransform>(),new Color(1.0f,1.0f,1.0f,fupFinalAlpha),fupActionTime).setEase(LeanTweenType.easeOutCubic).setOnComplete(()=>{
+						Outro();
+					}).setUseEstimatedTime(true);
+				}
+				else
+				{
+					GetComponent<Text>().color = new Color(1.0f,1.0f,1.0f,fupIntroAlpha);
+					LeanTween.colorText(GetComponent<RectTransform>(),new Color(1.0f,1.0f,1.0f,fupFinalAlpha),fupActionTime).setEase(LeanTweenType.easeOutCubic).setOnComplete(()=>{
+						Outro();
+					}).setUseEstimatedTime(true);
+				}
 			}
 		}
 		else		//sizechange
@@ -909,12 +930,11 @@ public class ComicPnlAnimationControl : MonoBehaviour
 	
 	void FUPSizeChangeFollowup()
 	{
-		// The count is compared with sizechangeFollowupAmount, the intro's value, while the timing
-		// uses fupSizechangeFollowupAmount. With loop the count never advances.
-		if(fupFollowupCount <= sizechangeFollowupAmount)
+		// The count and the timing both use fupSizechangeFollowupAmount.
+		if(fupFollowupCount <= fupSizechangeFollowupAmount)
 		{
 			LeanTween.scale(gameObject,Vector3.one*fupSizechangeFollowupSize,fupActionTime/fupSizechangeFollowupAmount).setOnComplete(()=>{
-					LeanTween.scale(gameObject,originalScale,fupActionTime/fupSizechangeFollowupAmount/2.0f).setOnComplete(()=>{
+					LeanTween.scale(gameObject,fupOriginalScale,fupActionTime/fupSizechangeFollowupAmount/2.0f).setOnComplete(()=>{
 						FUPSizeChangeFollowup();
 					}).setUseEstimatedTime(true);
 				}).setUseEstimatedTime(true);
@@ -924,10 +944,7 @@ public class ComicPnlAnimationControl : MonoBehaviour
 			Outro();
 		}
 		
-		if(!loop)
-		{
-			fupFollowupCount++;
-		}
+		fupFollowupCount++;
 	}
 	
 	public void SkipAnim()
