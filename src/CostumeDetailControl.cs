@@ -560,8 +560,8 @@ public class CostumeDetailControl : MonoBehaviour {
 			
 			if(currentCardIndex < costume.costumedetail.Length && currentCardIndex > -1)
 			{
-				RefreshCard(c, costume.codehero, costume.costumedetail[i - 1].id);
-				c.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(180 + i * (320), 0, 0);
+				RefreshCard(c, costume.codehero, costume.costumedetail[currentCardIndex].id);
+				c.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(180 + (currentCardIndex + 1) * (320), 0, 0);
 			}
 			else
 			{
@@ -725,9 +725,9 @@ public class CostumeDetailControl : MonoBehaviour {
 		{
 			GameObject c = pnlAvailableHeroList.transform.GetChild(i+1).gameObject;
 			
-			// The hero list reuses the costume scroll index, not index2, to pick its window.
-			currentCardIndex2 = index + i;
-			if(index < 0)
+			// The hero list uses its own scroll index, index2, to pick its window.
+			currentCardIndex2 = index2 + i;
+			if(index2 < 0)
 				currentCardIndex2 = i;
 			
 			if(currentCardIndex2 < availableChar.Count && currentCardIndex2 > -1)
@@ -756,14 +756,14 @@ public class CostumeDetailControl : MonoBehaviour {
 			
 			c.SetActive(true);
 			
-			currentCardIndex2 = index + i;
-			if(index < 0)
+			currentCardIndex2 = index2 + i;
+			if(index2 < 0)
 				currentCardIndex2 = i;
 			
 			if(currentCardIndex2 < availableChar.Count && currentCardIndex2 > -1)
 			{
-				RefreshAvailableCharacterCard(c, i);
-				c.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(30 + i * (240), 0, 0);
+				RefreshAvailableCharacterCard(c, currentCardIndex2);
+				c.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(30 + currentCardIndex2 * (240), 0, 0);
 			}
 			else
 			{
