@@ -427,8 +427,8 @@ public class DungeonUIControl : MonoBehaviour
     public void ShowExtraEntrance()
     {
         pnlExtraEntrance.SetActive(true);
-        // The shown price is 50 per entry already used.
-        txtExtraCoco.text = string.Empty + PlayerData.GetCurrent().dungeonEntry * 50;
+        // The shown price is 25 per entry already used, what the check above and the server take.
+        txtExtraCoco.text = string.Empty + PlayerData.GetCurrent().dungeonEntry * 25;
     }
 
     public void ShowNeedCoco()

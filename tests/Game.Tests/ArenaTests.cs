@@ -43,6 +43,7 @@ namespace Game.Tests
 				Run("tap btnMenu|call MenuControl.OpenSpecialDungeon|call DungeonUIControl.OpenHeroList|" + Join("Dungeon", 2, 1) +
 					"call HeroListDungeonControl.OnBackPressed|call DungeonUIControl.StartGame");
 				Assert.True(DungeonUIControl._current.pnlExtraEntrance.activeSelf);
+				Assert.Equal("25", DungeonUIControl._current.txtExtraCoco.text);
 				Run("call DungeonUIControl.StartGameExtra|wait 120");
 				Assert.True(GameControl._current.pnlDungeonVictory.activeSelf);
 				Assert.Equal(koko - 25, a.koko);
