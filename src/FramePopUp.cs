@@ -81,8 +81,8 @@ public class FramePopUp : MonoBehaviour {
 				frame.GetComponent<RectTransform>().sizeDelta += new Vector2(1000f / tweenSpeed * Time.deltaTime,0f);
 				
 				for(int i = 0; i < following.Length ; i++) {
-					following[i].transform.localPosition -= new Vector3(1000f / tweenSpeed * Time.deltaTime,0);
-					if(following[i].transform.localPosition.x <= targetPos[i]) {
+					following[i].transform.localPosition += new Vector3(1000f / tweenSpeed * Time.deltaTime,0);
+					if(following[i].transform.localPosition.x >= targetPos[i]) {
 						following[i].transform.localPosition = new Vector3(targetPos[i],following[i].transform.localPosition.y);
 					}
 				}
@@ -95,6 +95,10 @@ public class FramePopUp : MonoBehaviour {
 						if(toBeDisabled[i].GetComponent<CanvasGroup>() != null)
 						{
 							LeanTween.alphaCanvas(toBeDisabled[i].GetComponent<CanvasGroup>(),1f, 0.15f);
+						}
+						else if (toBeDisabled[i].GetComponent<Text>() != null)
+						{
+							LeanTween.textAlpha(toBeDisabled[i].GetComponent<RectTransform>(),1f, 0.15f);
 						}
 						else
 						{
