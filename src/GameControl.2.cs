@@ -153,18 +153,25 @@ public partial class GameControl : MonoBehaviour {
             if (!hasTaunt) {
                 // Each pass overwrites target, so only the last index decides the result. The loop
                 // keeps redrawing until rand differs from the hidden hero's index, which needs at
-                // least two heroes.
+                // least two heroes, and skips hidden heroes while any visible hero remains.
+                int idxCountNotHide = 0;
+                foreach (HeroControl val in heroes) {
+                    if (!val.isHide)
+                        idxCountNotHide++;
+                }
                 for (int i = 0; i < heroes.Count; i++) {
                     if (heroes[i].isHide && heroes.Count > 1) {
                         int rand;
                         do {
                             rand = Random.Range(0, heroes.Count);
-                        } while (i == rand);
+                        } while (i == rand || (heroes[rand].isHide && idxCountNotHide > 0));
 
                         target = heroes[rand];
                     }
                     else {
-                        target = heroes[Random.Range(0, heroes.Count)];
+                        do {
+                            target = heroes[Random.Range(0, heroes.Count)];
+                        } while (target.isHide && idxCountNotHide > 0);
                     }
                 }
             }

@@ -204,6 +204,11 @@ namespace Game.Tests
 				Assert.True(second.isHide);
 				Assert.All(Enumerable.Range(0, 30), i => Assert.Same(first, battle.GetTarget(false)));
 				second.buffOn.Clear();
+				first.AddBuff("HIDE", 0, 30, false);
+				EngineHost.Frame();
+				Hold(battle);
+				Assert.All(Enumerable.Range(0, 30), i => Assert.Same(second, battle.GetTarget(false)));
+				first.buffOn.Clear();
 				first.AddBuff("TAUNT", 0, 30, false);
 				EngineHost.Frame();
 				Assert.All(Enumerable.Range(0, 30), i => Assert.Same(first, battle.GetTarget(false)));
