@@ -126,11 +126,11 @@ public partial class GameControl : MonoBehaviour {
                     float has = 0;
 
                     PlayerData.GetCurrent().GetCharLevel(team[i], out lvlChar, out exData);
-                    // The level is taken from exp minus expGet, so the card shows the level before
-                    // this battle. expGet still holds the value from the previous run at this
-                    // point; it is only refreshed to expGain in the animation callback.
+                    // The level is taken from exp, which does not yet include this battle's gain,
+                    // so the card shows the level before this battle. expGet is only refreshed to
+                    // expGain in the animation callback.
                     ExpTable.GetCharLevel(PlayerData.GetCurrent().GetCharByInvenId(team[i]).charCode,
-                        PlayerData.GetCurrent().GetCharByInvenId(team[i]).exp - expGet, out lvlChar, out req, out has);
+                        PlayerData.GetCurrent().GetCharByInvenId(team[i]).exp, out lvlChar, out req, out has);
 
                     // req is the width of the current level band in the star table, so has / req
                     // is the fill fraction. Indexing lvlChar - 1 needs lvlChar to be at least 1.
@@ -423,7 +423,7 @@ public partial class GameControl : MonoBehaviour {
                                                 itemItem.transform.GetChild(2).gameObject.SetActive(false);
                                                 itemItem.transform.GetChild(3).gameObject.SetActive(true);
                                                 Buff bffTmp = buffList.GetBUffByCode(temp.buffCode);
-                                                itemItem.transform.GetChild(1).GetChild(5).GetComponent<Text>().text = bffTmp.description
+                                                itemItem.transform.GetChild(3).GetComponent<Text>().text = bffTmp.description
                                                                                                                         .Replace("%CHANCE%", temp.buffChance)
                                                                                                                         .Replace("%POINT%", temp.buffPoint)
                                                                                                                         .Replace("%DUR%", temp.buffDur);
