@@ -78,21 +78,14 @@ public class HPBarControl : MonoBehaviour {
         this.height = height;
         isReady = true;
 
-        // This recolours every child of the shared HP panel, not only this bar, so the most recent
-        // Prepare call sets the colour for all bars.
+        // This recolours only this bar, so each bar keeps the colour of its own Prepare call.
         if (isProta)
         {
-            for (int i = 0; i < pnlHPBar.transform.childCount; i++)
-            {
-                pnlHPBar.transform.GetChild(i).GetComponent<Image>().color = new Color(142f / 255f, 237f / 255f, 20f / 255f);
-            }
+            GetComponent<Image>().color = new Color(142f / 255f, 237f / 255f, 20f / 255f);
         }
         else
         {
-            for (int i = 0; i < pnlHPBar.transform.childCount; i++)
-            {
-                pnlHPBar.transform.GetChild(i).GetComponent<Image>().color = new Color(255f / 255f, 42f / 255f, 0f / 255f);
-            }
+            GetComponent<Image>().color = new Color(255f / 255f, 42f / 255f, 0f / 255f);
         }
     }
 
