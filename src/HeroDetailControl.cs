@@ -276,8 +276,9 @@ public class HeroDetailControl : MonoBehaviour {
 					pnlEquipments[i].GetComponent<Image>().sprite = MenuControl._current.itemRarityBGs[(int)Item.ItemRarity.Impossible];
 				}
 
-				// This bonus lookup does not repeat the null check above, so an equip id with no
-				// inventory item fails here.
+				// An equip id with no inventory item adds no bonus, matching the branch above.
+				if(PlayerData.GetCurrent().GetItemByInvenId(charStatus.equip[i]) == null)
+					continue;
 				Item equippingItem = MenuControl._current.itemTemplate.GetItemByCode(PlayerData.GetCurrent().GetItemByInvenId(charStatus.equip[i]).itemCode);
 				addAtt += (int)equippingItem.STR;
 				addHP += (int)equippingItem.HP;
