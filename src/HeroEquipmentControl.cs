@@ -414,6 +414,7 @@ public class HeroEquipmentControl : MonoBehaviour {
         MenuControl._current.RefreshPlayerData();
 
 		if (isTutorial) {
+			isTutorial = false;
 			MenuControl._current.tutorials [37].SetActive (true);
 		}
     }
