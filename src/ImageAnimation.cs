@@ -63,7 +63,7 @@ public class ImageAnimation : MonoBehaviour
     private float finalX;
     private float finalY;
     private float bounceScale;
-    private float startTime;
+    private float startTime = float.NegativeInfinity;
     private float originalZRot;
     private float height = 1080f;
     float width = 1920f;
@@ -216,7 +216,7 @@ public class ImageAnimation : MonoBehaviour
                     GetComponent<RectTransform>().anchorMin = new Vector2(0.5f, GetComponent<RectTransform>().anchorMin.y);
                     GetComponent<RectTransform>().anchorMax = new Vector2(0.5f, GetComponent<RectTransform>().anchorMax.y);
 
-                    if (GetComponent<RectTransform>().anchorMin.x != GetComponent<RectTransform>().anchorMax.x || GetComponent<RectTransform>().anchorMin.y != GetComponent<RectTransform>().anchorMax.y)
+                    if (anchorMin.x != anchorMax.x || anchorMin.y != anchorMax.y)
                     {
                         GetComponent<RectTransform>().sizeDelta = new Vector2(tweenSize.x, GetComponent<RectTransform>().sizeDelta.y);
                     }
@@ -230,7 +230,7 @@ public class ImageAnimation : MonoBehaviour
                     GetComponent<RectTransform>().anchorMin = new Vector2(GetComponent<RectTransform>().anchorMin.x, 0.5f);
                     GetComponent<RectTransform>().anchorMax = new Vector2(GetComponent<RectTransform>().anchorMax.x, 0.5f);
 
-                    if (GetComponent<RectTransform>().anchorMin.x != GetComponent<RectTransform>().anchorMax.x || GetComponent<RectTransform>().anchorMin.y != GetComponent<RectTransform>().anchorMax.y)
+                    if (anchorMin.x != anchorMax.x || anchorMin.y != anchorMax.y)
                     {
                         GetComponent<RectTransform>().sizeDelta = new Vector2(GetComponent<RectTransform>().sizeDelta.x, tweenSize.y);
                     }
@@ -336,12 +336,11 @@ public class ImageAnimation : MonoBehaviour
         if (!waitForScriptCall && !selfCall)
             return;
 
-        if (Time.time - startTime < animationTime)
+        if (Time.unscaledTime - startTime < animationTime)
             return;
 
         // A script-started run applies the same activation delay as OnEnable. It hides the object,
-        // and the re-enable goes through OnEnable, which returns early because waitForScriptCall
-        // is set.
+        // and the delayed call re-enables it and then resumes the run here.
         if(waitForScriptCall)
         {
             Init();
@@ -349,7 +348,7 @@ public class ImageAnimation : MonoBehaviour
             {
                 Init();
                 gameObject.SetActive(false);
-                LeanTween.delayedCall(activationDelay, () => DelayedActivation()).setUseEstimatedTime(true);
+                LeanTween.delayedCall(activationDelay, () => { DelayedActivation(); delayTriggered = true; StartAnimation(); }).setUseEstimatedTime(true);
                 delayTriggered = true;
                 return;
             }
@@ -366,7 +365,7 @@ public class ImageAnimation : MonoBehaviour
             transform.SetAsLastSibling();
         }
 
-        startTime = Time.time;
+        startTime = Time.unscaledTime;
 
         if (animationType != ImageAnimationType.none)
         {
