@@ -153,7 +153,7 @@ public class ImageCloseAnimation : MonoBehaviour {
         public void CloseAnimation()
         {
             GetValue();
-            if (disableChildOnStart) {
+            if (disableChildOnStart && !delayTriggered) {
                 for (int i = 0; i < childToDisable.Length; i++) {
                     if (childToDisable[i].GetComponent<ImageCloseAnimation>() != null) {
                         childToDisable[i].GetComponent<ImageCloseAnimation>().CloseAnimation();
@@ -173,7 +173,7 @@ public class ImageCloseAnimation : MonoBehaviour {
 
             }
             // The first call with a delay schedules a second call and returns; the second call
-            // clears the flag and runs the animation. Children are closed again on that second
+            // clears the flag and runs the animation. Children are closed only on the first
             // pass.
             if (activationDelay > 0 && !delayTriggered) {
                 LeanTween.delayedCall(activationDelay, () => {CloseAnimation();}).setUseEstimatedTime(true);       
@@ -362,6 +362,9 @@ void SizeChangeFollowup() {
             }
         }
         void DelayedActivation() {
+            if (disableParentInstead && !dontDisable) {
+                transform.parent.gameObject.SetActive(true);
+            }
             gameObject.SetActive(true);
         }
 
