@@ -136,18 +136,18 @@ public class InventoryControl : MonoBehaviour
         if (childNeeded > currInventory.Count)
             childNeeded = currInventory.Count;
 
-        // already has enough
-        if (pnlInventory.transform.childCount >= childNeeded + 1)
-            return;
-
-        // create child items
-        for (int i = pnlInventory.transform.childCount - 1; i < childNeeded; i++)
+        // only create cells when more are needed
+        if (pnlInventory.transform.childCount < childNeeded + 1)
         {
-            // i starts at childCount - 1, which is 0 after the reset above, so cell i shows
-            // inventory entry i.
-            GameObject newObj = (GameObject)Instantiate(go);
-            newObj.transform.SetParent(go.transform.parent);
-            RefreshItem(newObj, i);
+            // create child items
+            for (int i = pnlInventory.transform.childCount - 1; i < childNeeded; i++)
+            {
+                // i starts at childCount - 1, which is 0 after the reset above, so cell i shows
+                // inventory entry i.
+                GameObject newObj = (GameObject)Instantiate(go);
+                newObj.transform.SetParent(go.transform.parent);
+                RefreshItem(newObj, i);
+            }
         }
 
         // The height is computed in integer math at 190 per 8 items. For example, 40 items give
