@@ -99,7 +99,7 @@ public class PlanetChooseControl : MonoBehaviour
 
 					if(!isUnlocked)
 					{
-						AddStagePointListener(newStagePointTxt.transform.GetComponent<Button>(), i);
+						AddStagePointListener(newStagePointTxt.transform.GetComponent<Button>(), i + 1);
 					}
 					else
 					{
@@ -430,6 +430,8 @@ public class PlanetChooseControl : MonoBehaviour
 	                }
 	                else
 	                {
+	                    pnlStageSelection.transform.GetChild(1).GetChild(1).gameObject.SetActive(true);
+	                    pnlStageSelection.transform.GetChild(1).GetChild(2).gameObject.SetActive(false);
 	                    
 	                }
 		
@@ -1092,10 +1094,10 @@ public class PlanetChooseControl : MonoBehaviour
 
 	                        LeanTween.moveLocalY(instantiatedPlanets[galaxyActiveIdx][i],0,0.1f).setEase(LeanTweenType.easeInCubic).setOnComplete(() => {
 	                            // Picks the first uncleared stage on this planet, e.g. 25 cleared
-	                            // stages on planet 1 gives 25 - 20 + 1 = 6. Below zero falls back
+	                            // stages on planet 1 gives 25 - 20 + 1 = 6. Below one falls back
 	                            // to stage 1.
 	                            stageActiveIdx = PlayerData.GetCurrent().stageClearance.Count - (planetActiveIdx * 20) + 1;
-	                            if (stageActiveIdx < 0)
+	                            if (stageActiveIdx < 1)
 	                            {
 	                                stageActiveIdx = 1;
 	                            }
