@@ -19,8 +19,10 @@ public class PoppingAnimationControl : MonoBehaviour {
 
 	void OnEnable () {
 		// The scale at enable time becomes the target, so the object must be enabled at its full
-		// size.
-		finalSize = transform.localScale;
+		// size. While a pop is still pending the earlier target is kept.
+		if (!spawnCalled) {
+			finalSize = transform.localScale;
+		}
 
 		gameObject.GetComponent<RectTransform>().localScale = new Vector3(0.8f, 0.8f, 1);
 
