@@ -45,10 +45,9 @@ public class PvpShopControl : MonoBehaviour
 
 	public static PvpShopControl GetCurrent()
 	{
-		// When no instance has registered yet, a new one is created with new instead of being
-		// taken from a scene object.
+		// When no instance has registered yet, one is looked up among the scene objects.
 		if(_current == null)
-			_current = new PvpShopControl ();
+			_current = FindObjectOfType<PvpShopControl> ();
 
 		return _current; 
 	}
