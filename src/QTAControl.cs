@@ -150,8 +150,8 @@ public class QTAControl : MonoBehaviour
         }
         if (qtaType == QTAType.series)
         {
-            // Series starts as not missed; a wrong tap sets isMiss and dismisses.
-            isMiss = false;
+            // Series counts as missed until all four buttons are tapped; a wrong tap dismisses.
+            isMiss = true;
             startSeries = Time.time;
             series = 0;
             var moveSeries1x = Random.Range(-600, 600);
@@ -278,6 +278,7 @@ public class QTAControl : MonoBehaviour
             }
             if (type == QTAType.roullette)
             {
+                isMiss = false;
                 // Reads its position from the bar object, not the roulette one.
                 var posX = qtaBar.transform.GetChild(0).GetChild(1).GetComponent<RectTransform>().anchoredPosition.x;
                 precision = 0;

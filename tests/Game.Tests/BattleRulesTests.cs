@@ -167,6 +167,10 @@ namespace Game.Tests
 				qta.ShowQTA(QTAControl.QTAType.series, p => result = p);
 				qta.OnQTASeries(2);
 				Assert.Equal(0, result);
+				result = -1;
+				qta.ShowQTA(QTAControl.QTAType.series, p => result = p);
+				qta.DismissQTA();
+				Assert.Equal(0, result);
 				qta.ShowQTA(QTAControl.QTAType.bar, p => result = p);
 				for (int n = 0; n < 8; n++) qta.OnQTAClicked();
 				qta.DismissQTA();
