@@ -66,6 +66,7 @@ public static class SaveLoad{
 			else if (File.Exists(Application.persistentDataPath + "/savedGames.gd")) {
 				//Data is not encrypted. Transfer data to ec and delete gd
 				BinaryFormatter bf = new BinaryFormatter();
+				bf.Binder = new SaveDataBinder();
 				FileStream file = File.Open(Application.persistentDataPath + "/savedGames.gd", FileMode.Open);
 				savedGame = (SaveData)bf.Deserialize(file);
 				SaveData._current = savedGame;
@@ -109,6 +110,7 @@ public static class SaveLoad{
 			stream.Write(bytes,0,bytes.Length);
 			stream.Position = 0;
 			IFormatter formatter = new BinaryFormatter();
+			formatter.Binder = new SaveDataBinder();
 			return formatter.Deserialize(stream);
 		}
 	}
@@ -152,5 +154,32 @@ public static class SaveLoad{
 			}
 		}
 		return cryptTxt;
+	}
+
+	//Limits deserialized types to the game's own types and basic system types
+	private sealed class SaveDataBinder : SerializationBinder
+	{
+		public override System.Type BindToType(string assemblyName, string typeName)
+		{
+			string name = new System.Reflection.AssemblyName(assemblyName).Name;
+			System.Reflection.Assembly asm = null;
+			if (name == typeof(SaveData).Assembly.GetName().Name) asm = typeof(SaveData).Assembly;
+			else if (name == typeof(object).Assembly.GetName().Name) asm = typeof(object).Assembly;
+			System.Type t = asm == null ? null : asm.GetType(typeName);
+			if (t == null || !IsAllowed(t))
+				throw new SerializationException("Unexpected type in save data: " + typeName);
+			return t;
+		}
+
+		private static bool IsAllowed(System.Type t)
+		{
+			if (t.IsArray) return IsAllowed(t.GetElementType());
+			if (t.IsGenericType)
+				foreach (System.Type a in t.GetGenericArguments())
+					if (!IsAllowed(a)) return false;
+			if (t.Assembly == typeof(SaveData).Assembly) return true;
+			if (t.Assembly != typeof(object).Assembly) return false;
+			return t.IsValueType || t == typeof(string) || t.Namespace == "System.Collections.Generic" || t.Namespace == "System.Collections";
+		}
 	}
 }
