@@ -140,6 +140,7 @@ public class SelectorControl : MonoBehaviour {
 				newCard.transform.localScale = Vector3.one;
 				newCard.transform.localEulerAngles = Vector3.zero;
 				newCard.GetComponent<RectTransform> ().anchoredPosition3D = new Vector3 (40 + i * 240, 0, 0);
+				newCard.SetActive (true);
 
 				newCard.transform.GetChild (0).gameObject.SetActive (true);
 
