@@ -252,11 +252,10 @@ public class SettingControlUI : MonoBehaviour
 	public void ChangeGraphicsSetting(int lvl)
 	{
 		// Devices reporting 800 MB of RAM or less are shifted one level down, so a request for
-		// level 1 (high) is stored as 0 (low), and a request for 0 is stored as -1, which the
-		// button logic below treats as not low.
+		// level 1 (high) is stored as 0 (low), and a request for 0 stays at 0.
 		if (SystemInfo.systemMemorySize <= 800)
 		{
-			lvl--;
+			lvl = Mathf.Max(0, lvl - 1);
 		}
 		SaveData.GetCurrent().graphics = lvl;
 		SaveLoad.Save();
@@ -356,6 +355,11 @@ public class SettingControlUI : MonoBehaviour
 		else if (response["errorcode"].AsInt == 121)
 		{
 			MenuControl._current.GetSavedGame(response["social"].Value);
+		}
+		else
+		{
+			MenuControl._current.DismissLoading();
+			MenuControl._current.ShowError(null, WordingControl.GetLocalizedString("NOTIF_LOGINFAIL"), 0);
 		}
 	}
 
@@ -714,8 +718,8 @@ public class SettingControlUI : MonoBehaviour
 	private void EiteRegisSuccess(string result)
 	{
 		Debug.Log(result);
-		// ShowLoading, not DismissLoading, is called here, unlike the login handlers.
-		MenuControl._current.ShowLoading();
+		// DismissLoading is called here, as in the login handlers.
+		MenuControl._current.DismissLoading();
 		JSONNode response = JSON.Parse(result);
 		if (response["result"].AsInt == 1)
 		{
