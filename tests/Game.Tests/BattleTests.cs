@@ -148,6 +148,7 @@ namespace Game.Tests
 		{
 			using (GameRun game = new GameRun())
 			{
+				UnityEngine.Random.seed = 13;
 				game.Launch();
 				string script = "wait 20|tap pnlDialog|tap pnlDialog|tap pnlDialog|wait 3|tap tutorial0|wait 30|tap tutorial1|wait 10|tap tutorial2|wait 5|tap tutorial8|tap tutorial9|wait 2|tap tutorial3|wait 10|tap tutorial4|wait 100|tap pnlDialog|wait 10|tap pnlVictory|wait 10|tap tutorial5|tap tutorial6|tap tutorial7|tap btnOverviewMenu"
 					+ "|tap tutorial5|tap tutorial6|tap tutorial7|tap tutorial8|tap tutorial9|tap tutorial10|wait 3|tap tutorial11|tap tutorial12|tap btnStage2";
