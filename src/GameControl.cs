@@ -399,7 +399,7 @@ public partial class GameControl : MonoBehaviour
 				newChar.costumeid = costumeid;
 				newChar.transcendId = transcendId;
 				for (int j = 0; j < charStat.equip.Length; j++) {
-					if (charStat.equip [j] >= 0) {
+					if (charStat.equip [j] >= 0 && PlayerData.GetCurrent ().GetItemByInvenId (charStat.equip [j]) != null) {
 						newChar.eqs.Add (PlayerData.GetCurrent ().GetItemByInvenId (charStat.equip [j]).itemCode);
 					}
 				}

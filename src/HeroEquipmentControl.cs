@@ -217,7 +217,8 @@ public class HeroEquipmentControl : MonoBehaviour {
             // its length, so eqObjects can always be indexed up to 4.
             if (i < PlayerData.GetCurrent().characterInventory[heroIdx].equip.Length)
             {
-                if (PlayerData.GetCurrent().characterInventory[heroIdx].equip[i] >= 0)
+                if (PlayerData.GetCurrent().characterInventory[heroIdx].equip[i] >= 0
+                    && PlayerData.GetCurrent().GetItemByInvenId(PlayerData.GetCurrent().characterInventory[heroIdx].equip[i]) != null)
                 {
                     string itemCode = PlayerData.GetCurrent().GetItemByInvenId(PlayerData.GetCurrent().characterInventory[heroIdx].equip[i]).itemCode;
                     Debug.Log(PlayerData.GetCurrent().characterInventory[heroIdx].equip[i]);
