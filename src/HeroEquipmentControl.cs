@@ -217,8 +217,7 @@ public class HeroEquipmentControl : MonoBehaviour {
             // its length, so eqObjects can always be indexed up to 4.
             if (i < PlayerData.GetCurrent().characterInventory[heroIdx].equip.Length)
             {
-                if (PlayerData.GetCurrent().characterInventory[heroIdx].equip[i] >= 0
-                    && PlayerData.GetCurrent().GetItemByInvenId(PlayerData.GetCurrent().characterInventory[heroIdx].equip[i]) != null)
+                if (PlayerData.GetCurrent().characterInventory[heroIdx].equip[i] >= 0)
                 {
                     string itemCode = PlayerData.GetCurrent().GetItemByInvenId(PlayerData.GetCurrent().characterInventory[heroIdx].equip[i]).itemCode;
                     Debug.Log(PlayerData.GetCurrent().characterInventory[heroIdx].equip[i]);
