@@ -241,6 +241,10 @@ namespace Host
 			qta.series4 = series[3];
 			qta.qtaRoullette = Obj(qta.gameObject, "qtaRoullette", false);
 			qta.qtaRoullette.AddComponent<Button>().onClick.AddListener(qta.OnQTAClicked);
+			// The wheel (child 0) and its pointer (child 1), whose x the tap reads; the scene's animation moves it.
+			GameObject wheel = Obj(qta.qtaRoullette, "wheel", true);
+			Obj(wheel, "face", true);
+			Obj(wheel, "pointer", true);
 			qta.qtaBar = Obj(qta.gameObject, "qtaBar", false);
 			qta.qtaBar.AddComponent<Button>().onClick.AddListener(qta.OnQTAClicked);
 			qta.perfectBanner = Add<Animator>(qta.gameObject, "perfectBanner", true).gameObject;

@@ -368,7 +368,7 @@ public class HeroControl:MonoBehaviour
 										
 										GameUIControl._current.ShowDamage ((int)s.point, gameObject, isProta, 0);
 										ShowBuffEfect (s.buffCode, 0, false);
-										HPRem -= ((int)s.point / 100)*(GetAttackPower());
+										HPRem -= (int)(s.point / 100 * GetAttackPower());
 									}
 
 									if (HPRem <= 0) {
@@ -447,13 +447,12 @@ public class HeroControl:MonoBehaviour
 				if (specials [1].cooldownRemaining <= 0) {
 					if (specials [1].target == Skill.Target.TEAMLOWESTHP) {
 						if (isProta) {
-							// For lowest-HP heals, the last team member in the list decides
-							// whether to cast. A wounded fighter earlier in the list can be
-							// overridden.
+							// For lowest-HP heals, any wounded team member makes it cast.
 							foreach (HeroControl hc in GameControl._current.heroes) {
 								if (hc.HPRem < hc.HP) {
 									isSpecial = true;
 									specialType = 1;
+									break;
 								} else {
 									isSpecial = false;
 								}
@@ -463,6 +462,7 @@ public class HeroControl:MonoBehaviour
 								if (hc.HPRem < hc.HP) {
 									isSpecial = true;
 									specialType = 1;
+									break;
 								} else {
 									isSpecial = false;
 								}
@@ -494,6 +494,7 @@ public class HeroControl:MonoBehaviour
 									if (hc.HPRem < hc.HP) {
 										isSpecial = true;
 										specialType = 0;
+										break;
 									} else {
 										isSpecial = false;
 									}
@@ -503,13 +504,14 @@ public class HeroControl:MonoBehaviour
 									if (hc.HPRem < hc.HP) {
 										isSpecial = true;
 										specialType = 0;
+										break;
 									} else {
 										isSpecial = false;
 									}
 								}
 							}
 						}
-						if(!isSpecial){
+						else {
 							isSpecial = true;
 							specialType = 0;
 						}
@@ -523,6 +525,7 @@ public class HeroControl:MonoBehaviour
 								Debug.Log ("isHeroMiibot");
 								isSpecial = true;
 								specialType = 0;
+								break;
 							} else {
 								isSpecial = false;
 							}
@@ -533,6 +536,7 @@ public class HeroControl:MonoBehaviour
 								Debug.Log ("isVillainMiibot");
 								isSpecial = true;
 								specialType = 0;
+								break;
 							} else {
 								isSpecial = false;
 							}
@@ -596,8 +600,8 @@ public class HeroControl:MonoBehaviour
 		if (!hasPerformed) {
 			Debug.Log ("dari sini " + isSpecial);
 			isSpecial = false;
-			// During a counter or double attack, the target set in Flinched is kept.
-			if (!(isCounter && canAttackAgain)) {
+			// During a counter, the target set in Flinched is kept.
+			if (!isCounter) {
 				target = GameControl._current.GetTarget (isProta, false).gameObject;
 			}
 			animator.SetBool ("isCharging", false);
@@ -1009,6 +1013,7 @@ public class HeroControl:MonoBehaviour
 					attackerLS = 0;
 				}
 			}
+			attackerLS = 0;
 			i++;
 
 
@@ -1062,8 +1067,8 @@ public class HeroControl:MonoBehaviour
 				target = attacker.gameObject;
 			}
 
-			// DOUBLEATT lets the attacker swing again. The next target is chosen here, because
-			// Attack skips target selection while isCounter and canAttackAgain are both set.
+			// DOUBLEATT lets the attacker swing again. The next target is chosen here; Attack
+			// skips target selection only while isCounter is set.
 			b = attacker.GetBuff ("DOUBLEATT");
 			if (b != null) {
 				attacker.canAttackAgain = true;
@@ -1475,10 +1480,9 @@ public class HeroControl:MonoBehaviour
 
 	void ApplySpecialToEnemy(HeroControl target, int idx){
 		for(int i =0; i < currSpecial.subSkills.Count; i++){
-			// INSTADEATH is rolled on the target's conditions, but the call below marks this
-			// fighter dead.
+			// INSTADEATH is rolled on the target's conditions.
 			if(currSpecial.subSkills[i].code == "INSTADEATH" && target.CheckSubSkillSuccess(currSpecial.subSkills[i])){
-				PutToDead ();
+				target.PutToDead ();
 			}
 
 			// PIERCE stays set until the target's next Flinched consumes it.
@@ -1553,7 +1557,7 @@ public class HeroControl:MonoBehaviour
 					Debug.Log ("serangan ke " + i + " dari" + ss.dur);
 					if (currSpecial.isShoot) {
 						Debug.Log ("this is cont att shoot type");
-						ShootSpecial ((((ss.point)/100)/ss.dur)*GetAttackPower()*damageMultiplier, idx == ss.dur-1,false);
+						ShootSpecial ((((ss.point)/100)/ss.dur)*GetAttackPower()*damageMultiplier, i == ss.dur-1,false);
 					} else {
 						
 						var acc = missPct;
@@ -1591,8 +1595,8 @@ public class HeroControl:MonoBehaviour
 							}
 							
 							// The hits are spaced 0.2 s apart by delaying Flinched itself.
-							target.GetComponent<HeroControl>().Flinched(idx == ss.dur-1, 0.2f*i);
-							Debug.Log("HASIL IDX "+(idx == ss.dur-1));
+							target.GetComponent<HeroControl>().Flinched(i == ss.dur-1, 0.2f*i);
+							Debug.Log("HASIL IDX "+(i == ss.dur-1));
 						}else{
 							target.GetComponent<HeroControl>().FlinchMiss();
 						}
@@ -1719,7 +1723,7 @@ public class HeroControl:MonoBehaviour
 							if (!hc.buffOn [i].isNegative && hc.buffOn [i].dur!=BuffStatus.durPerma) {
 								// Only positive buffs with a timed duration are purged. Permanent
 								// ones stay.
-								hc.buffOn.RemoveAt (i);	
+								hc.buffOn.RemoveAt (i--);	
 							}
 						}
 					}
@@ -1925,7 +1929,7 @@ public class HeroControl:MonoBehaviour
 				foreach (HeroControl hc in isProta ? GameControl._current.heroes : GameControl._current.enemies) {
 					for (int i = 0; i < hc.buffOn.Count; i++) {
 						if (hc.buffOn [i].isNegative  && hc.buffOn [i].dur!=BuffStatus.durPerma) {
-							hc.buffOn.RemoveAt (i);
+							hc.buffOn.RemoveAt (i--);
 						}
 					}
 				}
@@ -2251,10 +2255,10 @@ public class HeroControl:MonoBehaviour
 			}
 		}
 
-		// While a POISON with condition NONE is present, any new buff with a lower point than it
+		// While a POISON with condition NONE is present, a new POISON with a lower point than it
 		// is not added. Otherwise that poison's point is raised and it switches to CHANCE.
 		foreach (var b in buffOn) {
-			if(b.buffCode=="POISON" && b.condType == Skill.CondType.NONE ) {
+			if(code=="POISON" && b.buffCode=="POISON" && b.condType == Skill.CondType.NONE ) {
 				var dmg = point;
 				var lvl = dur;
 				if (b.point > dmg) {

@@ -279,8 +279,7 @@ public class QTAControl : MonoBehaviour
             if (type == QTAType.roullette)
             {
                 isMiss = false;
-                // Reads its position from the bar object, not the roulette one.
-                var posX = qtaBar.transform.GetChild(0).GetChild(1).GetComponent<RectTransform>().anchoredPosition.x;
+                var posX = qtaRoullette.transform.GetChild(0).GetChild(1).GetComponent<RectTransform>().anchoredPosition.x;
                 precision = 0;
                 if (posX >= 315 && posX <= 355)
                 {

@@ -132,13 +132,104 @@ namespace Game.Tests
 				hero.buffOn.Clear();
 				hero.AddBuff("DEFPLUS", 10, HeroControl.BuffStatus.durPerma, false);
 				hero.AddBuff("POISON", 0, 3, true, false, 0, Skill.CondType.NONE, 0, 30);
+				hero.AddBuff("ATTPLUS", 10, 10, false);
+				hero.AddBuff("BURN", 50, 3, true);
 				hero.HPRem = 400;
+				int burn = (int)(0.5f * hero.GetAttackPower());
 				EngineHost.RunSeconds(1.05f);
 				Hold(battle);
-				Assert.Equal(370f, hero.HPRem);
+				Assert.Equal(370f - burn, hero.HPRem);
 				EngineHost.RunSeconds(2f);
 				Assert.Null(hero.GetBuff("POISON"));
 				Assert.NotNull(hero.GetBuff("DEFPLUS"));
+			}
+		}
+
+		[Fact]
+		public void ACounterHitsBackItsAttackerAndPoisonArmourPoisonsItWithoutHealing()
+		{
+			using (GameRun game = new GameRun())
+			{
+				GameControl battle = Fighting(game);
+				HeroControl first = battle.heroes[0], second = battle.heroes[1], enemy = battle.enemies[0];
+				first.AddBuff("TAUNT", 0, 30, false);
+				enemy.AddBuff("COUNTER", 0, 30, false, false, 100, Skill.CondType.ATTACKED);
+				enemy.AddBuff("POISONARM", 10, 30, false);
+				foreach (HeroControl.SpecialSkill special in enemy.specials) special.cooldownRemaining = 100;
+				second.HPRem = second.HP - 50;
+				enemy.HPRem = 10000;
+				enemy.hitIdx = 0;
+				enemy.incomingDamage = 100;
+				enemy.attacker = second;
+				// Left from a hit that missed.
+				enemy.attackerLS = 50;
+				enemy.Flinched(true);
+				Assert.Equal(second.HP - 50, second.HPRem);
+				Assert.NotNull(second.GetBuff("POISON"));
+				enemy.Attack();
+				Assert.Same(second.gameObject, Get(enemy, "target"));
+			}
+		}
+
+		[Fact]
+		public void AutoCastsALowestHpHealOnlyWhileSomeoneIsWounded()
+		{
+			using (GameRun game = new GameRun())
+			{
+				GameControl battle = Fighting(game);
+				HeroControl healer = battle.heroes[battle.heroes.Count - 1];
+				healer.star = 2;
+				healer.specials[1].cooldownRemaining = 100;
+				HeroControl.SpecialSkill heal = healer.specials[0];
+				heal.target = Skill.Target.TEAMLOWESTHP;
+				heal.cooldown = 8;
+				heal.cooldownRemaining = 0;
+				battle.isAuto = true;
+				healer.Attack();
+				Assert.Equal(0f, heal.cooldownRemaining);
+				battle.heroes[0].HPRem -= 1;
+				healer.Attack();
+				Assert.Equal(8f, heal.cooldownRemaining);
+			}
+		}
+
+		[Fact]
+		public void SpecialsKillTheirTargetPurgeEveryTimedBuffAndResolveAContinuousAttackOnItsLastHit()
+		{
+			using (GameRun game = new GameRun())
+			{
+				GameControl battle = Fighting(game);
+				HeroControl hero = battle.heroes[0], enemy = battle.enemies[0];
+				HeroControl.SpecialSkill special = new HeroControl.SpecialSkill { hitCount = 1 };
+				Set(hero, "currSpecial", special);
+				void Use(string method, HeroControl target, string code, float point = 0, float dur = 0)
+				{
+					special.subSkills = new System.Collections.Generic.List<HeroControl.SpecialSkill.SubSkill> {
+						new HeroControl.SpecialSkill.SubSkill { code = code, point = point, dur = dur, condition = 100, condType = Skill.CondType.CHANCE } };
+					Run(hero, method, method == "ApplySpecialToEnemy" ? new object[] { target, 0 } : new object[] { target });
+				}
+				enemy.AddBuff("ATTPLUS", 10, 10, false);
+				enemy.AddBuff("HASTE", 10, 10, false);
+				Use("ApplySpecialToEnemy", enemy, "PURGE");
+				Assert.Null(enemy.GetBuff("ATTPLUS"));
+				Assert.Null(enemy.GetBuff("HASTE"));
+				hero.AddBuff("SLOW", 10, 10, true);
+				hero.AddBuff("BLIND", 10, 10, true);
+				Use("ApplySpecialToTeam", hero, "NEGATIVEPURGE");
+				Assert.Null(hero.GetBuff("SLOW"));
+				Assert.Null(hero.GetBuff("BLIND"));
+
+				Use("ApplySpecialToEnemy", enemy, "INSTADEATH");
+				Assert.True(enemy.isDead);
+				Assert.False(hero.isDead);
+
+				// Three hits; only the last one resolves the fall.
+				enemy.isDead = false;
+				enemy.HPRem = 1;
+				Set(hero, "isSpecialAttack", true);
+				Use("ApplySpecialToEnemy", enemy, "CONTATT", 300, 3);
+				EngineHost.RunSeconds(1f);
+				Assert.True(enemy.isDead);
 			}
 		}
 
@@ -175,6 +266,10 @@ namespace Game.Tests
 				for (int n = 0; n < 8; n++) qta.OnQTAClicked();
 				qta.DismissQTA();
 				Assert.Equal(1, result);
+				qta.ShowQTA(QTAControl.QTAType.roullette, p => result = p);
+				qta.qtaRoullette.transform.GetChild(0).GetChild(1).GetComponent<RectTransform>().anchoredPosition = new Vector2(300, 0);
+				qta.OnQTAClicked();
+				Assert.Equal(2, result);
 			}
 		}
 
