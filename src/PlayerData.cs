@@ -384,7 +384,7 @@ public class PlayerData
 			CurrencyBarControl.timeRefresh = Time.timeSinceLevelLoad;
 			int timeToNext = (result / -300) + 1;
 			lastStaminaRegen -= timeToNext*300;
-			stamina += timeToNext;
+			stamina = Mathf.Min(stamina + timeToNext, staminaMax);
 
 			extraStamina = (staminaMax - stamina - 1);
 			CurrencyBarControl.AddVer();
@@ -405,11 +405,11 @@ public class PlayerData
 			CurrencyBarControl.timeRefreshPvP = Time.timeSinceLevelLoad;
 			int timeToNext = (result / -1800) + 1;
 			lastStaminaPvpRegen -= timeToNext*1800;
-			staminaPvp += timeToNext;
+			staminaPvp = Mathf.Min(staminaPvp + timeToNext, staminaPvpMax);
 
 			extraStamina = (staminaPvpMax - staminaPvp - 1);
 			CurrencyBarControl.AddVer();
-			result = Mathf.FloorToInt(lastStaminaPvpRegen) + (isMax ? extraStamina*1800 : 0);
+			result = (1800 - (Mathf.FloorToInt(lastStaminaPvpRegen) + Mathf.FloorToInt(Time.time - lastGetData))) + (isMax ? extraStamina*1800 : 0);
 		}
 		if(staminaPvp >= staminaPvpMax)
 			result = 0;
@@ -934,6 +934,7 @@ public class PlayerData
 				onError.Invoke(WordingControl.GetLocalizedString("NOTIF_SAMEHERO"),0);
 				return;
 			}
+			onError.Invoke("Error",0);
 		}
 	}
 
@@ -2282,6 +2283,7 @@ public class PlayerData
 							MenuControl._current.GetSavedGameFB(n["fbid"].Value);
 						}else{
 							AddFriend(friendids,onSuccess,onError);
+							return;
 						}
 					}
 					else if(SceneManager.GetActiveScene().name == "Splash")

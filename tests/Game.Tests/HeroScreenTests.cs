@@ -191,6 +191,12 @@ namespace Game.Tests
 				g.Call("HeroEquipmentControl.ShowEquippedDetail", "2");
 				g.Call("HeroEquipmentControl.UnEquip");
 				Assert.Equal(0, shoes.hero);
+
+				// Gone from the server: the request is answered with a message.
+				Acc(g).items.Remove(shoes);
+				g.Call("HeroEquipmentControl.ShowDetail", shoes.inv.ToString());
+				g.Call("HeroEquipmentControl.Equip");
+				Assert.Equal("Error", GameRun.Message());
 			}
 		}
 
