@@ -502,7 +502,8 @@ public partial class GameControl : MonoBehaviour {
         }
 
         // A nonzero code not in the two-button list shows a fatal dialog whose button goes to the
-        // title screen; any other error shows its raw text with no callback.
+        // title screen; any other error shows its raw text with no callback, except a failed ad
+        // reward, whose button claims it again.
         if (errorcode != 0 && !MenuControl._current.twoBtnErrorCode.Contains(errorcode))
 		{
 			DismissLoading ();
@@ -527,7 +528,8 @@ public partial class GameControl : MonoBehaviour {
 		}
 		else
 		{
-            SetErrorCallback(null);
+            if (buttonDelegate != HandleShowResult)
+                SetErrorCallback(null);
 			Debug.Log(error);
 			pnlError.SetActive(true);
 			pnlError.transform.GetChild(0).GetChild(1).GetComponent<Text>().text = error;

@@ -59,10 +59,18 @@ namespace Game.Tests
 				Assert.Equal(1f, battle.pnlVictory.transform.GetChild(2).GetChild(1).GetComponent<CanvasGroup>().alpha);
 
 				game.Tap("pnlVictory");
+				// The ad's extra loot, refused once, is claimed again from the message's OK.
+				EngineHost.RunSeconds(10);
+				account.extraReady = false;
+				game.Tap("btnWatchAd");
+				account.extraReady = true;
+				int koko = account.koko;
+				game.Tap("btnOk");
+				Assert.Equal(koko + 5, account.koko);
 				game.Tap("btnOverviewMenu");
 				Assert.Equal("MainMenu", game.Scene);
 				Assert.Equal(2, PlayerData._current.stageClearance[0].GetStar());
-				Assert.Equal(gundu + 100, PlayerData._current.gold);
+				Assert.Equal(gundu + 200, PlayerData._current.gold);
 			}
 		}
 
