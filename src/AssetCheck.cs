@@ -139,7 +139,7 @@ public class AssetCheck : MonoBehaviour
 
         yield return StartCoroutine(GetVersion(url, BundleVersion, BundleCRC));
         
-        Caching.expirationDelay = 5;
+        Caching.expirationDelay = 5 * 24 * 3600;
 
         // Version 0 falls back to version 1, and CRC 0 means no CRC check.
         if (this.bundleVersion != 0)

@@ -343,9 +343,7 @@ public class CameraRotateControl : MonoBehaviour
 
     public void CameraPosGopal1(Transform t, bool isProta)
     {
-        // This is a rotate to the pivot's own local position, applied to the child with mirroring
-        // off, so the vector is used as Euler angles.
-        CameraMovement(CameraMovementType.rotate, transform.localPosition, 0.1f, t, true, false, true);
+        CameraMovement(CameraMovementType.move, transform.localPosition, 0.1f, t, true, false, true);
     }
 
     public void RotateCameraGopal2(Transform t, bool isProta)

@@ -437,7 +437,7 @@ public partial class GameControl : MonoBehaviour
             if (enemies[i].isDead) continue;
             // Enemy equipment ids are stored as strings and go through int.Parse below, which
             // throws on non-numeric entries.
-            StageContent.Enemy enemyData = usedStageList.stageListActual[i].stage1[i];
+            StageContent.Enemy enemyData = usedStageList.stageListActual[currLvl].stage1[i];
             for (int j = 0; j < enemyData.equips.Length; j++)
             {
                 PlayerData.ItemInventory item = PlayerData._current.GetItemByInvenId(int.Parse(enemyData.equips[j]));
@@ -565,7 +565,7 @@ public partial class GameControl : MonoBehaviour
                 dialogId++;
             }
 
-            if (dialogId >= dialogs.sequence.Count || dialogs.sequence[dialogId].nama == null) return;
+            if (dialogId >= dialogs.sequence.Count || dialogs.sequence[dialogId].nama == null) { NextDialog(); return; }
             data = dialogs.sequence[dialogId];
             // The start run shows only START entries. Reaching any other entry ends it, shows the
             // ready screen and resumes the music.

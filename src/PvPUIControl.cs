@@ -438,6 +438,12 @@ public class PvPUIControl : MonoBehaviour
 			RefreshLeader();
 
 			GetStat();
+		}else{
+			if(rt["errorcode"].AsInt == 911){
+				MenuControl._current.ShowError(null,string.Empty,rt["errorcode"].AsInt);
+			}else{
+				MenuControl._current.ShowError(null,result,0);
+			}
 		}
 	}
 

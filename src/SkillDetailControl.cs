@@ -32,9 +32,7 @@ public class SkillDetailControl : MonoBehaviour {
 
 		currCode = skillCode;
 		this.gameObject.SetActive(true);
-		// This lookup goes through MenuControl._current before the null check below, so the
-		// fallback to GameControl is only reached when that lookup succeeds.
-		Skill s = MenuControl._current.skillList.GetSkillDetail(skillCode, 0);
+		Skill s = (MenuControl._current != null ? MenuControl._current.skillList : GameControl._current.skillList).GetSkillDetail(skillCode, 0);
 		pnlContent.SetActive (false);
 		// The panel starts flattened on Y and hidden, then grows to full size; content appears
 		// only after the tween ends.
