@@ -1012,8 +1012,9 @@ public class HeroControl:MonoBehaviour
 					GameUIControl._current.ShowHeal (Mathf.RoundToInt (incDam * attackerLS / 100), attacker.gameObject, i * 0.5f);
 					attackerLS = 0;
 				}
+			} else {
+				attackerLS = 0;
 			}
-			attackerLS = 0;
 			i++;
 
 
